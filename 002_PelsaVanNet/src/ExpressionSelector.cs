@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 
-using PelsaVan.ComponentModel.PelsaVanCore;
+using static PelsaVan.ComponentModel.PelsaVanCore;
 using System.Reflection;
 using PelsaVan.Reflection;
 

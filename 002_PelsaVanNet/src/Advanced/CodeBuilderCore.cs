@@ -3,7 +3,7 @@ namespace PelsaVan.Reflection
   using System;
   using System.IO;
   using System.Linq;
-  using PelsaVan.ComponentModel.PelsaVanCore;
+  using static PelsaVan.ComponentModel.PelsaVanCore;
 
   public abstract class CodeBuilderCore : NonElement, PelsaVan.ComponentModel.IComposite<TextWriter>, IDisposable
   {

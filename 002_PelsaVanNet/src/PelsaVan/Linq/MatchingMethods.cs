@@ -1,7 +1,5 @@
 using PelsaVan.ComponentModel;
-using PelsaVan.Expressions;
 using PelsaVan.Linq;
-using PelsaVan.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using PelsaVan.ComponentModel;
-using PelsaVan.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using PelsaVan.Linq;
 using PelsaVan.Linq.Expressions;
-using PelsaVan.Windows;
 
 namespace PelsaVan.Reflection
 {

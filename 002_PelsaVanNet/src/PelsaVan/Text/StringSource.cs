@@ -1,6 +1,6 @@
 namespace PelsaVan.Text {
     using global::PelsaVan;
-    using global::PelsaVan.ComponentModel.PelsaVanCore;
+    using static global::PelsaVan.ComponentModel.PelsaVanCore;
     using global::System;
     using global::System.Linq;
     using global::System.Text.RegularExpressions;

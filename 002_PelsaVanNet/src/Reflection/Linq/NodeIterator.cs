@@ -1,5 +1,4 @@
 using PelsaVan.ComponentModel;
-using PelsaVan.Runtime;
 using PelsaVan.Text;
 using System;
 using System.Collections;

@@ -8,11 +8,8 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using PelsaVan.Reflection;
-using PelsaVan.Globalization;
 using PelsaVan.Text;
-using PelsaVan.Collections.Linq;
 using PelsaVan.Reflection;
-using PelsaVan.Runtime.Serialization;
 using System.Reflection;
 
 
