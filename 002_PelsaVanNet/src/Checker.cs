@@ -121,7 +121,7 @@ namespace PelsaVan
         /// <summary>
         /// _obj が参照 Null の場合、例外を投げる。_
         /// </summary>
-        public static void NotNull<T>(T obj, int skipTrace = 1, string message = null) where T : class
+        public static void NotNull<T>(this T obj, int skipTrace = 1, string message = null) where T : class
         {
             if (obj == null)
             {
@@ -135,7 +135,7 @@ namespace PelsaVan
         ///  - skipTrace : 不正であった場合に報告されるスタックの深さの調整。
         ///  - message : 不正であった場合に報告する情報文字列。省略、または、nullで汎用メッセージ。
         /// </summary>
-        public static void ArgumentNotNull<T>(T arg, int skipTrace = 1, string message = null) where T : class
+        public static void ArgumentNotNull<T>(this T arg, int skipTrace = 1, string message = null) where T : class
         {
             if (arg == null)
             {
@@ -153,7 +153,7 @@ namespace PelsaVan
         ///  - message : この関数を呼び出した場所における追加情報。
         ///  - skipTrace : 不正であった場合に報告されるスタックの深さの調整。
         /// </summary>
-        public static void ArgumentTrue(bool argValue, int skipTrace = 1, string message = null)
+        public static void ArgumentTrue(this bool argValue, int skipTrace = 1, string message = null)
         {
             if (!argValue)
             {

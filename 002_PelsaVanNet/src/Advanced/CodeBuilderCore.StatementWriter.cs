@@ -39,7 +39,7 @@ namespace PelsaVan.Reflection
       return Cast;
     }
 
-    public new TBuilder SkipLineWriting(int count)
+    public new TBuilder SkipLineWriting(int count = 1)
     {
       base.SkipLineWriting(count);
       return Cast;

@@ -220,7 +220,7 @@ namespace PelsaVan.Linq.Expressions
                 return Expression.ArrayIndex(obj, args);
             }
 
-            var indexer = node.Indexer.ChangeType(arg: Destination);
+            var indexer = node.Indexer.ChangeType(null, Destination, null);
 
             if (indexer == null)
                 return null;
@@ -246,8 +246,8 @@ namespace PelsaVan.Linq.Expressions
 
             var member =
                 node.Member.Cash<MemberInfo>().TypeSwitch<MemberInfo, MemberInfo>(null)
-                    .Case<FieldInfo>(f => f.ChangeType(arg: Destination))
-                    .Case<PropertyInfo>(p => p.ChangeType(arg: Destination, otherArgs: new Type[0]))
+                    .Case<FieldInfo>(f => f.ChangeType(null, Destination))
+                    .Case<PropertyInfo>(p => p.ChangeType(null, Destination, new Type[0]))
                 .Result;
 
             if (member == null)
@@ -267,7 +267,7 @@ namespace PelsaVan.Linq.Expressions
             if (method == null)
                 return null;
 
-            method = method.ChangeType(arg: Destination);
+            method = method.ChangeType(null, Destination, null);
 
             if (method == null)
                 return null;

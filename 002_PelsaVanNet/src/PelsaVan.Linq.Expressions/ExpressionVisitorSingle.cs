@@ -344,7 +344,7 @@ namespace PelsaVan.Linq.Expressions
                             node.Arguments[1],
                             Visit(node.Arguments[0]),
                             Visit(node.Arguments[1]),
-                            (l, r) => node.Update(node.Object, new[] { l, r }.Array()));
+                            (l, r) => node.Update(node.Object, TypeInference.Array(l, r)));
                 }
             }
             else

@@ -365,14 +365,14 @@ namespace PelsaVan {
     /// <returns></returns>
     public IndexRangeRelation RelationTo(IndexRange @base) {
       return !this.IsValid
-      ? (@base.IsValid ? IndexRangeRelation.ThisIsInvalidBaseIsValid : IndexRangeRelation.None)
+      ? (@base.IsValid ? IndexRangeRelation.IsInvalid : IndexRangeRelation.Undefined)
       : !@base.IsValid
       ? IndexRangeRelation.BaseIsInvalid
       : this.Start < @base.Start
       ? @base.Next < this.Next
       ? IndexRangeRelation.Includes
       : @base.Next == this.Next
-      ? @base.Length == 0 ? IndexRangeRelation.EndAndInsertsInStart : IndexRangeRelation.OverlapWithHeadAndEnd
+      ? @base.Length == 0 ? IndexRangeRelation.EndsAt : IndexRangeRelation.TailIncludes
       : @base.Start < this.Next
       ? IndexRangeRelation.OverlapWithHead
       : @base.Start == this.Next
@@ -380,7 +380,7 @@ namespace PelsaVan {
       : IndexRangeRelation.Before
       : this.Start == @base.Start
       ? @base.Next < this.Next
-      ? @base.Length == 0 ? IndexRangeRelation.StartAndInsertsInEnd : IndexRangeRelation.OverlapWithHeadAndStart
+      ? @base.Length == 0 ? IndexRangeRelation.StartsAt : IndexRangeRelation.HeadIncludes
       : @base.Next == this.Next
       ? IndexRangeRelation.Equal
       : @base.Start < this.Next

@@ -305,7 +305,7 @@ namespace PelsaVan.Reflection
 			
 			frames = frames ?? ModuleInfo.GetStackFrames(1);
 			var result = frames.SelectMany((frame, i) => frame == null ? Enumerable.Empty<string>() :
-				new[] { "", string.Concat(i, ": ", frame.GetMethod().GetDifinition()), frame.GetFileName().Cash().IfNotNull(name => name.Split('\\', '/').LastOrDefault(""), null) }.Concat(CallCode(frame))
+				new[] { "", string.Concat(i, ": ", frame.GetMethod().GetDifinition()), frame.GetFileName().Cash().IfNotNull(name => name.Split('\\', '/').LastOrDefault(""), (string)null) }.Concat(CallCode(frame))
 			).Where(str => str != null);
 			return result;
 		}
@@ -847,7 +847,7 @@ namespace PelsaVan.Reflection
 
 			var result = ChangeTypeCore(origine, declaring, returns, parameters, toGenericDeclaryDefinition, getGenericAllArguments, getParameterTypes, getReturnType, changeGenericsAll);
 			if (result == null && declaring == null && !origine.IsStatic()) {
-				result = parameterTypes.ConcatItem(getReturnType(origine)).ZipKey(parameters.ConcatItem(returns))
+				result = parameters.ConcatItem(returns).ZipKey(parameterTypes.ConcatItem(getReturnType(origine)))
 					.Where(pair => pair.Key != pair.Value && pair.Key == origine.DeclaringType)
 					.SelectValue()
 					.SelectMany(cand => cand.InheritTypes())
@@ -869,12 +869,12 @@ namespace PelsaVan.Reflection
 				}
 			}
 			var def = toGenericDeclaryDefinition(origine);
-			IDictionary<Type, Type> generics = getGenericAllArguments(def).ZipKey(getGenericAllArguments(origine)).ToDictionary(null);
+			IDictionary<Type, Type> generics = getGenericAllArguments(origine).ZipKey(getGenericAllArguments(def)).ToDictionary(null);
 
-			var changed = getParameterTypes(def).ZipKey(parameters)
+			var changed = parameters.ZipKey(getParameterTypes(def))
 				.Where(pair => pair.Value != null)
 				.Aggregate(generics, (gene, pair) => gene == null ? null : gene.ChangeGenericArguments(pair.Key, pair.Value, ParameterIn.ValueConvertible(true)))
-				.Cash().IfNotNull(gene => gene.ChangeGenericArguments(getReturnType(def), returns, ParameterOut.ValueConvertible(true)), null);
+				.Cash().IfNotNull(gene => gene.ChangeGenericArguments(getReturnType(def), returns, ParameterOut.ValueConvertible(true)), (IDictionary<Type, Type>)null);
 			var result = changed.Cash().IfNotNull(gene => changeGenericsAll(origine, gene.Values.ToArrayCast<Type>()), default(T));
 			return result;
 		}

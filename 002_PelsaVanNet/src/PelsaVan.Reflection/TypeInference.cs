@@ -706,6 +706,11 @@ namespace PelsaVan
                     return _item == null ? (obj == null) : _item.Equals(obj);
             }
 
+            public bool Equals(CashedItem<T> other)
+            {
+                return EqualityComparer<T>.Default.Equals(_item, other._item);
+            }
+
             public T Item
             {
                 get { return _item; }
@@ -724,7 +729,7 @@ namespace PelsaVan
 
             public override String ToString()
             {
-                return _item.ToStringFormated();
+                return OperationInfo.ToStringFormated(_item);
             }
 
             #region Cash

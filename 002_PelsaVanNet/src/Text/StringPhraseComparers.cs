@@ -696,7 +696,7 @@ namespace PelsaVan.Text
 
             if (shorter.Length == string.Empty.Length)
             {
-                return (StringPhraseCompareResult)(longer.Length == string.Empty.Length ? StringCompareOptions.Equals | ignoreOptions : StringCompareOptions.Different) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(longer.Length == string.Empty.Length ? StringCompareOptions.CompletelyEquals | ignoreOptions : StringCompareOptions.Different) | (StringPhraseCompareResult)IsShortSorted;
             }
 
             if (longer == shorter)

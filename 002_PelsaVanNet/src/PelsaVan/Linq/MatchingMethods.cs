@@ -234,7 +234,7 @@ namespace PelsaVan.Linq {
 
 					patternNextItr.Reset();
 					patternNextItr.AfterAllItems().Eval(p => p.Reset());
-					last.RemoveAfterAll();
+					if (last == null) result.Clear(); else last.RemoveAfterAll();
 					pattern.Current.SetStateMatched(false, patternInner);
 				}
 				switch (checkResult) {

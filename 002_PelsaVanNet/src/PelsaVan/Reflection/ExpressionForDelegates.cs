@@ -171,7 +171,7 @@ namespace PelsaVan.Reflection
         public static IProperty<T> ToDelegate<T>(this PropertyInfo info, object obj)
         {
             Checker.NotNull(info, 1);
-            return ModuleInfo.InvokeStaticMethod<IProperty<T>>(() => ToDelegate<object, T>(info, obj), info.DeclaringType, typeof(T));
+            return ModuleInfo.InvokeStaticMethod<IProperty<T>>(() => ToDelegate<object, T>(info, obj), new[] { info.DeclaringType, typeof(T) }, info, obj);
         }
 
         /// <summary>Change to property delegate from property info.<para></para>
@@ -183,7 +183,7 @@ namespace PelsaVan.Reflection
         public static IPropertyClass<TClass> ToDelegate<TClass>(this PropertyInfo info, TClass obj)
         {
             Checker.NotNull(info, 1);
-            return ModuleInfo.InvokeStaticMethod<IPropertyClass<TClass>>(() => ToDelegate<TClass, object>(info, obj), tModels: new Type[] { typeof(TClass), info.PropertyType });
+            return ModuleInfo.InvokeStaticMethod<IPropertyClass<TClass>>(() => ToDelegate<TClass, object>(info, obj), new Type[] { typeof(TClass), info.PropertyType }, info, obj);
         }
 
         /// <summary>Change to property delegate from property info.<para></para>
@@ -196,11 +196,11 @@ namespace PelsaVan.Reflection
             Checker.NotNull(info, 1);
             if (info.IsStatic() == true)
             {
-                return ModuleInfo.InvokeStaticMethod<IProperty>(() => ToDelegate<object>(info), info.PropertyType);
+                return ModuleInfo.InvokeStaticMethod<IProperty>(() => ToDelegate<object>(info), info.PropertyType, info);
             }
             else
             {
-                return ModuleInfo.InvokeStaticMethod<IProperty>(() => ToDelegate<object, object>(info, obj), info.DeclaringType, info.PropertyType);
+                return ModuleInfo.InvokeStaticMethod<IProperty>(() => ToDelegate<object, object>(info, obj), new[] { info.DeclaringType, info.PropertyType }, info, obj);
             }
         }
 
@@ -242,7 +242,7 @@ namespace PelsaVan.Reflection
         public static IDynamicProperty<T> ToDynamicDelegate<T>(this PropertyInfo info)
         {
             Checker.NotNull(info, 1);
-            var property = ModuleInfo.InvokeStaticMethod<IDynamicProperty<T>>(() => ToDynamicDelegate<object, T>(info), info.DeclaringType, info.PropertyType);
+            var property = ModuleInfo.InvokeStaticMethod<IDynamicProperty<T>>(() => ToDynamicDelegate<object, T>(info), new[] { info.DeclaringType, info.PropertyType }, info);
             return property;
         }
 
@@ -255,7 +255,7 @@ namespace PelsaVan.Reflection
             Checker.NotNull(info, 1);
 
             var property = ModuleInfo.InvokeStaticMethod<IDynamicPropertyClass<TClass>>(() =>
-                ToDynamicDelegate<TClass, object>(info), typeof(TClass), info.PropertyType);
+                ToDynamicDelegate<TClass, object>(info), new[] { typeof(TClass), info.PropertyType }, info);
             return property;
         }
 
@@ -266,7 +266,7 @@ namespace PelsaVan.Reflection
         {
             Checker.NotNull(info, 1);
 
-            var property = ModuleInfo.InvokeStaticMethod<IDynamicProperty>(() => ToDynamicDelegate<object, object>(info), info.DeclaringType, info.PropertyType);
+            var property = ModuleInfo.InvokeStaticMethod<IDynamicProperty>(() => ToDynamicDelegate<object, object>(info), new[] { info.DeclaringType, info.PropertyType }, info);
             return property;
         }
 
@@ -433,7 +433,7 @@ namespace PelsaVan.Reflection
                 .Case<IndexExpression>(node => node.Object)
                 .Result;
 
-            var instanceValue = instance.Cash().IfNotNull(obj => obj.ToValue(), null);
+            var instanceValue = instance.Cash().IfNotNull(obj => obj.ToValue(), (object)null);
             return instanceValue;
         }
 

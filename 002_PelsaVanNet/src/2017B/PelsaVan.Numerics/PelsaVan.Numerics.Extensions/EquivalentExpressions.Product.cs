@@ -44,7 +44,7 @@ namespace PelsaVan.Numerics
 
                 } else{
                     var one = 1;
-                    var t = type ?? TypeInference.Cash(ex).IfNotNull(e => e.Type, null) ?? typeof(int);
+                    var t = type ?? TypeInference.Cash(ex).IfNotNull(e => e.Type, (Type)null) ?? typeof(int);
                     return EquivalentExpressions.MakeConst(one, t);
                 }
             }

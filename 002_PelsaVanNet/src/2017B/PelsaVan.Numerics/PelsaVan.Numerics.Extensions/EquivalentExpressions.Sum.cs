@@ -44,7 +44,7 @@ namespace PelsaVan.Numerics
 
                 } else{
                     var zero = 0;
-                    var t = TypeInference.Cash(ex).IfNotNull(e => e.Type, null) ?? TypeInference.Cash(type).IfNotNull(f => f(), null) ?? typeof(int);
+                    var t = TypeInference.Cash(ex).IfNotNull(e => e.Type, (Type)null) ?? TypeInference.Cash(type).IfNotNull(f => f(), (Type)null) ?? typeof(int);
                     return EquivalentExpressions.MakeConst(zero, t);
                 }
             }

@@ -54,7 +54,7 @@ namespace PelsaVan
 
             public System.Func<T, T> Func(System.Linq.Expressions.Expression<System.Func<System.Func<T, T>, System.Linq.Expressions.Expression<System.Func<T, T>>>> recursiveDefinition)
             {
-                return TypeInference.Func(recursiveDefinition);
+                return TypeInference.Func<T>(recursiveDefinition);
             }
 
             public System.Func<T, TResult> Func<TResult>(System.Linq.Expressions.Expression<System.Func<System.Func<T, TResult>, System.Linq.Expressions.Expression<System.Func<T, TResult>>>> recursiveDefinition)
@@ -104,7 +104,7 @@ namespace PelsaVan
 
             public Dictionary<TKey, T> Dictionary<TKey>(TypeInference<TKey>.TypeFactory arg, IEqualityComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((Dictionary<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((Dictionary<TKey, T> dict) => dict.Comparer, (IEqualityComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -124,7 +124,7 @@ namespace PelsaVan
 
             public SortedDictionary<TKey, T> SortedDictionary<TKey>(TypeInference<TKey>.TypeFactory arg, IComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedDictionary<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedDictionary<TKey, T> dict) => dict.Comparer, (IComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -140,7 +140,7 @@ namespace PelsaVan
 
             public SortedList<TKey, T> SortedList<TKey>(TypeInference<TKey>.TypeFactory arg, IComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedList<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedList<TKey, T> dict) => dict.Comparer, (IComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -160,7 +160,7 @@ namespace PelsaVan
 
             public Dictionary<TKey, T> Dictionary<TKey>(IEqualityComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((Dictionary<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((Dictionary<TKey, T> dict) => dict.Comparer, (IEqualityComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -180,7 +180,7 @@ namespace PelsaVan
 
             public SortedDictionary<TKey, T> SortedDictionary<TKey>(IComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedDictionary<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedDictionary<TKey, T> dict) => dict.Comparer, (IComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -196,7 +196,7 @@ namespace PelsaVan
 
             public SortedList<TKey, T> SortedList<TKey>(IComparer<TKey> comparer = null, IDictionary<TKey, T> copy = null, int capacity = -1)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedList<TKey, T> dict) => dict.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedList<TKey, T> dict) => dict.Comparer, (IComparer<TKey>)null);
 
                 if (comparer != null)
                 {
@@ -216,7 +216,7 @@ namespace PelsaVan
 
             public SortedSet<T> SortedSet(IComparer<T> comparer = null, IEnumerable<T> copy = null)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedSet<T> set) => set.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((SortedSet<T> set) => set.Comparer, (IComparer<T>)null);
 
                 if (comparer != null)
                 {
@@ -232,7 +232,7 @@ namespace PelsaVan
 
             public HashSet<T> HashSet(IEqualityComparer<T> comparer = null, IEnumerable<T> copy = null)
             {
-                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((HashSet<T> set) => set.Comparer, null);
+                if (comparer == null) comparer = TypeInference.Cash(copy).IfIs((HashSet<T> set) => set.Comparer, (IEqualityComparer<T>)null);
 
                 if (comparer != null)
                 {
@@ -318,7 +318,7 @@ namespace PelsaVan
 
         public static System.Func<T, T> Func(System.Linq.Expressions.Expression<System.Func<System.Func<T, T>, System.Linq.Expressions.Expression<System.Func<T, T>>>> recursiveDefinition)
         {
-            return TypeInference.Func(recursiveDefinition);
+            return TypeInference.Func<T>(recursiveDefinition);
         }
 
         public static System.Func<T, TResult> Func<TResult>(System.Linq.Expressions.Expression<System.Func<System.Func<T, TResult>, System.Linq.Expressions.Expression<System.Func<T, TResult>>>> recursiveDefinition)

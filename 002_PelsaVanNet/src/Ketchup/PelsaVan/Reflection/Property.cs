@@ -36,11 +36,11 @@ namespace PelsaVan.Reflection {
             var setter = Info.GetSetMethod();
 
             if (getter.IsStatic) {
-                _getter = getter.ToStaticDelegate<Func<T>>();
-                _getter_o = getter.ToStaticDelegate<Func<object>>();
+                _getter = getter.ToDelegate<Func<T>>();
+                _getter_o = getter.ToDelegate<Func<object>>();
                 if (setter != null) {
-                    _setter = setter.ToStaticDelegate<Action<T>>();
-                    _setter_o = setter.ToStaticDelegate<Action<object>>();
+                    _setter = setter.ToDelegate<Action<T>>();
+                    _setter_o = setter.ToDelegate<Action<object>>();
                 }
             } else {
                 _getter = getter.ToDelegate<Func<T>>(obj);

@@ -48,7 +48,7 @@ namespace PelsaVan {
 		/// <param name="options">正規表現オプション</param>
 		/// <returns>正規表現オブジェクト</returns>
 		/// <exception cref="ArgumentException"><paramref name="pattern" /> は正規表現として無効です。</exception>
-		public static SR::Regex Regex(string pattern, RegexOptions options = RegexOptions.Compiled) {
+		public static SR::Regex Regex(this string pattern, RegexOptions options = RegexOptions.Compiled) {
 			Checker.ArgumentNotNull(pattern, 1, null);
 			var regex_factory = new RegexFactory(pattern, options | RegexOptions.Compiled);
 			if (__regex_list.ContainsKey(regex_factory)) {
@@ -433,7 +433,7 @@ namespace PelsaVan {
 
 
 		/// <summary>指定された文字列が空白や列挙できないかどうかを判別する</summary>
-		internal static bool Searchable(IList<string> searchTexts) {
+		internal static bool Searchable(this IList<string> searchTexts) {
 			if (searchTexts == null || searchTexts.Count == 0)
 				return false;
 			foreach (var text in searchTexts) {

@@ -29,7 +29,7 @@ namespace PelsaVan.ComponentModel
         public override bool IsValid(long value) { return value != long.MinValue; }
 
         public override bool IsParseDefined { get { return true; } }
-        public override bool TryParse(string s, Text.NumberFormat format, out long result) { return TryParseCore<long>(s, format, out result); }
+        public override bool TryParse(string s, Text.NumberFormat format, out long result) { return TryParseCore(s, format, out result); }
         internal sealed override bool TryParseBase(string s, System.Globalization.NumberStyles style, IFormatProvider provider, out long result)
         {
             return long.TryParse(s, style, provider, out result);

@@ -69,5 +69,15 @@ namespace PelsaVan.Text
 		/// := Right;
 		/// </summary>
 		CenterRight = Right,
+
+		/// <summary>
+		/// := Left; (ProhibitCutHead: 幅を超えるとき先頭を残す)
+		/// </summary>
+		HorizontalOverWidthLeft = Left,
+
+		/// <summary>
+		/// := Right; (ProhibitCutTail: 幅を超えるとき末尾を残す)
+		/// </summary>
+		HorizontalOverWidthRight = Right,
 	}
 }

@@ -23,6 +23,11 @@ namespace PelsaVan.Numerics
         IndexModeBinaryHeap =         48,
         
         Refered =           0b_1000_0000_0000,
+
+        CrossDictionaryMask =   0b_01000000,                                // Matrix without Vector: two keys
+        DictionaryMask =        IndexModeDictionary,                        // 32
+        SortedListMask =        IndexModeSorted,                            // 16
+        SortedDictionaryMask =  IndexModeSorted | IndexModeDictionary,      // 48
     }
 
     public interface INumeric<T> : IComparable<T>, IEquatable<T> where T : INumeric<T>
