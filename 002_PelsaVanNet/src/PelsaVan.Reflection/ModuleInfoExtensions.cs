@@ -546,7 +546,7 @@ namespace PelsaVan.Reflection
 		private static Type ToGenericDeclaryDefinition(this Type type)
 		{
 			if (type.DeclaringType == null) {
-				return type.DeclaringMethod.Cash().IfIs<MethodInfo, Type>(method => type.ChangeDeclaringMethod(method.ToGenericDeclaryDefinition()), type).ToGenericTypeDefinition();
+				return (type.IsGenericParameter ? type.DeclaringMethod : null).Cash().IfIs<MethodInfo, Type>(method => type.ChangeDeclaringMethod(method.ToGenericDeclaryDefinition()), type).ToGenericTypeDefinition();
 			}
 			return type.ChangeDeclaringType(type.DeclaringType.ToGenericDeclaryDefinition());
 		}
@@ -1420,9 +1420,9 @@ namespace PelsaVan.Reflection
 					if (genericDef.IsInterface || genericDef.Inherits(typeof(Delegate))) {
 						var args_dest = dest.GetGenericArguments();
 						var args_sub = subType.GetGenericArguments();
-						if (dest.GetGenericArguments().All(param => args_dest[param.GenericParameterPosition] == args_sub[param.GenericParameterPosition] ||
-							param.GenericParameterAttributes.ConstraintOut() && args_dest[param.GenericParameterPosition].IsDownCastableTo(args_sub[param.GenericParameterPosition], false) ||
-							param.GenericParameterAttributes.ConstraintIn() && args_sub[param.GenericParameterPosition].IsDownCastableTo(args_dest[param.GenericParameterPosition], false)))
+						if (genericDef.GetGenericArguments().All(param => args_dest[param.GenericParameterPosition] == args_sub[param.GenericParameterPosition] ||
+							param.GenericParameterAttributes.ConstraintIn() && args_dest[param.GenericParameterPosition].IsDownCastableTo(args_sub[param.GenericParameterPosition], false) ||
+							param.GenericParameterAttributes.ConstraintOut() && args_sub[param.GenericParameterPosition].IsDownCastableTo(args_dest[param.GenericParameterPosition], false)))
 						{
 							return true;
 						}
