@@ -18,13 +18,11 @@ using PelsaVan.Windows;
 using PelsaVan.IO;
 using System.Windows.Markup;
 
-using PelsaVan.Windows.Media;
 using PelsaVan.Windows.Forms;
 using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using PelsaVan.Resources;
-using PelsaVan.Keyboard;
 using System.Windows.Threading;
 using PelsaVan.Reflection;
 
