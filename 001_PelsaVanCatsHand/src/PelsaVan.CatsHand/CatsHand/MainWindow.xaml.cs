@@ -483,6 +483,7 @@ namespace PelsaVan.CatsHand
             else
             {
                 d.Point = point;
+                this.MovePoints(d.Type);
                 d.Visible = true;
                 d.ImageIndex = 0;
                 this._doule_click = false;
