@@ -166,7 +166,7 @@ namespace PelsaVan
             root = Math.Abs(root);
             x += root;
             x = ModAdd(x, root * 2);
-            long ret = x == 0 ? 0 : x - root;
+            long ret = x - root;
             return ret;
         }
         public static long ModAdd(long x, long root)
@@ -185,7 +185,7 @@ namespace PelsaVan
             root = Math.Abs(root);
             x += root;
             x = ModAdd(x, root * 2);
-            long ret = x == 0 ? 0 : x - root;
+            long ret = x - root;
             return ret;
         }
 
@@ -205,7 +205,7 @@ namespace PelsaVan
             root = Math.Abs(root);
             x += root;
             x = ModAdd(x, root * 2);
-            int ret = x == 0 ? 0 : x - root;
+            int ret = x - root;
             return ret;
         }
 
@@ -260,12 +260,12 @@ namespace PelsaVan
 
         public static long BitExchange(long bit)
         {
+            bit = bit << 32 & __0xF0_x20 | bit >> 32 & __0x0F_x20;
+            bit = bit << 16 & __0xF0_x10 | bit >> 16 & __0x0F_x10;
+            bit = bit << 8 & __0xF0_x08 | bit >> 8 & __0x0F_x08;
+            bit = bit << 4 & __0xF0_x04 | bit >> 4 & __0x0F_x04;
+            bit = bit << 2 & __0xF0_x02 | bit >> 2 & __0x0F_x02;
             long ret =
-                 bit >> 32 & __0xF0_x20 | bit >> 32 & __0x0F_x20 |
-                 bit << 16 & __0xF0_x10 | bit >> 16 & __0x0F_x10 |
-                 bit << 8 & __0xF0_x08 | bit >> 8 & __0x0F_x08 |
-                 bit << 4 & __0xF0_x04 | bit >> 4 & __0x0F_x04 |
-                 bit << 2 & __0xF0_x02 | bit >> 2 & __0x0F_x02 |
                  bit << 1 & __0xF0_x01 | bit >> 1 & __0x0F_x01;
 
             return ret;
@@ -299,11 +299,11 @@ namespace PelsaVan
 
         public static int BitExchange(int bit)
         {
+            bit = bit << 16 & __0xF0_xi10 | bit >> 16 & __0x0F_xi10;
+            bit = bit << 8 & __0xF0_xi08 | bit >> 8 & __0x0F_xi08;
+            bit = bit << 4 & __0xF0_xi04 | bit >> 4 & __0x0F_xi04;
+            bit = bit << 2 & __0xF0_xi02 | bit >> 2 & __0x0F_xi02;
             int ret =
-                 bit << 16 & __0xF0_xi10 | bit >> 16 & __0x0F_xi10 |
-                 bit << 8 & __0xF0_xi08 | bit >> 8 & __0x0F_xi08 |
-                 bit << 4 & __0xF0_xi04 | bit >> 4 & __0x0F_xi04 |
-                 bit << 2 & __0xF0_xi02 | bit >> 2 & __0x0F_xi02 |
                  bit << 1 & __0xF0_xi01 | bit >> 1 & __0x0F_xi01;
 
             return ret;

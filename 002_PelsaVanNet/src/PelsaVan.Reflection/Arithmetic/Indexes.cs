@@ -19,6 +19,7 @@ namespace PelsaVan.Arithmetic
 
             _rank = rank < 0 ? dim : rank;
             _indexes = new int[dim];
+            _reseted = true;
         }
 
         public void Reset()
@@ -238,7 +239,7 @@ namespace PelsaVan.Arithmetic
 
             foreach (KeyValuePair<int, int> item in this.ReturnAs<IDictionary<int, int>>())
             {
-                if (count >= Dim)
+                if (count - arrayIndex >= Dim)
                 {
                     return;
                 }
@@ -407,7 +408,8 @@ namespace PelsaVan.Arithmetic
                 _selection_changed = true;
                 _swap_level = -1;
 
-                _Swap(one, other);
+                TypeInference.Swap(ref _indexes[one], ref _indexes[other]);
+                _sigh = -_sigh;
             }
         }
 
@@ -417,6 +419,7 @@ namespace PelsaVan.Arithmetic
             _swap_level = -1;
 
             _indexes.Sort(comparison);
+            _sigh = SignalIndexes.CalSign(_indexes.ToArray());
         }
 
         public void Order<T>(T[] array)
@@ -686,7 +689,7 @@ namespace PelsaVan.Arithmetic
 
         #region IEnumerable<KeyValuePair<int,int>> Members
 
-        int ICollection<KeyValuePair<int, int>>.Count => Dim;
+        int ICollection<KeyValuePair<int, int>>.Count => SelectionDim;
 
         bool ICollection<KeyValuePair<int, int>>.IsReadOnly => false;
 
@@ -751,7 +754,7 @@ namespace PelsaVan.Arithmetic
 
             foreach (KeyValuePair<int, int> item in this.ReturnAs<IDictionary<int, int>>())
             {
-                if (count >= Dim)
+                if (count - arrayIndex >= Dim)
                 {
                     return;
                 }
