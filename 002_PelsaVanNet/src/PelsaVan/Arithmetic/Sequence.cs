@@ -185,7 +185,7 @@ namespace PelsaVan.Arithmetic
         {
             var n  = dim;
             var idxs = Enumerable.Range(0, rank).ToArray();
-            while (true)
+            while (rank <= n)
             {
                 yield return idxs.ToArray();
 

@@ -188,11 +188,12 @@ namespace PelsaVan.Linq {
 				foreach (var pattern in patterns) { pattern.Reset(); }
 
 				// reset patterns pointer
-				if (!patternsItr.Reset()) break;
+				if (!patternsItr.Reset() || items_itr.Index == int.MaxValue) break;
 
 				var start = items_itr;
-				if (use_copy_items) { start = start.StartsAtCurrent(); }
+				start = start.StartsAtCurrent();
 				PatternMatchingCore(addResult, result, 0, ref start, patternsItr, single_result);
+				if (!use_copy_items && result_queue.Count > 0) { items_itr = start; }
 				foreach (var item in result_queue) {
 					yield return item;
 				}

@@ -81,7 +81,7 @@ namespace PelsaVan.Linq {
 		/// <summary>Return a string that represents the current object. </summary>
 		/// <returns> A string that represents the current object. </returns>
 		public override string ToString() {
-			return (Index >= _start_index).ToStringValid(TypeInference.Array((object)Index, (object)Current), ":", "[]");
+			return (Index != int.MaxValue).ToStringValid(TypeInference.Array((object)Index, (object)Current), ":", "[]");
 		}
 
 		#endregion ToString Method

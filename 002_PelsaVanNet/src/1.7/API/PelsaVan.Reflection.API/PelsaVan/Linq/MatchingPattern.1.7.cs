@@ -42,7 +42,7 @@ namespace PelsaVan.Linq
         RepeatAsLong = 0x1000,
         AnyItem = 0x8000,
         Any = AnyItem | EmptyOrRepeat,
-        AnyAsLong = AnyItem | EmptyOrRepeat,
+        AnyAsLong = AnyItem | EmptyOrRepeat | RepeatAsLong,
     }
 
     public enum PatternMatchingOption
