@@ -88,8 +88,8 @@ namespace PelsaVan.Reflection
                 {
                     var attrs = method.GetCustomAttributes(false);
                     
-                    if (attrs.Any(a =>  a is ForTestSuiteAttribute &&
-                                       !(a is OnlyIn32BitAttribute && Environment.Is64BitProcess) ))
+                    if (attrs.Any(a =>  a is ForTestSuiteAttribute) &&
+                                       !(attrs.Any(a => a is OnlyIn32BitAttribute) && Environment.Is64BitProcess))
                     {
                         try
                         {
@@ -221,7 +221,7 @@ namespace PelsaVan.Reflection
                             {
                                 if (assertException)
                                 {
-                                    Assert.Fault(ex);
+                                    try { Assert.Fault(ex); } catch (TraceAssertionException retry) when (retry.Result == DialogResult.Retry) { continue; }
                                 }
                             }
 

@@ -129,7 +129,7 @@ namespace PelsaVan
         {
             ++__check_count;
             if ((obj == null) ^ notNull) return;
-            Fault(typeof(T).ToString() + " is NOT null !");
+            Fault(typeof(T).ToString() + (notNull ? " is null !" : " is NOT null !"));
         }
 
         #region SpecifiedMethodContext
@@ -180,7 +180,6 @@ namespace PelsaVan
             try
             {
                 method();
-                Fault("the method did NOT throw any exception");
             }
             catch (Exception e)
             {
@@ -189,6 +188,7 @@ namespace PelsaVan
                 Fault("the method did NOT throw " + type.ToTypeString() + " but " + e.GetType().ToTypeString());
                 throw e;
             }
+            Fault("the method did NOT throw any exception");
         }
 
         /// <summary>
