@@ -100,7 +100,7 @@ namespace PelsaVan.Tests.Collections
         }
 
         [Fact]
-        public void SetAndSwapUseRawPositionsWhenSomeAreFixed()
+        public void SetSwapAndSortKeepRawPositionsAndSign()
         {
             // S4: the setter and Swap moved selection positions, not raw ones
             var s = new SignalSelectableIndexes(3);
@@ -109,15 +109,7 @@ namespace PelsaVan.Tests.Collections
             s[0] = 1;
             Assert.Equal(new[] { 1, 0, 2 }, A(s));
             Assert.Equal(-1, s.Sign);
-        }
-
-        [Fact]
-        public void SortRecomputesSign()
-        {
-            // S7
-            var s = new SignalSelectableIndexes(3);
-            s.Swap(0, 1);
-            Assert.Equal(-1, s.Sign);
+            // S7: Sort left the sign of the order before it
             s.Sort((a, b) => a.CompareTo(b));
             Assert.Equal(new[] { 0, 1, 2 }, A(s));
             Assert.Equal(1, s.Sign);
