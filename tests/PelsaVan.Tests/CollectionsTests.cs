@@ -348,6 +348,7 @@ namespace PelsaVan.Tests.Collections
     {
         public class Single : StaticInstance<Single>
         {
+            public Single() { System.Threading.Thread.Sleep(100); }
             public static Single Item => ItemCore;
         }
 
@@ -360,8 +361,14 @@ namespace PelsaVan.Tests.Collections
             Assert.Same(queue, StaticContainer<Queue<string>>.Take());
             Assert.NotSame(queue, StaticContainer<Queue<string>>.Take());
 
-            Assert.NotNull(Single.Item);
-            Assert.Same(Single.Item, Single.Item);
+            // first calls from several threads at once all get the one instance, none gets null
+            var items = new Single[4];
+            var threads = Enumerable.Range(0, items.Length).Select(i => new System.Threading.Thread(() => items[i] = Single.Item)).ToArray();
+            foreach (var t in threads) { t.Start(); }
+            foreach (var t in threads) { t.Join(); }
+            Assert.NotNull(items[0]);
+            Assert.All(items, item => Assert.Same(items[0], item));
+            Assert.Same(items[0], Single.Item);
         }
     }
 }

@@ -28,10 +28,10 @@ namespace PelsaVan.ComponentModel
                         __try_new_on_this_ = __try_new;
                         __try_new = false;
                     }
-                }
-                if (__try_new_on_this_)
-                {
-                    __item = (T)PelsaVan.Reflection.ModuleInfoExtensions.CreateInstance(typeof(T));
+                    if (__try_new_on_this_)
+                    {
+                        __item = (T)PelsaVan.Reflection.ModuleInfoExtensions.CreateInstance(typeof(T));
+                    }
                 }
                 return __item;
             }
