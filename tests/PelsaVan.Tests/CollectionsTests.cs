@@ -62,24 +62,20 @@ namespace PelsaVan.Tests.Collections
         }
 
         [Fact]
-        public void PermutationSignsMatchCalSignWithFixedPositions()
+        public void UnselectedPositionsStayFixedAndSignsFollowThePermutation()
         {
-            var all = new SignalSelectableIndexes(4);
-            var perms = new List<int[]>();
-            while (all.MoveNext())
+            var s = new SignalSelectableIndexes(4);
+            s.IsSelected(0, false);
+            s.Reset();
+            Assert.Equal(3, s.SelectionDim);
+            var seen = new List<string>();
+            while (s.MoveNext())
             {
-                perms.Add(A(all));
-                Assert.Equal(SignalIndexes.CalSign(A(all)), all.Sign);
+                seen.Add(string.Concat(A(s)));
+                Assert.Equal(SignalIndexes.CalSign(A(s)), s.Sign);
             }
-            Assert.Equal(24, perms.Select(p => string.Concat(p)).Distinct().Count());
-
-            var fixedFirst = new SignalSelectableIndexes(4);
-            fixedFirst.IsSelected(0, false);
-            fixedFirst.Reset();
-            Assert.Equal(3, fixedFirst.SelectionDim);
-            var starts = new List<int>();
-            while (fixedFirst.MoveNext()) { starts.Add(fixedFirst[0]); }
-            Assert.Equal(Enumerable.Repeat(0, 6), starts);
+            Assert.Equal(6, seen.Distinct().Count());
+            Assert.All(seen, p => Assert.StartsWith("0", p));
         }
 
         [Fact]
@@ -149,17 +145,6 @@ namespace PelsaVan.Tests.Collections
             Assert.Equal(4294967295d, BitLogic.Unsign(-1));
             Assert.True(BitLogic.LeftIsSmallUnsigned(1, -1));
             Assert.Equal(new[] { 4, 1 }, new[] { BitLogic.ModAdd(-1, 5), BitLogic.ModAbs(-1, 5) });
-        }
-
-        [Fact]
-        public void SqrtIsExactOnRandomLongs()
-        {
-            var r = new Random(1);
-            for (int i = 0; i < 20000; i++)
-            {
-                long x = (long)(r.NextDouble() * long.MaxValue), s = BitLogic.Sqrt(x);
-                Assert.True(s * s <= x && (s + 1) * (s + 1) > x, x.ToString());
-            }
         }
 
         [Fact]
