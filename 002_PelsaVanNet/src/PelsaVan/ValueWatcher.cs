@@ -39,7 +39,7 @@ namespace PelsaVan
 		/// <summary>
 		/// 閉じる操作の取り消しを解除する処理を登録します。
 		/// </summary>
-		internal void AddClosingUnbinder(Action unbinder)
+		public void AddClosingUnbinder(Action unbinder)
 		{
 			this._closing_unbinders.Add(unbinder);
 		}

@@ -1,11 +1,8 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
 
-// WPF のない環境 (Mono) では Window を引数に持つメソッドのリフレクション (GetCustomAttributes など) が失敗するので、
-// このクラスは公開せず、使うプログラムにだけ見せます。
-[assembly: InternalsVisibleTo("CatsHand")]
+// WPF のない環境 (Mono) でもライブラリを読み込めるように、WPF を参照する部分はライブラリではなくプログラム側に置きます。
 
 namespace PelsaVan.Windows
 {
