@@ -13,6 +13,7 @@ namespace PelsaVan.Tests
     using Assert = Xunit.Assert;
 
     // CatsHand (001_PelsaVanCatsHand) is a WPF program: these tests run the library parts its jobs go through.
+    [Collection(TestFramework.Dialogs.Collection)]
     public class CatsHandTests
     {
         // Same fields and defaults as MainWindow.StateSetting (MainWindow cannot be loaded under Mono).
