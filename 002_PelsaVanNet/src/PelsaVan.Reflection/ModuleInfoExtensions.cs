@@ -556,7 +556,7 @@ namespace PelsaVan.Reflection
 			if (method.DeclaringType == null) {
 				return method.ToGenericMethodDefinition();
 			}
-			return method.ChangeDeclaringType(method.DeclaringType.ToGenericDeclaryDefinition());
+			return method.ToGenericMethodDefinition().ChangeDeclaringType(method.DeclaringType.ToGenericDeclaryDefinition());
 		}
 
 		private static T ToDeclaryDefinition<T>(this T member)
@@ -581,7 +581,7 @@ namespace PelsaVan.Reflection
 			if (!method.IsGenericMethod) {
 				return Type.EmptyTypes.ConcatAsList(method.DeclaringType.Cash().IfNotNull(dec => dec.GetGenericAllArguments(), (IList<Type>)Type.EmptyTypes));
 			}
-			return method.GetGenericArguments();
+			return method.GetGenericArguments().ConcatAsList(method.DeclaringType.Cash().IfNotNull(dec => dec.GetGenericAllArguments(), (IList<Type>)Type.EmptyTypes));
 		}
 
 		private static IList<Type> GetGenericAllArgumentsDeclary<T>(this T member)
@@ -697,7 +697,7 @@ namespace PelsaVan.Reflection
 		{
 			var result = declaringType.GetConstructors(~BindingFlags.DeclaredOnly)
 				.Where(ctor => ctor.Attributes == sample.Attributes && ctor.GetParameters().Length == sample.GetParameters().Length)
-				.MaxBy(ctor => ctor.GetParameters().Zip(sample.GetParameters(), (x, y) => x.ParameterType == y.ParameterType && x.Attributes == y.Attributes ? 1 : 0).Sum())
+				.MaxBy(ctor => ctor.GetParameters().Zip(sample.GetParameters(), (x, y) => (x.ParameterType == y.ParameterType && x.Attributes == y.Attributes ? 1 : 0) + (x.Name == y.Name ? 1 : 0)).Sum())
 				.FirstOrDefault();
 			return result;
 		}
@@ -869,13 +869,13 @@ namespace PelsaVan.Reflection
 				}
 			}
 			var def = toGenericDeclaryDefinition(origine);
-			IDictionary<Type, Type> generics = getGenericAllArguments(origine).ZipKey(getGenericAllArguments(def)).ToDictionary(null);
+			IDictionary<Type, Type> generics = getGenericAllArguments(def).ZipValue(param => (Type)null).ToDictionary(null);
 
 			var changed = parameters.ZipKey(getParameterTypes(def))
 				.Where(pair => pair.Value != null)
 				.Aggregate(generics, (gene, pair) => gene == null ? null : gene.ChangeGenericArguments(pair.Key, pair.Value, ParameterIn.ValueConvertible(true)))
-				.Cash().IfNotNull(gene => gene.ChangeGenericArguments(getReturnType(def), returns, ParameterOut.ValueConvertible(true)), (IDictionary<Type, Type>)null);
-			var result = changed.Cash().IfNotNull(gene => changeGenericsAll(origine, gene.Values.ToArrayCast<Type>()), default(T));
+				.Cash().IfNotNull(gene => returns == null ? gene : gene.ChangeGenericArguments(getReturnType(def), returns, ParameterOut.ValueConvertible(true)), (IDictionary<Type, Type>)null);
+			var result = changed.Cash().IfNotNull(gene => changeGenericsAll(origine, gene.Values.Zip(getGenericAllArguments(origine), (bound, current) => bound ?? current).ToArrayCast<Type>()), default(T));
 			return result;
 		}
 
@@ -914,8 +914,8 @@ namespace PelsaVan.Reflection
 		internal static bool IsCastable(this Type origine, Type destinate, GenericParameterAttributes constraint)
 		{
 			var result = origine == destinate
-				|| constraint.ConstraintOut() && destinate.IsDownCastableTo(origine, constraint.ValueConvertible())
-				|| constraint.ConstraintIn() && origine.IsDownCastableTo(destinate, constraint.ValueConvertible());
+				|| constraint.ConstraintIn() && destinate.IsDownCastableTo(origine, constraint.ValueConvertible())
+				|| constraint.ConstraintOut() && origine.IsDownCastableTo(destinate, constraint.ValueConvertible());
 			return result;
 		}
 
