@@ -90,7 +90,7 @@ namespace PelsaVan
         }
 
         internal TraceArgumentOutOfRangeException(int skipFrames, string message)
-            : base(message)
+            : base(null, message)
         {
             _stack = ModuleInfo.GetStackFrames(skipFrames + 1);
         }
@@ -116,7 +116,7 @@ namespace PelsaVan
         }
 
         internal TraceArgumentNullException(int skipFrames, string message)
-            : base(message)
+            : base(null, message)
         {
             _stack = ModuleInfo.GetStackFrames(skipFrames + 1);
         }

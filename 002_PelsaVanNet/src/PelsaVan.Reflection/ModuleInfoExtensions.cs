@@ -1470,7 +1470,7 @@ namespace PelsaVan.Reflection
 		{
 			Checker.NotNull(innerType);
 			Checker.ArgumentTrue(dimension > 0);
-			var arry = Type.GetType(innerType.FullName + "[" + ','.Repeat(dimension - 1) + "]");
+			var arry = dimension == 1 ? innerType.MakeArrayType() : innerType.MakeArrayType(dimension);
 			return arry;
 		}
 

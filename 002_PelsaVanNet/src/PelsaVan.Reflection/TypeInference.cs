@@ -262,8 +262,8 @@ namespace PelsaVan
             where T : class
         {
             Checker.ArgumentNotNull(predicateGetIt, 1, null);
-            if (!deep && predicateGetIt(obj)) return obj;
             if (obj == null) return null;
+            if (!deep && predicateGetIt(obj)) return obj;
             return obj
                 .Cash()
                 .IfIs<IComposite<T>, T>(cast => GetBase(cast.Base, predicateGetIt, deep)) ??
@@ -313,7 +313,7 @@ namespace PelsaVan
             return obj
                 .Cash()
                 .IfNotNull(cast_obj => GetBase(baseSelector(cast_obj), baseSelector, predicateGetIt)) ??
-                (predicateGetIt(obj) ? obj : default(T));
+                (obj != null && predicateGetIt(obj) ? obj : default(T));
         }
 
         #endregion GetBase

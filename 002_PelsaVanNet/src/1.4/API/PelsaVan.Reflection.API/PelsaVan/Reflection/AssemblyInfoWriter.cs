@@ -63,7 +63,7 @@ namespace PelsaVan.Reflection
 
         InMemory =       0x00000020,
 
-        IncludeDebugInformation = 0x00000030,
+        IncludeDebugInformation = 0x00000080,
 
         // Referenced Assembly Options
 
