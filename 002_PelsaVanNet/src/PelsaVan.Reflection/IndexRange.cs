@@ -278,8 +278,8 @@ namespace PelsaVan {
       if (!removing.IsValid) { return this; }
       if (!this.IsValid) { return IndexRange.Invalid; }
       int s, e;
-      if (this.Start <= removing.Start) { s = this.Start; e = Math.Min(this.End, removing.Start); }
-      else if (removing.End <= this.End) { s = Math.Max(this.Start, removing.End); e = this.End; }
+      if (this.Start < removing.Start) { s = this.Start; e = Math.Min(this.End, removing.Start - 1); }
+      else if (removing.End <= this.End) { s = Math.Max(this.Start, removing.Next); e = this.End; }
       else { return IndexRange.Invalid; }
       return new IndexRange(s, e - s + 1, this.IsForward);
     }
@@ -289,7 +289,7 @@ namespace PelsaVan {
     /// <param name="start">新しくなるStart</param>
     /// <returns></returns>
     public IndexRange ChangeStart(int start) {
-      return new IndexRange(start, this.End - start, this.IsForward);
+      return new IndexRange(start, this.Next - start, this.IsForward);
     }
     /// <summary>
     /// Startはそのままで最終位置を変更した値を取得する。
