@@ -285,7 +285,7 @@ namespace PelsaVan {
 			int start = IndexOfLineStart(text, lineIndex);
 			if (start < 0)
 				return IndexRange.Invalid;
-			int end = text.IndexOf('\n', start + 1);
+			int end = text.IndexOf('\n', start);
 			if (end < 0)
 				end = text.Length;
 			end--;
@@ -736,11 +736,11 @@ namespace PelsaVan {
 		}
 
 		public static IEnumerable<IndexRange> AllRangeOf(this string text, IList<string> searchTexts, IndexRange range = default(IndexRange)) {
-			return text.AllRangeOfCore(ToSearchNextMethod(searchTexts), range.In(text));
+			return text.Insearchable(ref range) ? Enumerable.Empty<IndexRange>() : text.AllRangeOfCore(ToSearchNextMethod(searchTexts), range);
 		}
 
 		public static IEnumerable<IndexRange> AllRangeOf(this string text, string searchText, IndexRange range = default(IndexRange)) {
-			return text.AllRangeOfCore(ToSearchNextMethod(searchText), range.In(text));
+			return text.Insearchable(ref range) ? Enumerable.Empty<IndexRange>() : text.AllRangeOfCore(ToSearchNextMethod(searchText), range);
 		}
 
 		public static IEnumerable<IndexRange> AllRangeOf(this string text, string pattern, RegexOptions option, IndexRange range = default(IndexRange)) {
@@ -792,7 +792,7 @@ namespace PelsaVan {
 
 		private static IEnumerable<Match> AllMatchOfCore(this string text, SR::Regex regex, IndexRange range) {
 			if (regex.RightToLeft) {
-				var matches = regex.Matches(text, range.End);
+				var matches = regex.Matches(text, range.Next);
 				foreach (Match match in matches) {
 					if (range.Start <= match.Index)
 						yield return match;
