@@ -120,7 +120,7 @@ namespace PelsaVan.Text
 		public override string ToString()
 		{
 			return NumberFormatOptions.ToStringValid(this._values_length != null,
-				new string[] { this._values_length.ToStrings().ConcatItem(_align.Horizontal().ToString()).ToSingleString(_separator) });
+				new string[] { (this._values_length ?? new int[0]).ToStrings().ConcatItem(_align.Horizontal().ToString()).ToSingleString(_separator) });
 		}
 
 		#region IDeserializationCallback メンバ
@@ -330,11 +330,11 @@ namespace PelsaVan.Text
 			if (StringOptionsExtensions.UseTagSearch(_option))
 			{//検索タグ/値宣言
 				if (match != null)
-					result = result.ReplaceByRegex(@"\\([1-9][0-9]*)(|\\U|\\L|\\u|\\l)"
+					result = result.ReplaceByRegex(@"\\([1-9][0-9]*)(\\U|\\L|\\u|\\l|)"
 						, m => EditCoreElement(EditCoreElement(match, m, m.Groups[1]), m.Groups[2]));
 
 				//ゼロタグ
-				result = result.ReplaceByRegex(@"\\0(|\\U|\\L|\\u|\\l)", m => this.EditCoreElement(source.Inner, m.Groups[1]));
+				result = result.ReplaceByRegex(@"\\0(\\U|\\L|\\u|\\l|)", m => this.EditCoreElement(source.Inner, m.Groups[1]));
 			}
 
 			if (StringOptionsExtensions.UseTagRegex(_option))
