@@ -86,7 +86,7 @@ namespace PelsaVan.Text
 		/// <returns></returns>
 		public int ToInt(StringCompareOptions mask)
 		{
-			return (_first_longer ? 1 : -1) * ((int)_option | (int)mask);
+			return (_first_longer ? 1 : -1) * ((int)_option & (int)mask);
 		}
 
 		/// <summary>

@@ -109,7 +109,7 @@ namespace PelsaVan.Text
 		/// <returns>指示性的值。</returns>
 		public sealed override int GetHashCode(string obj)
 		{
-			return obj == null ? 0 : obj.GetHashCode();
+			return obj == null || (_option.PhraseCompareMode() | _option.WordCompareMode()) != 0 ? 0 : _option.Remove(obj).ToUpper().GetHashCode();
 		}
 	}
 }

@@ -342,7 +342,7 @@ namespace PelsaVan.Text
         static StringPhraseCompareResult ContainsPhrase(StringPhraseCompareResult[][] compareMatrix, StringCompareOptions[] shorterIgnore, StringCompareOptions[] longerIgnore, StringCompareOptions optionMask)
         {
             var rResult = (StringPhraseCompareResult)StringCompareOptions.Different;
-            if (rResult.Options.IgnoreWordsOrder())
+            if (optionMask.IgnoreWordsOrder())
             {
                 // compareResults の短い要素列にマッチした最小の配列順を求める
                 rResult = ContainsPhraseResult(compareMatrix, shorterIgnore, longerIgnore, optionMask,
