@@ -243,13 +243,13 @@ namespace PelsaVan.Text
 				if (other == null) return false;
 				if (ReferenceEquals(this, other)) return true;
 
-				var result = InOrigin == other.InOrigin && InOrigin == other.InOrigin && AllChanges == other.AllChanges;
+				var result = InOrigin == other.InOrigin && InResult == other.InResult && AllChanges == other.AllChanges;
 				return result;
 			}
 			public sealed override int GetHashCode()
 			{
 				int result;
-				result = this.InOrigin.GetHashCode() ^ this.InOrigin.GetHashCode() ^ this.AllChanges.GetHashCode();
+				result = this.InOrigin.GetHashCode() ^ this.InResult.GetHashCode() ^ this.AllChanges.GetHashCode();
 				return result;
 			}
 			public sealed override string ToString()

@@ -69,7 +69,7 @@ namespace PelsaVan.Numerics
 		/// <summary>IEquatable(Of {0}) productから既定の比較が定義されています。</summary>
 		public bool Equals(Indexed2<T> other)
 		{
-			var b = this.Index == other.Index && this.Element.Equals(other.Element);
+			var b = this.Index == other.Index && EqualityComparer<T>.Default.Equals(this.Element, other.Element);
 			return b;
 		}
 
