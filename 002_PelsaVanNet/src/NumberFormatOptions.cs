@@ -162,7 +162,7 @@ namespace PelsaVan.Text
             }
             if (format.Style.AllowDecimalPoint())
             {
-                var result = (format.Style.AllowExponent() ? "E" : "F")
+                var result = (format.Style.AllowExponent() ? "E" : format.Style.AllowThousands() ? "N" : "F")
                     + format.Format.NumberDecimalDigits.ToFormatTextNum(format.Length > 0);
                 return result;
             }
@@ -204,7 +204,7 @@ namespace PelsaVan.Text
                 return text;
             }
             var middle = catcher.Length / 2;
-            var result = catcher.Substring(0, middle) + text + catcher.Substring(middle);
+            var result = catcher.Length == 1 ? catcher + text + catcher : catcher.Substring(0, middle) + text + catcher.Substring(middle);
             return result;
         }
 

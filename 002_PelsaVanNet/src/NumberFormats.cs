@@ -43,7 +43,7 @@ namespace PelsaVan.Text
                 format = format.Substring(1);
                 if (int.TryParse(format, out int n)) { digits = n; }
             }
-            var result = new NumberFormatEditable(formatProvider as Globalization, style.Alignment(align), length);
+            var result = new NumberFormatEditable(Globalization.GetInstance(formatProvider), style.Alignment(align), length);
             result.EditableFormat.SetDigits(digits.LimitMin(0));
             result.EditableFormat.NaNSymbol = "-";
             return result;
@@ -85,7 +85,7 @@ namespace PelsaVan.Text
             if (style.AllowHexPrefix()) { format = @"(0x|)[0-9a-fA-F]+"; }
             if (style.AllowThousands()) { format += @"(\,[0-9]{3})*"; }
             if (style.AllowDecimalPoint()) { format += @"(\.[0-9]*|)"; }
-            if (style.AllowExponent()) { format += @"(e|E)(\+|\-)[0-9]+"; }
+            if (style.AllowExponent()) { format += @"((e|E)(\+|\-)[0-9]+|)"; }
             if (style.AllowCurrencySymbol()) { format = @"(\\|)" + format; }
             if (style.AllowPercentSymbol()) { format += @"(\%|)"; }
             return format.Regex(RegexOptions.Compiled).Matches(text).Cast<Match>().Select(m => m.Value).ToArray();
