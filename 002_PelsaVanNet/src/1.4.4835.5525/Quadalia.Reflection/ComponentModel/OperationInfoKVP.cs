@@ -213,7 +213,7 @@ namespace PelsaVan.ComponentModel
 
 			var keyInfo = OperationInfo<TKey>.Info;
 			if (keyInfo == null)
-				ret = Object.Equals(xKey, yKey) ? 1 : 0;
+				ret = Object.Equals(xKey, yKey) ? 0 : 1;
 			else
 			{
 				ret = keyInfo.Compare(xKey, yKey);
@@ -224,7 +224,7 @@ namespace PelsaVan.ComponentModel
 			var valueInfo = OperationInfo<TValue>.Info;
 
 			if (valueInfo == null)
-				ret |= Object.Equals(xValue, yValue) ? 1 : 0;
+				ret |= Object.Equals(xValue, yValue) ? 0 : 1;
 			else
 				ret |= valueInfo.Compare(xValue, yValue);
 
