@@ -3,7 +3,7 @@ using PelsaVan.Numerics;
 
 namespace PelsaVan.ComponentModel
 {
-    class OperationInfoEquivalentExpressions : OperationInfoComparable<EquivalentExpressions>
+    public class OperationInfoEquivalentExpressions : OperationInfoComparable<EquivalentExpressions>
     {
         new public static OperationInfoEquivalentExpressions Info
         {
