@@ -216,7 +216,7 @@ namespace PelsaVan.Numerics {
     /// </summary>
     /// <returns></returns>
     public virtual T Cos() {
-      var result = this >= 0 ? FunctionalCalculableOperator<T>.SinToCosPlus(this.Sin()) : -FunctionalCalculableOperator<T>.SinToCosPlus(this.Sin());
+      var result = (this + (NumericOperator<T>)OperationInfo.ConstPI<T>() / 2).Sin();
       return result;
     }
     /// <summary>
@@ -232,7 +232,7 @@ namespace PelsaVan.Numerics {
     /// </summary>
     /// <returns></returns>
     public virtual T Asin() {
-      var result = FunctionalCalculableOperator<T>.SinToCosPlus(this.Cast).Acos();
+      var result = this >= 0 ? FunctionalCalculableOperator<T>.SinToCosPlus(this.Cast).Acos() : -FunctionalCalculableOperator<T>.SinToCosPlus(this.Cast).Acos();
       return result;
     }
     /// <summary>
@@ -240,7 +240,7 @@ namespace PelsaVan.Numerics {
     /// </summary>
     /// <returns></returns>
     public virtual T Atan() {
-      var result = FunctionalCalculableOperator<T>.TanToCos(this.Cast).Acos();
+      var result = this >= 0 ? FunctionalCalculableOperator<T>.TanToCos(this.Cast).Acos() : -FunctionalCalculableOperator<T>.TanToCos(-this).Acos();
       return result;
     }
     /// <summary>
