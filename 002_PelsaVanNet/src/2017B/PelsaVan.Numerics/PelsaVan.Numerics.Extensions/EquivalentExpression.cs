@@ -135,7 +135,7 @@ namespace PelsaVan.Numerics
                 .Case<Powered>(left => TypeInference.TypeSwitch(TypeInference.Cash(other), 1)
                                 .Case<Powered>(right => Compare(TypeInference.Array(left.Base, left.Multiplier), TypeInference.Array(right.Base, right.Multiplier)))
                                 .Result)
-                .Default(() => (other.IsBaseType ? Expression2.Compare(MakeExpression(), other.MakeExpression()) : 1));
+                .Default(() => (other.IsBaseType ? Expression2.Compare(MakeExpression(), other.MakeExpression()) : -1));
 
             return (option & EquateOptions.DecendByComplex) == 0 ? result : -result;
         }
@@ -178,7 +178,7 @@ namespace PelsaVan.Numerics
 
         public sealed override int GetHashCode()
         {
-            return this._ex.GetHashCode();
+            return MakeExpression().Decompose().Aggregate(0, (hash, node) => hash * 31 + (node == null ? 0 : node.Type.GetHashCode()));
         }
 
         public override string ToString()
