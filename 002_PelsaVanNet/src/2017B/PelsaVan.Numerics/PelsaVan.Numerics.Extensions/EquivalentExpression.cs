@@ -108,8 +108,8 @@ namespace PelsaVan.Numerics
             one = one.Concat(TypeInference.Null<EquivalentExpressions>().Repeat(-1));
             other = other.Concat(TypeInference.Null<EquivalentExpressions>().Repeat(-1));
 
-            int compare_result = (from pair in other.ZipKey(one).TakeWhile(pair => ((object)pair.Key) != null && ((object)pair.Value) != null)
-                                  select pair.Key.CompareTo(pair.Value))
+            int compare_result = (from pair in other.ZipKey(one).TakeWhile(pair => ((object)pair.Key) != null || ((object)pair.Value) != null)
+                                  select ((object)pair.Key) == null ? -1 : pair.Key.CompareTo(pair.Value))
                                  .SkipWhile(result => result == 0)
                                  .FirstOrDefault();
 
@@ -440,7 +440,7 @@ namespace PelsaVan.Numerics
                         if(list.Length > 1){
                             var comp = CompoundSum(list, option);
                             return comp;
-                        } else if(list.Length == 1){
+                        } else if(list.Length == 1 && !ReferenceEquals(this, list[0])){
                             return list[0];
                         } else{
                             continue;
@@ -463,7 +463,7 @@ namespace PelsaVan.Numerics
                         if(list.Length > 1){
                             var comp = CompoundProduct(list, option);
                             return comp;
-                        } else if(list.Length == 1){
+                        } else if(list.Length == 1 && !ReferenceEquals(this, list[0])){
                             return list[0];
                         } else{
                             continue;
@@ -537,7 +537,8 @@ namespace PelsaVan.Numerics
                 switch(func_ex){
 
                 case FundamentalFunction.Sqrt:
-                    if(Expression2.Equals(mulEx, this.MakeConst(0.5).MakeExpression())){
+                    if(Expression2.Equals(mulEx, subjectEx)){
+                        subjectEx = this.MakeConst(0.5).MakeExpression();
                         break;
                     } else{
                         return this;
@@ -551,7 +552,8 @@ namespace PelsaVan.Numerics
                     }
 
                 case FundamentalFunction.Power:
-                    if(Expression2.Equals(mulEx, powEx)){
+                    if(Expression2.Equals(mulEx, subjectEx)){
+                        subjectEx = powEx;
                         break;
                     } else{
                         return this;

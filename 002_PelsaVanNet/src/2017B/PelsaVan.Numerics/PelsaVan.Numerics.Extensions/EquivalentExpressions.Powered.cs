@@ -80,7 +80,11 @@ namespace PelsaVan.Numerics
             internal sealed override EquivalentExpressions[] DistributeProductCore()
             {
                 var power_sum = this.Multiplier.DistributeSumCore();
-                var result = this.Base.DistributeProductCore().SelectMany(ee => power_sum.Select(pow => ee.Power(pow))).ToArray();
+                var bases = this.Base.DistributeProductCore();
+                if(bases.Length == 1 && ReferenceEquals(bases[0], this.Base) && power_sum.Length == 1 && ReferenceEquals(power_sum[0], this.Multiplier)){
+                    return TypeInference.Array(this);
+                }
+                var result = bases.SelectMany(ee => power_sum.Select(pow => ee.Power(pow))).ToArray();
                 return result;
             }
 
