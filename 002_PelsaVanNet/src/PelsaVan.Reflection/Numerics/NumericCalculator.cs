@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -9,7 +10,7 @@ namespace PelsaVan.Numerics
     /// 型の演算子や数値インターフェイスから、<see cref="OperationInfo{T}"/>や<see cref="OperationInfo.Func{T}"/>の既定の演算関数を作成します。
     /// </summary>
     /// <remarks>
-    /// <para>作成する関数は公開されていないメソッドで包んで返します。そのため<see cref="OperationInfo.Method"/>は、これらの関数に対して<see langword="null"/>を返し、式木では既定の演算子が使われます。</para>
+    /// <para>演算子による関数は、型が定義する演算子のメソッドか、このクラスの演算名の公開メソッド(<see cref="Add{T}(T, T)"/>など)で返します。そのため<see cref="OperationInfo.Method"/>が返すメソッドは式木の演算に使えます。</para>
     /// <para>情報(<see cref="OperationInfo{T}"/>)を受け取るオーバーロードは、その情報の関数群の初期化中に呼び出されます。二項演算の関数群を作成する際は、情報の関数(プロパティ)を読み込みません。</para>
     /// </remarks>
     public static class NumericCalculator
@@ -297,14 +298,19 @@ namespace PelsaVan.Numerics
         /// <returns>型の演算子の結果が<see cref="Boolean"/>となる場合はその関数を、それ以外の場合は<see langword="null"/>を返します。</returns>
         public static Func<T, T, bool> ToBinaryBooleanFunc<T>(OperationInfo<T> info, FundamentalFunction function)
         {
+            Func<T, T, bool> func = null;
             switch (function)
             {
                 case FundamentalFunction.AndAlso:
-                    return ToOperatorFunc<T, T, bool>(ExpressionType.AndAlso);
+                    func = ToOperatorFunc<T, T, bool>(ExpressionType.AndAlso);
+                    break;
                 case FundamentalFunction.OrElse:
-                    return ToOperatorFunc<T, T, bool>(ExpressionType.OrElse);
+                    func = ToOperatorFunc<T, T, bool>(ExpressionType.OrElse);
+                    break;
             }
-            return null;
+            // 条件論理演算の式木はメソッドに True/False 演算子を求めるため、非公開のメソッドで包みメソッドを渡しません。
+            if (func == null) return null;
+            return (x, y) => func(x, y);
         }
 
         /// <summary>
@@ -408,8 +414,9 @@ namespace PelsaVan.Numerics
                 return null;
             }
             if (body.Type != typeof(T)) return null;
-            var func = Expression.Lambda<Func<T, T>>(body, x).Compile();
-            return value => func(value);
+            // 型が定義する演算子のメソッドはそのまま、組み込みの演算子は公開メソッド(UnaryPlus<T>など)で返し、式木で使えるようにします。
+            var method = IsExact(body.Method, typeof(T), typeof(T)) ? body.Method : GetOperatorMethod(operation, typeof(T));
+            return (Func<T, T>)Delegate.CreateDelegate(typeof(Func<T, T>), method);
         }
 
         /// <summary>
@@ -434,10 +441,102 @@ namespace PelsaVan.Numerics
                 return null;
             }
             if (body.Type != typeof(TResult)) return null;
-            // 式木をコンパイルしたメソッドは実行環境によって公開メソッドに見えるため、非公開のメソッドで包みます。
-            var func = Expression.Lambda<Func<T1, T2, TResult>>(body, x, y).Compile();
-            return (left, right) => func(left, right);
+            // 式木をコンパイルしたメソッドは実行環境によって公開メソッドに見えて式木で使えないため、
+            // 型が定義する演算子のメソッドはそのまま、組み込みの演算子は公開メソッド(Add<T>など)で返します。
+            var method = IsExact(body.Method, typeof(TResult), typeof(T1), typeof(T2)) ? body.Method : GetOperatorMethod(operation, typeof(T1));
+            return (Func<T1, T2, TResult>)Delegate.CreateDelegate(typeof(Func<T1, T2, TResult>), method);
         }
+
+        /// <summary>
+        /// 演算子のメソッドが指定の戻り値と引数の型をそのまま持つ(持ち上げられていない)かどうかを判別します。
+        /// </summary>
+        private static bool IsExact(MethodInfo method, Type returnType, params Type[] parameterTypes)
+        {
+            return method != null && method.IsPublic && method.IsStatic && method.ReturnType == returnType
+                && method.GetParameters().Select(p => p.ParameterType).SequenceEqual(parameterTypes);
+        }
+
+        /// <summary>
+        /// 演算の種類と同じ名前の公開メソッド(<see cref="Add{T}(T, T)"/>など)を型で閉じて取得します。
+        /// </summary>
+        private static MethodInfo GetOperatorMethod(ExpressionType operation, Type type)
+        {
+            return typeof(NumericCalculator).GetMethod(operation.ToString(), BindingFlags.Public | BindingFlags.Static).MakeGenericMethod(type);
+        }
+
+        /// <summary>
+        /// 型の組み込みの単項演算子をコンパイルした関数を、演算ごとに保持します。
+        /// </summary>
+        private static class UnaryOperator<T>
+        {
+            private static readonly ConcurrentDictionary<ExpressionType, Func<T, T>> _functions = new ConcurrentDictionary<ExpressionType, Func<T, T>>();
+
+            internal static T Invoke(ExpressionType operation, T x)
+            {
+                return _functions.GetOrAdd(operation, op =>
+                {
+                    var p = Expression.Parameter(typeof(T), "x");
+                    return Expression.Lambda<Func<T, T>>(Expression.MakeUnary(op, p, null), p).Compile();
+                })(x);
+            }
+        }
+
+        /// <summary>
+        /// 型の組み込みの二項演算子をコンパイルした関数を、演算ごとに保持します。
+        /// </summary>
+        private static class BinaryOperator<T1, T2, TResult>
+        {
+            private static readonly ConcurrentDictionary<ExpressionType, Func<T1, T2, TResult>> _functions = new ConcurrentDictionary<ExpressionType, Func<T1, T2, TResult>>();
+
+            internal static TResult Invoke(ExpressionType operation, T1 x, T2 y)
+            {
+                return _functions.GetOrAdd(operation, op =>
+                {
+                    var p = Expression.Parameter(typeof(T1), "x");
+                    var q = Expression.Parameter(typeof(T2), "y");
+                    return Expression.Lambda<Func<T1, T2, TResult>>(Expression.MakeBinary(op, p, q), p, q).Compile();
+                })(x, y);
+            }
+        }
+
+        #endregion
+
+        #region Operators
+
+        /// <summary>単項プラス演算子(+x)を実行します。</summary>
+        public static T UnaryPlus<T>(T x) { return UnaryOperator<T>.Invoke(ExpressionType.UnaryPlus, x); }
+        /// <summary>符号反転演算子(-x)を実行します。</summary>
+        public static T Negate<T>(T x) { return UnaryOperator<T>.Invoke(ExpressionType.Negate, x); }
+        /// <summary>否定演算子(!x、整数はビット反転)を実行します。</summary>
+        public static T Not<T>(T x) { return UnaryOperator<T>.Invoke(ExpressionType.Not, x); }
+        /// <summary>1 の補数演算子(~x)を実行します。</summary>
+        public static T OnesComplement<T>(T x) { return UnaryOperator<T>.Invoke(ExpressionType.OnesComplement, x); }
+        /// <summary>加算演算子(x + y)を実行します。</summary>
+        public static T Add<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Add, x, y); }
+        /// <summary>減算演算子(x - y)を実行します。</summary>
+        public static T Subtract<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Subtract, x, y); }
+        /// <summary>乗算演算子(x * y)を実行します。</summary>
+        public static T Multiply<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Multiply, x, y); }
+        /// <summary>除算演算子(x / y)を実行します。</summary>
+        public static T Divide<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Divide, x, y); }
+        /// <summary>剰余演算子(x % y)を実行します。</summary>
+        public static T Modulo<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Modulo, x, y); }
+        /// <summary>累乗演算子を実行します。</summary>
+        public static T Power<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Power, x, y); }
+        /// <summary>論理積演算子(x &amp; y)を実行します。</summary>
+        public static T And<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.And, x, y); }
+        /// <summary>論理和演算子(x | y)を実行します。</summary>
+        public static T Or<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.Or, x, y); }
+        /// <summary>排他的論理和演算子(x ^ y)を実行します。</summary>
+        public static T ExclusiveOr<T>(T x, T y) { return BinaryOperator<T, T, T>.Invoke(ExpressionType.ExclusiveOr, x, y); }
+        /// <summary>条件論理積演算子(x &amp;&amp; y)を実行します。</summary>
+        public static bool AndAlso<T>(T x, T y) { return BinaryOperator<T, T, bool>.Invoke(ExpressionType.AndAlso, x, y); }
+        /// <summary>条件論理和演算子(x || y)を実行します。</summary>
+        public static bool OrElse<T>(T x, T y) { return BinaryOperator<T, T, bool>.Invoke(ExpressionType.OrElse, x, y); }
+        /// <summary>左シフト演算子(x &lt;&lt; y)を実行します。</summary>
+        public static T LeftShift<T>(T x, int y) { return BinaryOperator<T, int, T>.Invoke(ExpressionType.LeftShift, x, y); }
+        /// <summary>右シフト演算子(x &gt;&gt; y)を実行します。</summary>
+        public static T RightShift<T>(T x, int y) { return BinaryOperator<T, int, T>.Invoke(ExpressionType.RightShift, x, y); }
 
         #endregion
 
