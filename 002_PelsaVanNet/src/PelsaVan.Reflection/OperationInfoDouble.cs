@@ -29,7 +29,7 @@ namespace PelsaVan.ComponentModel
         public override bool IsParseDefined => true;
         public override bool TryParse(string s, NumberFormat format, out double result) => TryParseCore(s, format, out result);
         internal override sealed bool TryParseBase(string s, System.Globalization.NumberStyles style, IFormatProvider provider, out double result) => Double.TryParse(s, style, provider, out result);
-        internal override sealed double FromExInt(BigInteger integer) => BitConverter.Int64BitsToDouble((long)integer);
+        internal override sealed double FromExInt(BigInteger integer) => BitConverter.Int64BitsToDouble((long)(ulong)integer);
         public static String TryRoundTrip<T>(bool tryRound, T value, int length) where T : struct
         {
             if (!tryRound) { return null; }
@@ -38,7 +38,7 @@ namespace PelsaVan.ComponentModel
             return (-1 == text.IndexOfAny(new[] { 'E', 'e' })) && (-1 != text.IndexOf('.')) && ((length - 2) >= text.IndexOf('.')) ? text.Substring(0, length) : (String)null;
         }
         internal override sealed string ToStringBase(double value, String format, System.Globalization.NumberFormatInfo formatInfo) => value.ToString(format, formatInfo);
-        internal override sealed BigInteger ToExInt(double value) { long l = BitConverter.DoubleToInt64Bits(value); return l; }
+        internal override sealed BigInteger ToExInt(double value) { long l = BitConverter.DoubleToInt64Bits(value); return (ulong)l; }
         internal override sealed double ToDouble(double value) => value;
         internal override sealed bool IsInfinity(double value) => Double.IsInfinity(value);
         internal override sealed String TryRoundTrip(double value, NumberFormat format) => TryRoundTrip(format.Style.RoundTrip(), value, format.Length);

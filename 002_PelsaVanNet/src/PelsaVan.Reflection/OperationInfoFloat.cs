@@ -18,7 +18,7 @@ namespace PelsaVan.ComponentModel
         internal override sealed bool TryParseBase(string s, System.Globalization.NumberStyles style, IFormatProvider provider, out float result) => Single.TryParse(s, style, provider, out result);
         internal override sealed float FromExInt(BigInteger integer) => BitConverter.ToSingle(BitConverter.GetBytes((uint)(integer & UInt32.MaxValue)), 0);
         internal override sealed string ToStringBase(float value, String format, System.Globalization.NumberFormatInfo formatInfo) => value.ToString(format, formatInfo);
-        internal override sealed BigInteger ToExInt(float value) => BitConverter.ToInt32(BitConverter.GetBytes(value), 0);
+        internal override sealed BigInteger ToExInt(float value) => BitConverter.ToUInt32(BitConverter.GetBytes(value), 0);
         internal override sealed double ToDouble(float value) => value;
         internal override sealed bool IsInfinity(float value) => Single.IsInfinity(value);
         internal override sealed String TryRoundTrip(float value, NumberFormat format) => OperationInfoDouble.TryRoundTrip(format.Style.RoundTrip(), value, format.Length);

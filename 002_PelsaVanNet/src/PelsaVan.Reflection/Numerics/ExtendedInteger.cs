@@ -14,7 +14,8 @@ namespace PelsaVan.Numerics
     /// <para>文字列化では、負の値は絶対値の表記の前に "-" を付けます。</para>
     /// <para>文字ワード(<see cref="ExtendedNumberStyles.CharWordSpecifier"/>)は 16 進数 4 桁(16 ビット)ごとに 2 文字(1 文字 8 ビット、コード 0x00-0xFF)で、
     /// 文字ワード 5(<see cref="ExtendedNumberStyles.CharWordSpecifier5"/>)は 16 進数 5 桁(20 ビット)ごとに 3 文字(6 ビット・7 ビット・7 ビット、1 バイトの UTF-8 文字であるコード 0x00-0x7F)で表します。
-    /// いずれも上位の桁から並べ、解析では文字数が区切りに満たない先頭を文字コード 0 で補います。</para>
+    /// いずれも上位の桁から並べ、解析では文字数が区切りに満たない先頭を文字コード 0 で補います。
+    /// 空白・桁区切り(",", ".")・符号("+", "-")のコードは、解析の前に取り除かれないよう 0x100 を足した文字で表します。</para>
     /// </remarks>
     public static class ExtendedInteger
     {
@@ -190,8 +191,9 @@ namespace PelsaVan.Numerics
             for (int i = 0; i < s.Length; i++)
             {
                 var bits = charBits[i % count];
-                if (s[i] >= (1 << bits)) return false;
-                value = (value << bits) | s[i];
+                var code = FromWordChar(s[i]);
+                if (code < 0 || code >= (1 << bits)) return false;
+                value = (value << bits) | code;
             }
             result = value;
             return true;
@@ -211,7 +213,7 @@ namespace PelsaVan.Numerics
                 var chars = new char[charBits.Length];
                 for (int i = charBits.Length - 1; i >= 0; i--)
                 {
-                    chars[i] = (char)(group & ((1 << charBits[i]) - 1));
+                    chars[i] = ToWordChar(group & ((1 << charBits[i]) - 1));
                     group >>= charBits[i];
                 }
                 text.Insert(0, chars);
@@ -219,6 +221,31 @@ namespace PelsaVan.Numerics
             }
             while (!value.IsZero);
             return sign + text.ToString();
+        }
+
+        /// <summary>
+        /// 解析の前に取り除かれる文字(空白・桁区切り・符号)かどうかを判別します。
+        /// </summary>
+        private static bool IsStripped(int code)
+        {
+            return char.IsWhiteSpace((char)code) || code == ',' || code == '.' || code == '+' || code == '-';
+        }
+
+        /// <summary>
+        /// 文字コードを文字ワードの文字にします。解析の前に取り除かれる文字のコードは 0x100 を足した文字で表します。
+        /// </summary>
+        private static char ToWordChar(int code)
+        {
+            return (char)(IsStripped(code) ? 0x100 + code : code);
+        }
+
+        /// <summary>
+        /// 文字ワードの文字を文字コードにします。文字ワードに現れない文字は -1 を返します。
+        /// </summary>
+        private static int FromWordChar(char c)
+        {
+            if (c >= 0x100) return IsStripped(c - 0x100) ? c - 0x100 : -1;
+            return IsStripped(c) ? -1 : c;
         }
 
         #endregion
