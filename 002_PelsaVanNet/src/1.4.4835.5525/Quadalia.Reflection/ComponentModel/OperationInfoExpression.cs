@@ -135,6 +135,7 @@ namespace PelsaVan.ComponentModel
 		protected override void SetFunc(ref Func<Expression, Expression> negate, ref Func<Expression, Expression> not, ref Func<Expression, Expression> onesComplement, ref Func<Expression, Expression> reciprocal, ref Func<Expression, Expression> abs, ref Func<Expression, Expression> sqrt, ref Func<Expression, Expression> exp, ref Func<Expression, Expression> ln)
 		{
 			negate = Expression2.Negate;
+			reciprocal = x => Expression2.Divide(1, x);
 			exp = Expression2.Exp;
 			ln = Expression2.Ln;
 			not = Expression.Not;
