@@ -8,7 +8,7 @@ namespace PelsaVan.Linq.Expressions
     {
         public sealed override Expression Visit(Expression node)
         {
-            DecomposedItems.AddLast(node);
+            if (node != null) DecomposedItems.AddLast(node);
             return base.Visit(node);
         }
     }
@@ -23,10 +23,11 @@ namespace PelsaVan.Linq.Expressions
 
         protected sealed override Expression VisitLambda<T>(Expression<T> node)
         {
-            var stand = DecomposedItems.Last.Previous ?? DecomposedItems.Last;
+            var stand = DecomposedItems.AddLast((ParameterExpression)null);
             base.VisitLambda(node);
             foreach (var node_ in stand.AfterAllItems())
                 if (node.Parameters.Contains(node_.Value)) node_.Remove();
+            stand.Remove();
             return node;
         }
     }

@@ -31,12 +31,12 @@ namespace PelsaVan.Linq.Expressions
 
         protected sealed override Expression VisitIndex(IndexExpression node)
         {
-            return node.Indexer.IsPublicAccessLevel() ? base.VisitIndex(node) : Find(node);
+            return node.Indexer == null || node.Indexer.IsPublicAccessLevel() ? base.VisitIndex(node) : Find(node);
         }
 
         protected sealed override Expression VisitNew(NewExpression node)
         {
-            return node.Constructor.IsPublicAccessLevel() ? base.VisitNew(node) : Find(node);
+            return node.Constructor == null || node.Constructor.IsPublicAccessLevel() ? base.VisitNew(node) : Find(node);
         }
 
         protected sealed override Expression VisitMember(MemberExpression node)

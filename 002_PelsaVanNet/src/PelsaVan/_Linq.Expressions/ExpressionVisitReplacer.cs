@@ -52,6 +52,7 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitMethodCall(MethodCallExpression node)
         {
             FundamentalFunction function = node.ToFundamentalFunction();
+            if (function.ToExpressionType() == ExpressionType.Call) return node;
             if (OperationInfoConverter.IsUnary(function)) return Expression.MakeUnary(function.ToExpressionType(), node.Arguments.Count > 0 ? node.Arguments[0] : node.Object, node.Type, node.Method);
             if (OperationInfoConverter.IsBinary(function) || OperationInfoConverter.IsBinaryBoolean(function) || OperationInfoConverter.IsBinaryInt(function)) return Expression.MakeBinary(function.ToExpressionType(), node.Arguments.Count >= 2 ? node.Arguments[0] : node.Object, node.Arguments.Count >= 2 ? node.Arguments[1] : node.Arguments[0], false, node.Method);
             return node;

@@ -41,7 +41,7 @@ namespace PelsaVan.Linq.Expressions
         {
             if (node == null) return base.VisitMember(node);
 
-            if (node.Type.IsInterface || node.Type.IsClass)
+            if ((node.Type.IsInterface || node.Type.IsClass) && node.ContainsFreeParameter() == false)
             {
                 if (node.ToValue() == null)
                 {

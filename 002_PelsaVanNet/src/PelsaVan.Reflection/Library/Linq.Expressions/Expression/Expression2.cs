@@ -104,14 +104,14 @@ namespace PelsaVan.Linq.Expressions
 				// (to)from.ToString();
 
 				object Info = OperationInfo.Info(from);
-				Type InfoType = OperationInfo.InfoType(to);
+				Type InfoType = OperationInfo.InfoType(from);
 
 				if (Info != null && InfoType != null)
 				{
 					var toText_method = ModuleInfo.GetMethod((Expression<Func<object>>)(()
 						=> OperationInfo<object>.Info.ToString(null, null)))
-						.ChangeDeclaringGenerics(new[] { to });
-					converter = Expression.Call(Expression.Constant(Info, InfoType), toText_method, value, Expression.Constant(null, typeof(NumberFormat)));
+						.ChangeDeclaringGenerics(new[] { from });
+					converter = Expression.Call(Expression.Constant(Info, InfoType), toText_method, value, Expression.Property(Expression.Constant(Info, InfoType), "OutputFormat"));
 				}
 			}
 
@@ -194,7 +194,7 @@ namespace PelsaVan.Linq.Expressions
 
 		public static FundamentalFunction ToFundamentalFunction(this Expression expression)
 		{
-			var ex_method = (MethodInfo)expression.GetMember();
+			var ex_method = expression.GetMember() as MethodInfo;
 			var result_method = ToFundamentalFunction(ex_method);
 			var result_express = ToFundamentalFunction(expression.NodeType);
 
@@ -1342,21 +1342,20 @@ namespace PelsaVan.Linq.Expressions
 				@""".*?[^\\]""".Regex(RegexOptions.Compiled), 
 				@"'\\{0,1}.'".Regex(RegexOptions.Compiled), 
 				@"0x[0-9A-F]+U{0,1}L{0,1}".Regex(RegexOptions.IgnoreCase), 
-				@"[0-9]+(\.[0-9]+){0,1}(E[0-9]{1,3}){0,1}(U|L|UL|F|D|M){0,1}".Regex(RegexOptions.IgnoreCase),
+				@"\b[0-9]+(\.[0-9]+){0,1}(E[0-9]{1,3}){0,1}(U|L|UL|F|D|M){0,1}".Regex(RegexOptions.IgnoreCase),
 			};
 
 			int count = 0;
 			foreach (var reg in regs)
 			{
-				foreach (Match match in reg.Matches(expression))
+				expression = reg.Replace(expression, match =>
 				{
 					var variableName = @"_" + NumberFormatOptions.ToExcelColumnLabel(count++) + @"_";
 
-					expression = expression.Replace(match.Value, variableName);
-
 					writer
 						.NextVariableDefinition(null, variableName).NextAssignment().NextItem(match.Value).EndStatement();
-				}
+					return variableName;
+				});
 
 			}
 
@@ -1712,7 +1711,7 @@ namespace PelsaVan.Linq.Expressions
 			}
 			else if (length == 2 && (OperationInfoConverter.IsBinary(function)
 				|| OperationInfoConverter.IsBinaryBoolean(function)
-				|| OperationInfoConverter.IsBinary(function)))
+				|| OperationInfoConverter.IsBinaryInt(function)))
 			{
 
 				var express_Type = function.ToExpressionType();
