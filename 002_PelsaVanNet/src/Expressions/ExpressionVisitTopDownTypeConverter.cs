@@ -33,7 +33,7 @@ namespace PelsaVan.Linq.Expressions
             var changed = Owner.Visit(node);
 
             if (!Owner.Equals(changed, node))
-                return node;
+                return changed;
 
             return Add(node, Expression.Parameter(Destination, node.Name));
         }
@@ -49,7 +49,7 @@ namespace PelsaVan.Linq.Expressions
             }
 
             if (!_value_converters.ContainsKey(node.Type))
-                _value_converters[node.Type] = Expression2.GetConverterTo(node.Type, Destination).Compile();
+                _value_converters[node.Type] = Expression2.GetConverterTo(node.Type, Destination)?.Compile();
 
             try
             {
@@ -156,13 +156,13 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitNew(NewExpression node)
         {
             //omit assignment or binding
-            if (node.Members.Count > 0)
+            if (node.Members != null && node.Members.Count > 0)
                 return node;
 
-            var constructor = node.Constructor.ChangeType(null, new[] { Destination, null });
+            var constructor = node.Constructor.ChangeType(Destination, null);
 
             if (constructor == null)
-                return null;
+                return node;
 
             var args = node.Arguments.ToArray();
 
@@ -173,7 +173,7 @@ namespace PelsaVan.Linq.Expressions
             }
 
             if (Owner.FaultToConvert)
-                return null;
+                return node;
 
             return Expression.New(constructor, args);
         }
@@ -184,16 +184,16 @@ namespace PelsaVan.Linq.Expressions
                 return node;
 
             if (node.NodeType == ExpressionType.NewArrayBounds)
-                return Expression.NewArrayBounds(Destination, node.Expressions);
+                return Expression.NewArrayBounds(Destination.GetElementType(), node.Expressions);
 
             var item_type = Destination.GetElementType();
 
-            node.Expressions.Select(item => ConvertTo(item, item_type)).ToArray();
+            var items = node.Expressions.Select(item => ConvertTo(item, item_type)).ToArray();
 
             if (Owner.FaultToConvert)
                 return node;
 
-            return Expression.NewArrayInit(Destination, node.Expressions);
+            return Expression.NewArrayInit(item_type, items);
         }
 
         protected override Expression VisitIndex(IndexExpression node)
@@ -223,7 +223,7 @@ namespace PelsaVan.Linq.Expressions
             var indexer = node.Indexer.ChangeType(null, Destination, null);
 
             if (indexer == null)
-                return null;
+                return node;
 
             foreach (var param in indexer.GetIndexParameters())
             {
@@ -352,7 +352,7 @@ namespace PelsaVan.Linq.Expressions
 
                 for (var i = 0; i < parameters.Length; ++i)
                 {
-                    ConvertTo(parameters[i], info.Parameters[i]);
+                    parameters[i] = (ParameterExpression)ConvertTo(parameters[i], info.Parameters[i]);
                 }
 
                 if (Owner.FaultToConvert)
@@ -522,7 +522,7 @@ namespace PelsaVan.Linq.Expressions
 
             return Expression.Switch(
                 Destination, node.SwitchValue,
-                node.DefaultBody, node.Comparison, cases);
+                Visit(node.DefaultBody), node.Comparison, cases);
         }
 
         protected override SwitchCase VisitSwitchCase(SwitchCase node)

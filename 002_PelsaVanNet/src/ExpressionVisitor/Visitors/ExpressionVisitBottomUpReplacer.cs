@@ -42,7 +42,7 @@ namespace PelsaVan.Linq.Expressions
 
         private LabelTarget Remove(LabelTarget label)
         {
-            if (_label_list.ContainsKey(label))
+            if (label != null && _label_list.ContainsKey(label))
             {
                 var key = label;
                 label = _label_list[key];
@@ -129,7 +129,7 @@ namespace PelsaVan.Linq.Expressions
 
         protected override LabelTarget VisitLabelTarget(LabelTarget node)
         {
-            if (_label_list.TryGetValue(node, out LabelTarget result))
+            if (node != null && _label_list.TryGetValue(node, out LabelTarget result))
                 return result;
             return node;
         }
@@ -188,6 +188,8 @@ namespace PelsaVan.Linq.Expressions
                     else
                         body = GetTypeConverter(break_label.Type).Visit(body);
                 }
+                bodyx = body;
+                breakx = break_label;
             }
             if (!TypeEquals(body, node.Body))
                  return Expression.Loop(body, break_label, continue_label);
@@ -229,7 +231,7 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitBinary(BinaryExpression node)
         {
             var function = node.ToFundamentalFunction();
-            if (function.IsBinary())
+            if (function.IsBinary() || node.Method == null)
             {
                 var left = Visit(node.Left);
                 var right = Visit(node.Right);
@@ -277,7 +279,7 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitUnary(UnaryExpression node)
         {
             var function = node.ToFundamentalFunction();
-            if (function.IsUnary())
+            if (function.IsUnary() || node.Method == null)
             {
                 var opreand = Visit(node.Operand);
                 if (!FaultToConvert)
@@ -373,7 +375,7 @@ namespace PelsaVan.Linq.Expressions
 
         protected override Expression VisitNew(NewExpression node)
         {
-            if (node.Members.Count > 0)
+            if (node.Members != null && node.Members.Count > 0)
             {
                 _missing = true;
                 return node;
