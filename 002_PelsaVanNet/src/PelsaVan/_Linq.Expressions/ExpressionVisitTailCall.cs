@@ -111,7 +111,9 @@ namespace PelsaVan.Linq.Expressions
             {
                 case 0: return Expression.Empty();
                 case 1: return exps[0];
-                default: return Expression.Block(exps);
+                default:
+                    var temps = exps.Select(exp => Expression.Variable(exp.Type)).ToArray();
+                    return Expression.Block(temps, exps.Select((exp, i) => Expression.Assign(temps[i], exp.Right)).Concat(exps.Select((exp, i) => Expression.Assign(exp.Left, temps[i]))));
             }
         }
 
