@@ -94,7 +94,7 @@ namespace PelsaVan.Reflection
             }
 
             this.NextItem( newClass, optionEditor )
-                .NextItem( newClass.Name );
+                .NextItem( newClass.Name.ReplaceByRegexWithoutTags( "`.+", "" ) );
             if ( newClass.IsEnum )
             {
                 if ( newClass.GetEnumUnderlyingType() != null )
@@ -105,7 +105,7 @@ namespace PelsaVan.Reflection
                 var items = newClass.GetEnumValues()
                     .Cast<Object>()
                     .ZipKey( value => newClass.GetEnumName( value ) );
-                items.Eval( pair => this.NextLine().NextItem( pair.Key ).NextAssignment().NextValue( pair.Value ).NextItem( "," ) );
+                items.Eval( pair => this.NextLine().NextItem( pair.Key ).NextAssignment().NextValue( Convert.ChangeType( pair.Value, newClass.GetEnumUnderlyingType() ) ).NextItem( "," ) );
                 this.EndDefinition().NextItem( "}" ).EndDefinition();
             }
             else
@@ -120,6 +120,7 @@ namespace PelsaVan.Reflection
                     .ConcatInFirst( newClass.BaseType )
                     .Where()
                     .Except( typeof( Object ) )
+                    .Except( typeof( ValueType ) )
                     .ToArray();
                 if ( inheritance.Length > 0 )
                 {
@@ -291,13 +292,13 @@ namespace PelsaVan.Reflection
                     next();
                     this.NextItem( __struct );
                 }
-                foreach ( var constraint in gene.GetGenericParameterConstraints() )
+                foreach ( var constraint in gene.GetGenericParameterConstraints().Where( c => __struct == null || c != typeof( ValueType ) ) )
                 {
                     next();
                     this.NextItem( constraint );
                 }
                 var __new = this.GetGenericAttributeText( gene.GenericParameterAttributes & GenericParameterAttributes.DefaultConstructorConstraint );
-                if ( __new != null )
+                if ( __new != null && __struct == null )
                 {
                     next();
                     this.NextItem( __new );
@@ -372,20 +373,10 @@ namespace PelsaVan.Reflection
                 case ExpressionType.AddAssignChecked:
                 case ExpressionType.MultiplyAssignChecked:
                 case ExpressionType.SubtractAssignChecked:
-                    @return = definitionType;
-                    return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) } );
                 case ExpressionType.And:
-                case ExpressionType.AndAlso:
-                case ExpressionType.Equal:
                 case ExpressionType.ExclusiveOr:
-                case ExpressionType.GreaterThan:
-                case ExpressionType.GreaterThanOrEqual:
                 case ExpressionType.LeftShift:
-                case ExpressionType.LessThan:
-                case ExpressionType.LessThanOrEqual:
-                case ExpressionType.NotEqual:
                 case ExpressionType.Or:
-                case ExpressionType.OrElse:
                 case ExpressionType.Power:
                 case ExpressionType.RightShift:
                 case ExpressionType.AndAssign:
@@ -394,6 +385,16 @@ namespace PelsaVan.Reflection
                 case ExpressionType.OrAssign:
                 case ExpressionType.PowerAssign:
                 case ExpressionType.RightShiftAssign:
+                    @return = definitionType;
+                    return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) } );
+                case ExpressionType.AndAlso:
+                case ExpressionType.Equal:
+                case ExpressionType.GreaterThan:
+                case ExpressionType.GreaterThanOrEqual:
+                case ExpressionType.LessThan:
+                case ExpressionType.LessThanOrEqual:
+                case ExpressionType.NotEqual:
+                case ExpressionType.OrElse:
                 case ExpressionType.TypeEqual:
                     @return = typeof( Boolean );
                     return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) } );

@@ -84,7 +84,7 @@ namespace PelsaVan.Linq.Expressions
 			var node_level = Expression2.GetCombineLevel(node.NodeType);
 			var owner_level = Expression2.GetCombineLevel(owner.NodeType);
 
-			_skip_parenthesis = this.IsFuzzyTree && (owner_level < node_level || owner_level == node_level && node_level >= 0);
+			_skip_parenthesis = this.IsFuzzyTree && (owner_level < node_level || owner_level == node_level && node_level >= 0 && (owner as BinaryExpression)?.Right != node);
 			node = base.Visit(node);
 		}
 
@@ -134,6 +134,8 @@ namespace PelsaVan.Linq.Expressions
 				body = Expression.Block(body.Variables, nonEmptyBody.Where(ex => !IsEmpty(ex)));
 			}
 
+			if (prev != null && afterLoop == null)
+				return false;
 			if (test != null && body != null)
 			{
 				if (prev != null && afterLoop != null)
@@ -233,7 +235,13 @@ namespace PelsaVan.Linq.Expressions
 				});
 				return node;
 			}
-			if (node.NodeType == ExpressionType.Convert)
+			if (node.NodeType == ExpressionType.ArrayLength)
+			{
+				this.Visit(node.Operand, node);
+				_code.NextItem(node.NodeType, true);
+				return node;
+			}
+			if (node.NodeType == ExpressionType.Convert || node.NodeType == ExpressionType.ConvertChecked || node.NodeType == ExpressionType.Unbox)
 			{
 				WithParenthesis(() =>
 				{
@@ -251,6 +259,8 @@ namespace PelsaVan.Linq.Expressions
 				{
 					case ExpressionType.PostIncrementAssign:
 					case ExpressionType.PostDecrementAssign:
+					case ExpressionType.Increment:
+					case ExpressionType.Decrement:
 						_code.NextItem(node.NodeType, false);
 						break;
 				}
@@ -272,8 +282,13 @@ namespace PelsaVan.Linq.Expressions
 			WithParenthesis(() =>
 			{
 				this.Visit(node.Left, node);
-				_code.NextItem(node.NodeType, true);
-				this.Visit(node.Right, node);
+				if (node.NodeType == ExpressionType.ArrayIndex)
+					_code.NextParenthesis("[", "]", ParenthesisInner(node.Right));
+				else
+				{
+					_code.NextItem(node.NodeType, true);
+					this.Visit(node.Right, node);
+				}
 			});
 			return node;
 		}
@@ -303,7 +318,8 @@ namespace PelsaVan.Linq.Expressions
 					foreach (var var in node.Variables)
 						_code
 							.NextItem(var.Type)
-							.NextItem(var.Name);
+							.NextItem(var.Name)
+							.EndStatement();
 
 					foreach (var expr in node.Expressions.Indexed())
 					{
@@ -359,8 +375,7 @@ namespace PelsaVan.Linq.Expressions
 			this.Visit(node.Object);
 			if (node.Object == null)
 				_code.NextItem(node.Indexer.DeclaringType);
-			_code.NextRef().NextItem(node.Indexer.Name)
-				.NextParenthesis("[", "]",
+			_code.NextParenthesis("[", "]",
 				node.Arguments.Select(ParenthesisInner).ToArray());
 
 			return node;
@@ -502,7 +517,7 @@ namespace PelsaVan.Linq.Expressions
 			switch (node.NodeType)
 			{
 				case ExpressionType.NewArrayBounds:
-					_code.NextParenthesis("[", "]",
+					_code.NextItem(node.Type.GetElementType()).NextParenthesis("[", "]",
 						node.Expressions.Select(ParenthesisInner).ToArray());
 					break;
 				case ExpressionType.NewArrayInit:
