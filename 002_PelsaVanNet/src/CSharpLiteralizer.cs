@@ -397,7 +397,8 @@ namespace PelsaVan.Reflection
             do
             {
                 Console.Write(header);
-                var line = (Console.ReadLine()).TrimEnd();
+                var line = Console.ReadLine()?.TrimEnd();
+                if (line == null) yield break;
                 level_parenthesis += line.Count(c => (c == '('));
                 level_parenthesis -= line.Count(c => (c == ')'));
                 level_curly += line.Count(c => (c == '{'));
@@ -421,7 +422,7 @@ namespace PelsaVan.Reflection
             statements = _statements;
             if (!statements.Any((statement) => { return statement.StartsWith(@"return "); }))
             {
-                var result_type_name = (typeof(T)).FullName;
+                var result_type_name = (typeof(T)).ToTypeString(TypeStringFormats.WithNamespace);
                 var lastStatement = _statements.LastOrDefault("");
                 if (IsBlockCode(lastStatement) || IsInputCode(lastStatement))
                 {
@@ -449,7 +450,7 @@ namespace PelsaVan.Reflection
         {
             Checker.ArgumentNotNull(statement);
             var isAssignmentStatement = !IsBlockCode(statement)
-                                     && statement.ContainsMatch(@"[^=]=[^=]");
+                                     && statement.ContainsMatch(@"[^=<>!]=[^=]");
             return isAssignmentStatement;
         }
         public string CreateCode(string methodInnerCode, bool usingAllNameSpace = true)

@@ -287,7 +287,6 @@ namespace PelsaVan.Reflection
 			var assemblies = assemblySet.GetAssemblies();
 			var resources = assemblies.SelectMany(asm => asm.GetFiles());
 			foreach (var resource in resources) {
-				parameters.LinkedResources.Add(resource.Name);
 				parameters.ReferencedAssemblies.Add(resource.Name);
 			}
 		}

@@ -63,7 +63,7 @@ namespace PelsaVan.Reflection
 
         InMemory =       0x00000020,
 
-        IncludeDebugInformation = 0x00000030,
+        IncludeDebugInformation = 0x00000080,
 
         // Referenced Assembly Options
 
@@ -74,7 +74,7 @@ namespace PelsaVan.Reflection
         AssemblyEntry =           0x020000,
         AssemblyPelsaVan =          0x040000,
 
-        AssemblySystem =          0x090000,
+        AssemblySystem =          0x080000,
         AssemblyMicrosoft =       0x100000,
         AssemblyLevelInfinit =    0x200000,
 
