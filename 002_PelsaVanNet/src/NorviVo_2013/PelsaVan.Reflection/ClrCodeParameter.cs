@@ -80,7 +80,7 @@ namespace PelsaVan.Reflection
         /// <param name="type">参数类型。</param>
         /// <param name="name">参数名</param>
         public ClrCodeParameter(Type type, string name)
-            : this(type, name, name, false)
+            : this(type, name, null, false)
         {
         }
 

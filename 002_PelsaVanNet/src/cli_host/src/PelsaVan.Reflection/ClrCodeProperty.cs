@@ -35,7 +35,7 @@ namespace PelsaVan.Reflection
 			this._name = name;
 			this._type = type;
 			this._getter = owner.DefineMethod("get_" + name, attribute, type);
-			this._setter = setter ? owner.DefineMethod("set_" + name, attribute, type) : null;
+			this._setter = setter ? owner.DefineMethod("set_" + name, attribute, null, type.ToParameter("value")) : null;
 		}
 		public override String Name
 		{

@@ -54,7 +54,7 @@ namespace PelsaVan.Reflection
 			if (this.IsValueType)
 			{
 				Checker.ArgumentTrue(
-					typeArguments.All(cand => cand.GetGenericTypeDefinition() != def),
+					typeArguments.All(cand => cand.ToGenericTypeDefinition() != def),
 					2);
 			}
 		}
