@@ -74,7 +74,7 @@ namespace PelsaVan.Reflection
         AssemblyEntry =           0x020000,
         AssemblyPelsaVan =          0x040000,
 
-        AssemblySystem =          0x090000,
+        AssemblySystem =          0x080000,
         AssemblyMicrosoft =       0x100000,
         AssemblyLevelInfinit =    0x200000,
 
