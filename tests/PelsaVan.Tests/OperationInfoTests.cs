@@ -254,5 +254,13 @@ namespace PelsaVan.Tests
             var reciprocal = OperationInfo.Invoke.Reciprocal<Expression>(x);
             Assert.Equal(0.25, Expression.Lambda<Func<double, double>>(reciprocal, x).Compile()(4));
         }
+
+        [Fact]
+        public void ExpressionInfo_ParsesCSharpLambdaText()
+        {
+            Expression<Func<int, int>> parsed;
+            Assert.True(OperationInfo<Expression<Func<int, int>>>.Info.TryParse("return x => x + 1;", null, out parsed));
+            Assert.Equal(3, parsed.Compile()(2));
+        }
     }
 }
