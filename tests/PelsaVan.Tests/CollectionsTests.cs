@@ -227,6 +227,9 @@ namespace PelsaVan.Tests.Collections
             var found = "xaybz".PatternMatching("a*b", cmp, "*").Single();
             Assert.Equal("ayb", string.Concat(found.Item1));
             Assert.Equal("y", string.Concat(found.Item2['*']));
+            var twice = "abca".PatternMatching("xbcx", cmp, "x").Single();
+            Assert.Equal("abca", string.Concat(twice.Item1));
+            Assert.Equal(new[] { 'x' }, twice.Item2.Keys);
             Assert.Equal("aaab|aab|ab", Spans("aaab".PatternMatching(P((MatchingPatternTypes.Repeat | MatchingPatternTypes.RepeatAsLong, 'a'), (MatchingPatternTypes.Equal, 'b')), cmp, PatternMatchingOption.Wide)));
             Assert.Equal("ab", Spans("xaby".PatternMatching(P((MatchingPatternTypes.Equal, 'a'), (MatchingPatternTypes.EmptyOrEqual, 'z'), (MatchingPatternTypes.Equal, 'b')), cmp)));
         }

@@ -86,7 +86,7 @@ namespace PelsaVan.Linq {
 			var data = new Dictionary<T, List<T>>(comparer);
 			var patternItems = patterns.Select(pattern => comparer.MakePattern(pattern.Value, pattern.Key, data)).ToArray();
 			return items.PatternMatching(patternItems, (matched_pattern, matched_data) => Tuple.Create<T[], IDictionary<T, List<T>>>(matched_pattern.ToArray(),
-				matched_data.Where(obj => obj is KeyValuePair<T, List<T>>).Cast<KeyValuePair<T, List<T>>>().ToDictionary<T, List<T>>(null)), option);
+				matched_data.Where(obj => obj is KeyValuePair<T, List<T>>).Cast<KeyValuePair<T, List<T>>>().Distinct().ToDictionary<T, List<T>>(null)), option);
 		}
 
 		private static IMatchingPattern<T> MakePattern<T>(this IEqualityComparer<T> comparer, T item,
