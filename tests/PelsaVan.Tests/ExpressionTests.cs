@@ -115,6 +115,7 @@ namespace PelsaVan.Tests
             var y = Expression.Parameter(typeof(int), "y");
             Assert.Equal("(y + 1)", Expression2.Convert(f.Body, f.Parameters[0], y).ToString());
             Assert.Equal(3.0, typeof(int).GetConverterTo(typeof(double)).Compile().DynamicInvoke(3));
+            Assert.Null(typeof(DateTime).GetConverterTo(typeof(decimal)));
             var g = Assert.IsAssignableFrom<Expression<Func<double, double>>>(f.ConvertTo(typeof(Func<double, double>)));
             Assert.Equal(3.5, g.Compile()(2.5));
         }

@@ -89,6 +89,8 @@ namespace PelsaVan.Tests
             Assert.True(typeof(List<int>).Inherits(typeof(IEnumerable<int>)));
             Assert.True(typeof(int).IsDownCastableTo(typeof(long), true));
             Assert.False(typeof(int).IsDownCastableTo(typeof(long), false));
+            Assert.Contains(typeof(double), typeof(int).GetExplicitTypes());
+            Assert.DoesNotContain(typeof(decimal), typeof(DateTime).GetExplicitTypes());
             Assert.Contains(typeof(FileNotFoundException), typeof(Exception).GetSubclasses(t => t.Namespace == "System.IO"));
             Assert.IsAssignableFrom<IList>(typeof(IList).CreateInstance());
         }

@@ -1208,7 +1208,7 @@ namespace PelsaVan.Reflection
 					return false;
 				}
 			}
-			catch (InvalidOperationException) { }
+			catch (InvalidOperationException) { return false; }
 			return true;
 		}
 
