@@ -37,6 +37,8 @@ namespace PelsaVan.Tests
             var ops = (Ee(X) + Ee(Y)) * Ee(X) / 2.0;
             Assert.Equal(7.5, Eval(ops, 3, 2));
             Assert.Equal(0.848062078981481, Eval(Ee(Expression.Divide(X, Expression.Constant(4.0))).Asin(), 3), 12);
+            Assert.True(Ee(Expression.Constant(0.0)) == 0);
+            Assert.False(Ee(Expression.Constant(2.0)) == 0);
         }
 
         [Fact]

@@ -46,5 +46,10 @@ namespace PelsaVan.ComponentModel
             var ret = !(null == value);
             return ret;
         }
+
+        public override sealed bool IsSameValue(EquivalentExpressions value, int compareValue)
+        {
+            return IsValid(value) && value.IsSameValue(compareValue);
+        }
     }
 }

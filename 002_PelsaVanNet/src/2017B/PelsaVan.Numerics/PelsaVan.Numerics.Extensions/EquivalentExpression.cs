@@ -88,7 +88,7 @@ namespace PelsaVan.Numerics
 
         public Expression Expression { get { return this._ex; } }
 
-        private bool IsSameValue(int value)
+        internal bool IsSameValue(int value)
         {
             if(this._ex != null && this._ex.NodeType == ExpressionType.Constant){
                 var dd = this._ex.ToValue();
