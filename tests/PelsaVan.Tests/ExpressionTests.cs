@@ -90,6 +90,8 @@ namespace PelsaVan.Tests
         {
             Assert.Equal(ExpressionType.Call, TypeInference.Expression(() => Math.Sqrt(2.0)).Body.NodeType);
             Assert.Equal(ExpressionType.Power, TypeInference.Expression(() => Math.Pow(2.0, 3.0)).Body.NodeType);
+            Expression<Func<decimal, decimal, decimal, decimal>> nested = (a, b, c) => decimal.Add(decimal.Multiply(a, b), c);
+            Assert.Equal(ExpressionType.Multiply, ((BinaryExpression)nested.ReplaceOperation().Body).Left.NodeType);
         }
 
         [Fact]

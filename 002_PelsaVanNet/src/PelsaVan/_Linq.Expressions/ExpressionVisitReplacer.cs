@@ -51,6 +51,7 @@ namespace PelsaVan.Linq.Expressions
         #region override
         protected override Expression VisitMethodCall(MethodCallExpression node)
         {
+            node = (MethodCallExpression)base.VisitMethodCall(node);
             FundamentalFunction function = node.ToFundamentalFunction();
             if (function.ToExpressionType() == ExpressionType.Call) return node;
             if (OperationInfoConverter.IsUnary(function)) return Expression.MakeUnary(function.ToExpressionType(), node.Arguments.Count > 0 ? node.Arguments[0] : node.Object, node.Type, node.Method);
