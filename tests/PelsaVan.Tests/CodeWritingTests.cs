@@ -14,6 +14,7 @@ namespace PelsaVan.Tests
     public class CodeWritingSample
     {
         public string Name { get; set; }
+        public event EventHandler Changed;
     }
 
     /// <summary>E5: expressions written as C# text.</summary>
@@ -87,6 +88,7 @@ namespace PelsaVan.Tests
         {
             Assert.Equal("int x = 5;", Write(b => b.NextVariableDefinition(typeof(int), "x").NextAssignment().NextValue(5).EndStatement()).Trim());
             Assert.Equal("public string Name { get; set; }", Squeeze(Write(b => b.Definition(typeof(CodeWritingSample).GetProperty("Name")))));
+            Assert.Equal("public event System.EventHandler Changed;", Squeeze(Write(b => b.Definition(typeof(CodeWritingSample).GetEvent("Changed")))));
             Assert.StartsWith("namespace System { public enum DayOfWeek : int { Sunday = 0, Monday = 1,", Squeeze(Write(b => b.Definition(typeof(DayOfWeek), null))));
         }
 

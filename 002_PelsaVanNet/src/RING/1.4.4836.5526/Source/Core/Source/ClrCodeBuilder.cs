@@ -185,24 +185,27 @@ namespace PelsaVan.Reflection
         {
             Checker.ArgumentNotNull( @event );
 
-            this.NextItem( @event, optionEditor ).NextItem( @event.EventHandlerType ).NextItem( @event.Name ).NextBlock( () =>
+            this.NextItem( @event, optionEditor ).NextItem( @event.EventHandlerType ).NextItem( @event.Name );
+            if ( add == null && remove == null )
             {
-                if ( add == null && remove == null )
-                {
-                    this.EndStatement();
-                    return;
-                }
-                var p_value = @event.EventHandlerType.ToParameter( "value" );
-                if ( add != null )
-                {
-                    this.NextItem( "add" ).NextBlock( () => add( p_value ) );
-                }
-                if ( remove != null )
-                {
-                    this.NextItem( "remove" ).NextBlock( () => remove( p_value ) );
-                }
+                this.EndStatement();
             }
-            ).EndDefinition();
+            else
+            {
+                this.NextBlock( () =>
+                {
+                    var p_value = @event.EventHandlerType.ToParameter( "value" );
+                    if ( add != null )
+                    {
+                        this.NextItem( "add" ).NextBlock( () => add( p_value ) );
+                    }
+                    if ( remove != null )
+                    {
+                        this.NextItem( "remove" ).NextBlock( () => remove( p_value ) );
+                    }
+                }
+                ).EndDefinition();
+            }
             if ( raise != null )
             {
                 var m = @event.GetRaiseMethod();
