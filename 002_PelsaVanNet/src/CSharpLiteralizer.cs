@@ -128,7 +128,7 @@ namespace PelsaVan.Reflection
                 ?? LiteralizeToCSharpCode(cvalue, float.IsPositiveInfinity)
                 ?? LiteralizeToCSharpCode(cvalue, float.IsNegativeInfinity);
             if (literal != null) return literal;
-            literal = value + "F";
+            literal = value.ToString("R") + "F";
             return literal;
         }
         private static string Literalize(double value)
@@ -142,7 +142,7 @@ namespace PelsaVan.Reflection
                 return "System.Math.E";
             if (CheckLiteralize(value, Math.PI))
                 return "System.Math.PI";
-            literal = value + "D";
+            literal = value.ToString("R") + "D";
             return literal;
         }
         private static string Literalize(decimal value)

@@ -3,6 +3,7 @@ namespace PelsaVan.Tests
     using System;
     using System.CodeDom.Compiler;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Linq.Expressions;
@@ -116,6 +117,8 @@ namespace PelsaVan.Tests
             Assert.Equal("5L", literal.Literalize(5L));
             Assert.Equal("(byte)(0x0A)", literal.Literalize((byte)10));
             Assert.Equal("double.NaN", literal.Literalize(double.NaN));
+            Assert.Equal(0.1 + 0.2, double.Parse(literal.Literalize(0.1 + 0.2).TrimEnd('D'), CultureInfo.InvariantCulture));
+            Assert.Equal(1f / 3, float.Parse(literal.Literalize(1f / 3).TrimEnd('F'), CultureInfo.InvariantCulture));
             Assert.Equal("new System.DateTime(2020, 1, 2)", literal.Literalize(new DateTime(2020, 1, 2)));
             Assert.Equal("System.DayOfWeek.Monday", literal.Literalize(DayOfWeek.Monday));
             Assert.False(literal.IsLiteralizable(typeof(object)));
