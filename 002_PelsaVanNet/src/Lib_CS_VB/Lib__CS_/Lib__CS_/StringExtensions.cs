@@ -1005,7 +1005,7 @@ namespace PelsaVan {
 			if (xsvFormat.SupportsMultiLine)
 				return lines.ToSeparatedValuesCore(ToSearchNextMethod(xsvFormat.Separators, xsvFormat.Catchers), xsvFormat.LineSeparator);
 			if (xsvFormat.IsCatchable)
-				return lines.ToSeparatedValuesCore(ToSearchNextMethod(xsvFormat.Separators, xsvFormat.Catchers));
+				return lines.Select(line => line.Split(xsvFormat.Separators, xsvFormat.Catchers).ToArrayCast<string>());
 			return lines.ToSeparatedValues(xsvFormat.Separators);
 		}
 
