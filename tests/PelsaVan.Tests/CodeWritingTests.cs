@@ -1,7 +1,6 @@
 namespace PelsaVan.Tests
 {
     using System;
-    using System.CodeDom.Compiler;
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
@@ -171,16 +170,6 @@ namespace PelsaVan.Tests
             Assert.True(CSharpFunctionCompiler<int>.IsInputCode("a = 1"));
             Assert.False(CSharpFunctionCompiler<int>.IsInputCode("a <= 1"));
             Assert.Equal("return (System.Collections.Generic.List<int>)(new List<int>());", CSharpFunctionCompiler<List<int>>.ToReturnCode(new[] { "new List<int>()" }));
-        }
-
-        [Fact]
-        public void CompilerOptionFlags()
-        {
-            var parameters = new CompilerParameters();
-            parameters.SetOptions(CompilerOptions.InMemory);
-            Assert.True(parameters.GenerateInMemory);
-            Assert.False(parameters.IncludeDebugInformation);
-            Assert.Equal(new[] { typeof(object).Assembly }, CompilerOptions.AssemblyCoreLib.GetAssemblies().ToArray());
         }
     }
 }

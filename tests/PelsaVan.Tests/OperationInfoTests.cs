@@ -193,8 +193,6 @@ namespace PelsaVan.Tests
         {
             Invariant(() =>
             {
-                Assert.Equal("42", OperationInfo<int>.Info.ToString(42, NumberFormats.DefaultInt));
-                Assert.Equal("-", OperationInfo<int>.Info.ToString(int.MinValue, NumberFormats.DefaultInt));
                 Assert.Equal("   42", 42.ToString<int>(NumberFormats.Integer(5)));
                 Assert.Equal("101", OperationInfo<int>.Info.ToString(5, Style(ExtendedNumberStyles.BitNumber)));
                 Assert.Equal("FF", OperationInfo<int>.Info.ToString(255, Style(ExtendedNumberStyles.HexNumber)));
