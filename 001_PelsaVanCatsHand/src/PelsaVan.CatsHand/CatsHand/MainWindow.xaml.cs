@@ -417,9 +417,13 @@ namespace PelsaVan.CatsHand
             };
             foreach (var d in this._dp.SelectValue())
             {
-                d.Element.TouchDown += (_, e) => this.CanvasMain_TouchDown(d, e
-                    .GetTouchPoint(null)
-                    .Position);
+                d.Element.TouchDown += (_, e) =>
+                {
+                    e.Handled = true;
+                    this.CanvasMain_TouchDown(d, e
+                        .GetTouchPoint(null)
+                        .Position);
+                };
 
                 d.Element.TouchMove += (_, e) => this.CanvasMain_TouchMove(d, e
                     .GetTouchPoint(null)

@@ -41,7 +41,10 @@ namespace PelsaVan.CatsHand
             {
                 app.ShowDialog();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.ToString(), ex.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
 
             #endregion
         }
