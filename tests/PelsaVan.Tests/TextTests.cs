@@ -106,6 +106,7 @@ namespace PelsaVan.Tests.Text
             Assert.Equal(new[] { new[] { "a", "b,c" }, new[] { "x", "y" } }, new[] { "a,\"b,c\"", "\"x\",y" }.ToSeparatedValues(XsvFormat.CsvExtended));
             Assert.Equal(new[] { "x", "y", "z" }, new[] { "a,\"b", "x,\"y\",z" }.ToSeparatedValues(XsvFormat.CsvExtended).ToArray()[1]);
             Assert.Equal(new[] { new[] { "a", "b\r\nc", "d" }, new[] { "e", "f" } }, new[] { "a,\"b", "c\",d", "e,f" }.ToSeparatedValues(XsvFormat.CsvMultiLine));
+            Assert.Equal(new[] { new[] { "a", "b\r\n\r\nc", "d" }, new[] { "e", "" } }, new[] { "a,\"b", "", "c\",d", "e," }.ToSeparatedValues(XsvFormat.CsvMultiLine));
             Assert.Equal(new[] { new[] { "a", "b", "c" } }, new[] { "a\tb\tc" }.ToSeparatedValues(XsvFormat.Tsv));
             Assert.Equal(new[] { new[] { "a", "b c", "d" } }, new[] { "a 'b c' d" }.ToSeparatedValues(XsvFormat.SsvExtended));
 

@@ -897,14 +897,14 @@ namespace PelsaVan {
 
 					var line = lines_enum.Current;
 					var last_found = IndexRange.FromStartEmpty(0);
-					while (last_found.Next < line.Length) {
+					while (true) {
 						var found = separatorSearcher(line, last_found.Next);
 						if (!found.IsValid) {
 							with_next_string.Append(line.Substring(last_found.Next));
 							line_queue.Enqueue(StaticStringBuilder.ClearString(with_next_string));
 							break;
 						}
-						Checker.StateTrue(found.Next > last_found.Next, 1, "Next start index is invalid");
+						Checker.StateTrue(found.Next > last_found.Next || found.Start >= line.Length, 1, "Next start index is invalid");
 
 						if (found.Start >= line.Length) {
 							if (found.Length > 0) {
