@@ -179,6 +179,8 @@ namespace PelsaVan.Tests.Text
             var twice = StringSource.FromOrigin("abcdef").ReplaceOrigin(new IndexRange(1, 1), "XX").Replace(new IndexRange(5, 1), "Y");
             Assert.Equal("aXXcdYf", twice.Text);
             Assert.Equal(new[] { "[b] > [XX]", "[e] > [Y]" }, twice.Ranges.Select(r => r.ToString()));
+            var undone = StringSource.FromOrigin("abc").ReplaceOrigin(new IndexRange(1, 1), "X").Replace(new IndexRange(1, 1), "b");
+            Assert.Equal(new[] { "[a] > [Q]" }, undone.Replace(new IndexRange(0, 1), "Q").Ranges.Select(r => r.ToString()));
 
             var edited = StringSource.FromOrigin("a1 b2 c3").ReplaceOrigin(StringSearchArgs.FromPattern("[0-9]"), StringEditArgs.FromPattern(@"<\0>"));
             Assert.Equal("a<1> b<2> c<3>", edited.Text);

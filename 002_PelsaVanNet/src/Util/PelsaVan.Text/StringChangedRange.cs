@@ -115,7 +115,12 @@ namespace PelsaVan.Text
 			using (var left = old.GetEnumerator())
 			using (var right = @new.GetEnumerator())
 			{
-				if (!left.MoveNext() || !right.MoveNext()) yield break;
+				if (!left.MoveNext())
+				{
+					while (right.MoveNext()) yield return new KeyValuePair<bool, ChangedRange>(false, right.Current);
+					yield break;
+				}
+				if (!right.MoveNext()) yield break;
 				while (true)
 				{
 					if (left.Current.InResult.Start <= right.Current.InOrigin.Start)
