@@ -154,6 +154,7 @@ namespace PelsaVan.Tests.Text
             Assert.Equal(R(3, 5), new IndexRange(3, 10).In("hello"));
             Assert.Equal(R(1, 6), new IndexRange(1, 2).EntireRange(new IndexRange(5, 1)));
             Assert.Equal(R(2, 4), new IndexRange(2, 5).ChangeEnd(3));
+            Assert.Equal(R(5, 8), new IndexRange(3, 2).After(new IndexRange(2, 6)));
             Assert.True(new IndexRange(1, 2).Overlaps(new IndexRange(2, 2)));
             Assert.True(new IndexRange(1, 2) < new IndexRange(2, 1));
             Assert.Equal(R(2, 4), (IndexRange)Regex.Match("ab12", "[0-9]+"));

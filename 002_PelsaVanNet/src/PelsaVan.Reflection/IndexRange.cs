@@ -206,8 +206,8 @@ namespace PelsaVan {
     /// <param name="outer">外側の範囲</param>
     /// <returns>範囲を示す IndexRange</returns>
     public IndexRange After(IndexRange outer) {
-      if (!this.IsValid || !outer.IsValid || outer.Length - this.Next < 0) { return IndexRange.Invalid; }
-      return new IndexRange(this.Next, outer.Length - this.Next);
+      if (!this.IsValid || !outer.IsValid || outer.Next - this.Next < 0) { return IndexRange.Invalid; }
+      return new IndexRange(this.Next, outer.Next - this.Next);
     }
     /// <summary>
     /// 最終length文字を返却する。
