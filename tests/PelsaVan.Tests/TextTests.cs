@@ -204,6 +204,7 @@ namespace PelsaVan.Tests.Text
             Assert.True(StringPhraseComparers.WordCompare("abc", "xyz", StringCompareOptions.AllMode).IsAbsolutelyDifferent);
             Assert.True(StringCompareOptions.CompoundDefaultLabelSearch.StringEquals("Hello World", "hello world"));
             Assert.False(StringCompareOptions.CompoundDefaultLabelSearch.StringEquals("Apple", "Banana"));
+            Assert.False(StringCompareOptions.CompoundDefaultLabelSearch.StringEquals("Apple", null));
             var best = new[] { "Open File", "Save File", "Close" }.BestMatch("save file", s => s);
             Assert.Equal(("Save File", "- Ignore[ Case ]"), (best.Value, best.Key.ToString()));
             Assert.Equal("HelloWorldFooBar", "hello world-foo_bar".ToPascalPhrase());

@@ -96,6 +96,7 @@ namespace PelsaVan.Text
         public static bool StringEquals(this StringCompareOptions option, string x, string y)
         {
             if (x == null) return (y == null);
+            if (y == null) return false;
             bool r = !Compare(x, y, option).IsAbsolutelyDifferent;
             return r;
         }
