@@ -35,7 +35,7 @@ namespace PelsaVan.Text
 			if (lengths == null)
 				return null;
 
-			var lens = lengths.Where(len => 0 < len).ToArray();
+			var lens = lengths.Where(len => 0 <= len).ToArray();
 			var _lens = lens.Length == 0 ? null : lens;
 			return _lens;
 		}
