@@ -339,14 +339,13 @@ namespace PelsaVan.Text
 
 			if (StringOptionsExtensions.UseTagRegex(_option))
 			{//エスケープシーケンス処理
-				result = result.ToBuilder()
+				result = string.Join(@"\", result.Split(new[] { @"\\" }, StringSplitOptions.None).Select(part => part.ToBuilder()
 				.Replace("\\t", "\t").Replace("\\T", "\t")
 				.Replace("\\s", "").Replace("\\S", "")
 				.Replace("\\r", "\r").Replace("\\R", "\r")
 				.Replace("\\b", "\b").Replace("\\B", "\b")
 				.Replace("\\n", "\r\n").Replace("\\N", "\r\n")
-				.Replace("\\\\", @"\")
-				.ReturnString();
+				.ReturnString()));
 			}
 
 			if (_edited != null && result != source.Inner)
