@@ -842,7 +842,7 @@ namespace PelsaVan.Text {
 					style = ExtendedNumberStyles.None;
 					break;
 			}
-			ExtendedNumberStyles result = style.UseLowerChar(char.IsLower(formatChar));
+			ExtendedNumberStyles result = style.UseLowerChar(style != ExtendedNumberStyles.None && char.IsLower(formatChar));
 			return result;
 		}
 
