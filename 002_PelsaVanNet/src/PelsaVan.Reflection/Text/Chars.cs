@@ -132,7 +132,7 @@ namespace PelsaVan.Text
 
         public override int GetHashCode()
         {
-            return _pattern.GetHashCode() ^ _options.GetHashCode();
+            return (_pattern == null ? 0 : _pattern.GetHashCode()) ^ _options.GetHashCode();
         }//eof method
 
         public override string ToString()
