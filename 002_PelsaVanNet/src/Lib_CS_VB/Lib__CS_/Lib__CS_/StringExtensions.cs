@@ -51,12 +51,14 @@ namespace PelsaVan {
 		public static SR::Regex Regex(this string pattern, RegexOptions options = RegexOptions.Compiled) {
 			Checker.ArgumentNotNull(pattern, 1, null);
 			var regex_factory = new RegexFactory(pattern, options | RegexOptions.Compiled);
-			if (__regex_list.ContainsKey(regex_factory)) {
-				return __regex_list[regex_factory];
+			lock (__regex_list) {
+				if (__regex_list.ContainsKey(regex_factory)) {
+					return __regex_list[regex_factory];
+				}
+				var regex = regex_factory.MakeRegex();
+				__regex_list[regex_factory] = regex;
+				return regex;
 			}
-			var regex = regex_factory.MakeRegex();
-			__regex_list[regex_factory] = regex;
-			return regex;
 		}
 
 		/// <summary>指定された正規表現パターンに一致する文字列を指定された置換文字列に置換する。</summary>
