@@ -92,6 +92,8 @@ namespace PelsaVan.Tests
             Assert.Equal(1024.0, OperationInfo.Invoke.Pow(2.0, 10));
             Assert.Equal(BigInteger.Parse("12157665459056928801"), OperationInfo.Invoke.Pow(new BigInteger(3), 40));
             Assert.Equal(5, OperationInfo.Invoke.Add<int?>(null, 5));
+            Assert.Null(OperationInfo.Invoke.Subtract<int?>(null, 5));
+            Assert.Null(OperationInfo.Invoke.Divide<int?>(5, null));
             Assert.Equal(new Complex(5, 5), OperationInfo.Invoke.Multiply(new Complex(1, 2), new Complex(3, -1)));
             Assert.Equal(5f, OperationInfo.Invoke.Add(2f, 3f));
             Assert.Equal(49, OperationInfo.Func<int>.Square(7));

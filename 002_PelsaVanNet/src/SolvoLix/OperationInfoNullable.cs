@@ -120,7 +120,7 @@ namespace PelsaVan.ComponentModel
             if (func == null) return null;
             return (x) => x.HasValue ? func(x.Value) : x;
         }
-        private static Func<T?, T?, T?> MakeFunc(Func<OperationInfo<T>, Func<T, T, T>> funcGetter)
+        private static Func<T?, T?, T?> MakeFunc(Func<OperationInfo<T>, Func<T, T, T>> funcGetter, bool isLifted = false)
         {
             var info = OperationInfo<T>.Info;
             if (info == null) return null;
@@ -130,7 +130,7 @@ namespace PelsaVan.ComponentModel
             {
                 if (x.HasValue && y.HasValue)
                     return func(x.Value, y.Value);
-                return x ?? y;
+                return isLifted ? null : x ?? y;
             };
         }
         private static Func<T?, T?, bool> MakeFunc(Func<OperationInfo<T>, Func<T, T, bool>> funcGetter)
@@ -167,12 +167,12 @@ namespace PelsaVan.ComponentModel
             ref Func<T?, int, T?> pow)
         {
             add = MakeFunc(info => info.Add);
-            subtract = MakeFunc(info => info.Subtract);
+            subtract = MakeFunc(info => info.Subtract, true);
             multiply = MakeFunc(info => info.Multiply);
-            divide = MakeFunc(info => info.Divide);
-            modulo = MakeFunc(info => info.Modulo);
-            power = MakeFunc(info => info.Power);
-            log = MakeFunc(info => info.Log);
+            divide = MakeFunc(info => info.Divide, true);
+            modulo = MakeFunc(info => info.Modulo, true);
+            power = MakeFunc(info => info.Power, true);
+            log = MakeFunc(info => info.Log, true);
             and = MakeFunc(info => info.And);
             or = MakeFunc(info => info.Or);
             exclusiveOr = MakeFunc(info => info.ExclusiveOr);
