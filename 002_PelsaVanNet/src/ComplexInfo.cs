@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Numerics;
+using System.Text.RegularExpressions;
 
 using PelsaVan.Numerics;
 using PelsaVan.Text;
@@ -146,7 +147,8 @@ namespace PelsaVan.ComponentModel
 
         private static bool TrySeparate(string s, string separator, NumberFormat format, ref string real, ref string imaginary)
         {
-            var indexes = s.Split(new string[] { separator }, StringSplitOptions.None).Indexed().Where(index => !string.IsNullOrWhiteSpace(index.Element)).ToArray();
+            //指数の符号(「1E-20」など)では区切らない。
+            var indexes = Regex.Split(s, "(?<![eE])" + Regex.Escape(separator)).Indexed().Where(index => !string.IsNullOrWhiteSpace(index.Element)).ToArray();
             if (indexes.Length == 2)
             {
                 //先頭の要素に「i」が含まれている場合は虚数が先とみなす。

@@ -178,6 +178,8 @@ namespace PelsaVan.Tests
                 Assert.True("17".TryParse(out int parsed) && parsed == 17);
                 Assert.Equal(2.5f, "2.5".To<float>());
                 Assert.Equal(new Complex(-1, -2), "-1 - 2 i".To<Complex>());
+                Assert.Equal(new Complex(1e-20, 0), "1E-20".To<Complex>());
+                Assert.Equal(new Complex(0, -3e30), "-3E+30 i".To<Complex>());
                 Assert.Equal(new DateTime(2020, 1, 2), "2020/01/02".To<DateTime>());
                 Assert.Equal(new TimeSpan(1, 2, 3), "01:02:03".To<TimeSpan>());
                 Assert.Equal(new PointF(3.5f, 4), "3.5,4".To<PointF>());
