@@ -184,6 +184,7 @@ namespace PelsaVan.Tests
                 Assert.Equal(new TimeSpan(1, 2, 3), "01:02:03".To<TimeSpan>());
                 Assert.Equal(new PointF(3.5f, 4), "3.5,4".To<PointF>());
                 Assert.Equal(FileAttributes.ReadOnly | FileAttributes.Hidden, "ReadOnly|Hidden".To<FileAttributes>());
+                Assert.Equal(FileAttributes.ReadOnly | FileAttributes.Hidden, "ReadOnly | Hidden".To<FileAttributes>());
                 Assert.Equal(5, "101".To<int>(Style(ExtendedNumberStyles.BitNumber)));
                 Assert.Equal(8, "10".To<int>(Style(ExtendedNumberStyles.OctNumber)));
                 Assert.Equal(-255, "-FF".To<int>(Style(ExtendedNumberStyles.HexNumber)));

@@ -29,7 +29,7 @@ namespace PelsaVan.ComponentModel
         #region Parse and ToString
         public override bool IsParseDefined => typeof(T).IsEnum;
         public override bool TryParse(string s, NumberFormat format, out T result) =>
-            Enum.TryParse(s, out result) || Enum.TryParse(s.ReplaceByRegexWithoutTags(@"\(.+?\)|\[.+?\]|\{.+?\}|\<.+?\>", "").Split(',', ' ', '+', '|').ToSingleString(", "), out result);
+            Enum.TryParse(s, out result) || Enum.TryParse(s.ReplaceByRegexWithoutTags(@"\(.+?\)|\[.+?\]|\{.+?\}|\<.+?\>", "").Split(new[] { ',', ' ', '+', '|' }, StringSplitOptions.RemoveEmptyEntries).ToSingleString(", "), out result);
         public override string ToString(T value, NumberFormat format) => value.ToString().Replace(", ", "|");
         #endregion
     }
