@@ -39,6 +39,8 @@ namespace PelsaVan.Tests
             Assert.Equal(0.848062078981481, Eval(Ee(Expression.Divide(X, Expression.Constant(4.0))).Asin(), 3), 12);
             Assert.True(Ee(Expression.Constant(0.0)) == 0);
             Assert.False(Ee(Expression.Constant(2.0)) == 0);
+            var n = Expression.Parameter(typeof(int), "n");
+            Assert.Equal(4, Expression.Lambda<Func<int, int>>(Ee(n).Shift(-2).MakeExpression(), n).Compile()(16));
         }
 
         [Fact]

@@ -278,7 +278,7 @@ namespace PelsaVan.Numerics
             var tx1 = this.MakeExpression();
             var tx2 = Expression.Constant(shift);
             return shift > 0 ? new EquivalentExpressions(Expression.LeftShift(tx1, tx2, OperationInfo.Method.LeftShift(tx1.Type))) :
-                               new EquivalentExpressions(Expression.RightShift(tx1, tx2, OperationInfo.Method.RightShift(tx1.Type)));
+                               new EquivalentExpressions(Expression.RightShift(tx1, Expression.Constant(-shift), OperationInfo.Method.RightShift(tx1.Type)));
         }
 
         public EquivalentExpressions Mod(EquivalentExpressions value)
