@@ -226,7 +226,7 @@ namespace PelsaVan.ComponentModel
 			if (valueInfo == null)
 				ret |= Object.Equals(xValue, yValue) ? 0 : 1;
 			else
-				ret |= valueInfo.Compare(xValue, yValue);
+				ret = ret != 0 ? ret : valueInfo.Compare(xValue, yValue);
 
 			return ret;
 		}
