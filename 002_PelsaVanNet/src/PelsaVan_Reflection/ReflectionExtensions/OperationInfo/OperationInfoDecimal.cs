@@ -92,6 +92,7 @@ namespace PelsaVan.ComponentModel
             divide = decimal.Divide;
             modulo = decimal.Remainder;
             power = Function.Power;
+            log = Function.Log;
             pow = Function.Pow;
         }
 
