@@ -355,7 +355,7 @@ namespace PelsaVan
             {
                 case FundamentalFunction.UnaryPlus: case FundamentalFunction.Negate: case FundamentalFunction.Not: case FundamentalFunction.OnesComplement: case FundamentalFunction.Reciprocal:
                 case FundamentalFunction.Abs: case FundamentalFunction.Square: case FundamentalFunction.Sqrt: case FundamentalFunction.Exp: case FundamentalFunction.Ln:
-                case FundamentalFunction.Increment: case FundamentalFunction.Decrement:
+                case FundamentalFunction.Increment: case FundamentalFunction.Decrement: case FundamentalFunction.ErrorToZero:
                 case FundamentalFunction.Sin: case FundamentalFunction.Cos: case FundamentalFunction.Tan: case FundamentalFunction.Asin: case FundamentalFunction.Acos: case FundamentalFunction.Atan: case FundamentalFunction.Sinh: case FundamentalFunction.Cosh: case FundamentalFunction.Tanh:
                     return true;
                 case FundamentalFunction.Real: case FundamentalFunction.Imaginary: case FundamentalFunction.Magnitude: case FundamentalFunction.Phase: case FundamentalFunction.Conjugate:
