@@ -91,7 +91,7 @@ namespace PelsaVan.ComponentModel
 		public sealed override bool IsSameValue(T value, int compareValue)
 		{
 			var vConstant = value as ConstantExpression;
-			var ret = vConstant != null && ((Object)compareValue).Equals(vConstant.Value);
+			var ret = vConstant != null && (((Object)compareValue).Equals(vConstant.Value) || (vConstant.Value is double && (double)vConstant.Value == compareValue));
 			return ret;
 		}
 	}
