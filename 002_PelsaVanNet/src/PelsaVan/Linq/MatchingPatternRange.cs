@@ -20,7 +20,7 @@ namespace PelsaVan.Linq {
 		}
 
 		public override PatternMatchingResult Check(int patternInnerIndex, int patternIndex, int itemIndex, T item) {
-			return (PatternMatchingResult)(!base.CheckCore(patternInnerIndex, patternIndex, itemIndex, item)
+			return (PatternMatchingResult)(!CheckCore(patternInnerIndex, patternIndex, itemIndex, item)
 				? (_min == -1 && patternInnerIndex == 0 ? 1 : 0)
 				: (_min <= patternInnerIndex ? (_max < patternInnerIndex ? 0 : (_max == patternInnerIndex ? 2 : (_greed_mode ? 7 : 6))) : 4));
 		}
