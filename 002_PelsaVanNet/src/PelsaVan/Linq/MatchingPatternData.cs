@@ -25,7 +25,7 @@ namespace PelsaVan.Linq {
 			if (_first_time) {
 				return base.CheckCore(patternInnerIndex, patternIndex, itemIndex, item);
 			} else if (!_data.ContainsKey(_key) || _data[_key] == null ||
-				_data[_key].Count <= patternIndex) {
+				_data[_key].Count <= patternInnerIndex) {
 				return false;
 			} else {
 				return _comaparer.Equals(item, _data[_key][patternInnerIndex]);
