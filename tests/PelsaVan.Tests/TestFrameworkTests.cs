@@ -51,6 +51,11 @@ namespace PelsaVan.Tests.TestFramework
             captions.Clear();
             Assert.Null(Dialogs.Answer(captions, () => { PelsaVan.Assert.True(1 < 2); PelsaVan.Assert.EqualsValue(0.1 + 0.2, 0.3); PelsaVan.Assert.NotNull("x"); }));
             Assert.Empty(captions);
+
+            // elements of a class without a comparison interface are compared, not sorted
+            var a = new object(); var b = new object();
+            Assert.Null(Dialogs.Answer(captions, () => PelsaVan.Assert.ValuesEquals(new[] { a, b }, new[] { b, a, a })));
+            Assert.Empty(captions);
         }
 
         [Fact]

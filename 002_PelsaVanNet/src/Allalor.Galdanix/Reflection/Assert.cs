@@ -337,8 +337,7 @@ namespace PelsaVan
         {
             ++__check_count;
             if (objA != null && objB != null
-                && objA.Distinct().OrderBy(TypeInference.ReturnAs<T>).SequenceEqual(
-                    objB.Distinct().OrderBy(TypeInference.ReturnAs<T>)))
+                && new HashSet<T>(objA).SetEquals(objB))
                 return;
             Fault(GetName(objA) + " is different from " + GetName(objB) + " !");
         }
