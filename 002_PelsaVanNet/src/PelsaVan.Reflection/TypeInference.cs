@@ -501,7 +501,7 @@ namespace PelsaVan
                     if (cast_test != null)
                         return selector(cast_test);
                 }
-                return new TypeSwitcher<TTest, TResult>(_test, default(TResult));
+                return _continue ? new TypeSwitcher<TTest, TResult>(_test, default(TResult)) : new TypeSwitcher<TTest, TResult>();
             }
 
             public TypeSwitcher<TTest> Case<T>(Action<T> action)
