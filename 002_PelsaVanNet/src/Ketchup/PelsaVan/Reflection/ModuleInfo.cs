@@ -214,7 +214,7 @@ namespace PelsaVan.Reflection {
             return result;
         }
         public static T TryInvokeMethod<T>(T errorValue, Expression<Action> methodLambda, Type[] changeGenerics, params object[] args) {
-            var method = GetMember(methodLambda, (member, ex) => member as MethodInfo);
+            MethodInfo method; new ExpressionVisitMemberSearcherWithKey<MethodInfo>((member, ex) => member as MethodInfo).VisitContains(methodLambda, out method);
             if(method == null) { return errorValue; }
             var realMethod = method.ChangeGenerics(changeGenerics);
             if (realMethod == null) { return errorValue; }
