@@ -88,8 +88,8 @@ namespace PelsaVan.Numerics
             if (this.Index != other.Index)
                 return this.Index - other.Index;
 
-            IComparable ic0 = this.Element as IComparable;
-            return ic0 != null ? ic0.CompareTo(other.Element) : (object.Equals(this.Element, other.Element) ? 0 : 1);
+            IComparable ic0 = this.Element as IComparable, ic1 = other.Element as IComparable;
+            return ic0 != null ? ic0.CompareTo(other.Element) : (ic1 != null ? -ic1.CompareTo(this.Element) : 0);
         }//eof method
 
         /// <summary>
