@@ -89,7 +89,9 @@ namespace PelsaVan.Arithmetic
             while (true)
             {
                 var all = false;
-                if (!naturalNumbers.Contains(cand))
+                bool contains;
+                lock (naturalNumbers) { contains = naturalNumbers.Contains(cand); }
+                if (!contains)
                 {
                     lock (naturalNumbers)
                     {
