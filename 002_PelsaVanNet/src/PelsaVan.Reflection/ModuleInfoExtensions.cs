@@ -288,6 +288,7 @@ namespace PelsaVan.Reflection
 			var resources = assemblies.SelectMany(asm => asm.GetFiles());
 			foreach (var resource in resources) {
 				parameters.ReferencedAssemblies.Add(resource.Name);
+				resource.Dispose();
 			}
 		}
 		#endregion
