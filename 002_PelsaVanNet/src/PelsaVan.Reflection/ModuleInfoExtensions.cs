@@ -1129,7 +1129,7 @@ namespace PelsaVan.Reflection
 					var arrayStr = retStr + "[" + ','.Repeat(type.GetArrayRank() - 1) + "]";
 					return arrayStr;
 				}
-				return retStr + "*";
+				return type.IsByRef ? "ref " + retStr : retStr + "*";
 			}
 			
 			var typeName = type.Name;
