@@ -424,7 +424,7 @@ namespace PelsaVan.Reflection
             {
                 var result_type_name = (typeof(T)).ToTypeString(TypeStringFormats.WithNamespace);
                 var lastStatement = _statements.LastOrDefault("");
-                if (IsBlockCode(lastStatement) || IsInputCode(lastStatement))
+                if (_statements.Length == 0 || IsBlockCode(lastStatement) || IsInputCode(lastStatement))
                 {
                     statements = statements.ConcatItem(@"return default(" + result_type_name + ");");
                 }

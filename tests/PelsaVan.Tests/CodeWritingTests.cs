@@ -170,6 +170,7 @@ namespace PelsaVan.Tests
             Assert.True(CSharpFunctionCompiler<int>.IsInputCode("a = 1"));
             Assert.False(CSharpFunctionCompiler<int>.IsInputCode("a <= 1"));
             Assert.Equal("return (System.Collections.Generic.List<int>)(new List<int>());", CSharpFunctionCompiler<List<int>>.ToReturnCode(new[] { "new List<int>()" }));
+            Assert.Equal("return default(int);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { " " }));
         }
     }
 }
