@@ -68,6 +68,8 @@ namespace PelsaVan.Tests
             var text = doLoop.ToFormulationText();
             Assert.Contains("i = 0;", text);
             Assert.Contains("while (i < 3);", text);
+            var e = Expression.Parameter(typeof(Exception), "e");
+            Assert.Contains("throw", Expression.TryCatch(Expression.Empty(), Expression.Catch(e, Expression.Rethrow())).ToFormulationText());
         }
     }
 

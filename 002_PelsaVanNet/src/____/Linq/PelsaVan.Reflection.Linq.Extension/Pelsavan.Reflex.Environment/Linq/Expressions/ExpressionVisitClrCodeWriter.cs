@@ -81,6 +81,8 @@ namespace PelsaVan.Linq.Expressions
 
 		protected void Visit(Expression node, Expression owner)
 		{
+			if (node == null)
+				return;
 			var node_level = Expression2.GetCombineLevel(node.NodeType);
 			var owner_level = Expression2.GetCombineLevel(owner.NodeType);
 
