@@ -142,7 +142,7 @@ namespace PelsaVan.Reflection
                 return "System.Math.E";
             if (CheckLiteralize(value, Math.PI))
                 return "System.Math.PI";
-            literal = value.ToString("R") + "D";
+            literal = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "D";
             return literal;
         }
         private static string Literalize(decimal value)

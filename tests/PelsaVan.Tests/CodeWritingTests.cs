@@ -123,6 +123,16 @@ namespace PelsaVan.Tests
             Assert.Equal("new System.DateTime(2020, 1, 2)", literal.Literalize(new DateTime(2020, 1, 2)));
             Assert.Equal("System.DayOfWeek.Monday", literal.Literalize(DayOfWeek.Monday));
             Assert.False(literal.IsLiteralizable(typeof(object)));
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal("1.5D", literal.Literalize(1.5));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 
