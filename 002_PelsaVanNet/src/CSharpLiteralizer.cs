@@ -128,7 +128,7 @@ namespace PelsaVan.Reflection
                 ?? LiteralizeToCSharpCode(cvalue, float.IsPositiveInfinity)
                 ?? LiteralizeToCSharpCode(cvalue, float.IsNegativeInfinity);
             if (literal != null) return literal;
-            literal = value.ToString("R") + "F";
+            literal = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "F";
             return literal;
         }
         private static string Literalize(double value)
