@@ -147,7 +147,7 @@ namespace PelsaVan.Reflection
         }
         private static string Literalize(decimal value)
         {
-            var literal = value + "M";
+            var literal = value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "M";
             return literal;
         }
         private void Literalize(Array array, int[] indexes, int rank, int lineRank, Func<Type, string> toTypeString, StringBuilder builder)

@@ -129,6 +129,7 @@ namespace PelsaVan.Tests
                 CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 Assert.Equal("1.5D", literal.Literalize(1.5));
                 Assert.Equal("1.5F", literal.Literalize(1.5f));
+                Assert.Equal("1.5M", literal.Literalize(1.5m));
             }
             finally
             {
