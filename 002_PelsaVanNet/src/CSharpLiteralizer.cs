@@ -439,10 +439,10 @@ namespace PelsaVan.Reflection
         public static bool IsBlockCode(string statement)
         {
             Checker.ArgumentNotNull(statement);
-            var headers = new[] { "{", "if", "for", "while", "do", "switch", "return" };
+            var headers = new[] { "{", "if", "for", "foreach", "while", "do", "switch", "return" };
             foreach (var header in headers)
             {
-                if (statement.StartsWith(header)) return true;
+                if (statement.StartsWith(header) && (header == "{" || statement.Length == header.Length || !char.IsLetterOrDigit(statement[header.Length]) && statement[header.Length] != '_')) return true;
             }
             return false;
         }

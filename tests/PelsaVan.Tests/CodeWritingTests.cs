@@ -185,6 +185,7 @@ namespace PelsaVan.Tests
             Assert.False(CSharpFunctionCompiler<int>.IsInputCode("a <= 1"));
             Assert.Equal("return (System.Collections.Generic.List<int>)(new List<int>());", CSharpFunctionCompiler<List<int>>.ToReturnCode(new[] { "new List<int>()" }));
             Assert.Equal("return default(int);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { " " }));
+            Assert.Equal("var format = 2;\r\nreturn (int)(format);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { "var format = 2;", "format" }));
         }
     }
 }
