@@ -450,7 +450,7 @@ namespace PelsaVan.Reflection
         {
             Checker.ArgumentNotNull(statement);
             var isAssignmentStatement = !IsBlockCode(statement)
-                                     && statement.ContainsMatch(@"[^=<>!]=[^=]");
+                                     && statement.ContainsMatch(@"[^=<>!]=[^=>]");
             return isAssignmentStatement;
         }
         public string CreateCode(string methodInnerCode, bool usingAllNameSpace = true)

@@ -183,6 +183,7 @@ namespace PelsaVan.Tests
             Assert.Equal("var a = 2;\r\nreturn (int)(a * 3);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { "var a = 2;", "a * 3" }));
             Assert.True(CSharpFunctionCompiler<int>.IsInputCode("a = 1"));
             Assert.False(CSharpFunctionCompiler<int>.IsInputCode("a <= 1"));
+            Assert.False(CSharpFunctionCompiler<int>.IsInputCode("new Func<int, int>(x => x + 1)(2)"));
             Assert.Equal("return (System.Collections.Generic.List<int>)(new List<int>());", CSharpFunctionCompiler<List<int>>.ToReturnCode(new[] { "new List<int>()" }));
             Assert.Equal("return default(int);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { " " }));
             Assert.Equal("var format = 2;\r\nreturn (int)(format);", CSharpFunctionCompiler<int>.ToReturnCode(new[] { "var format = 2;", "format" }));
