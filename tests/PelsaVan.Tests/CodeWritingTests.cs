@@ -107,6 +107,7 @@ namespace PelsaVan.Tests
         {
             Assert.Contains("CodeWritingSample operator & (", Write(b => b.Definition(ExpressionType.And, typeof(CodeWritingSample), p => { })));
             Assert.StartsWith("public static bool operator <", Write(b => b.Definition(ExpressionType.LessThan, typeof(CodeWritingSample), p => { })).Trim());
+            Assert.Contains("CodeWritingSample operator ++ (", Write(b => b.Definition(ExpressionType.PostIncrementAssign, typeof(CodeWritingSample), p => { })));
         }
 
         [Fact]

@@ -351,7 +351,9 @@ namespace PelsaVan.Reflection
         {
             Type @return;
             var parameters = this.GetMethodInfo( operatorType, defineType, out @return );
-            this.NextItem( options | MemberOptions.Static ).NextItem( @return ).NextItem( "operator" ).NextItem( operatorType, firstItem: true ).NextParenthesis( parameters.Select( ( para ) => ( Action )( () => this.DefinitionParameter( para ) ) ).ToArray() ).NextBlock( () => inner( parameters ) ).EndDefinition();
+            var symbol = operatorType == ExpressionType.Increment || operatorType == ExpressionType.PostIncrementAssign ? ExpressionType.PreIncrementAssign
+                : operatorType == ExpressionType.Decrement || operatorType == ExpressionType.PostDecrementAssign ? ExpressionType.PreDecrementAssign : operatorType;
+            this.NextItem( options | MemberOptions.Static ).NextItem( @return ).NextItem( "operator" ).NextItem( symbol, firstItem: true ).NextParenthesis( parameters.Select( ( para ) => ( Action )( () => this.DefinitionParameter( para ) ) ).ToArray() ).NextBlock( () => inner( parameters ) ).EndDefinition();
         }
         private ParameterInfo[] GetMethodInfo( ExpressionType operatorType, Type definitionType, out Type @return )
         {
