@@ -423,7 +423,7 @@ namespace PelsaVan.Reflection
         }
         public static MemberOptions OperationEditorOverride( MemberOptions original )
         {
-            if ( ( original & ( MemberOptions.Abstract | MemberOptions.Virtual ) ) != 0 )
+            if ( ( original & ( MemberOptions.Abstract | MemberOptions.Virtual | MemberOptions.Override ) ) != 0 )
             {
                 original &= ~MemberOptions.Abstract;
                 original &= ~MemberOptions.Virtual;
@@ -456,7 +456,8 @@ namespace PelsaVan.Reflection
                     ( method is MethodInfo ? MemberOptions.Method : 0 )
                     | ( method is ConstructorInfo ? MemberOptions.Constructor : 0 )
                     | ( method.IsAbstract ? MemberOptions.Abstract : 0 )
-                    | ( method.IsVirtual ? MemberOptions.Virtual : 0 )
+                    | ( method.IsVirtual && !method.IsAbstract && !method.IsFinal && !( method is MethodInfo && ( ( MethodInfo )method ).GetBaseDefinition().DeclaringType != method.DeclaringType ) ? MemberOptions.Virtual : 0 )
+                    | ( method is MethodInfo && ( ( MethodInfo )method ).GetBaseDefinition().DeclaringType != method.DeclaringType ? MemberOptions.Override | ( method.IsFinal ? MemberOptions.Sealed : 0 ) : 0 )
                     | ( method.IsStatic ? MemberOptions.Static : 0 )
                     | ( method.IsPublic ? MemberOptions.Public : 0 )
                     | ( method.IsPrivate ? MemberOptions.Private : 0 )
