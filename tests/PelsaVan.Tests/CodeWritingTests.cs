@@ -61,6 +61,7 @@ namespace PelsaVan.Tests
             var block = Expression.Block(new[] { i, j }, Expression.Assign(i, Expression.Constant(1)), i).ToFormulationText();
             Assert.Contains("int i;", block);
             Assert.Contains("int j;", block);
+            Assert.Contains("return i;", Expression.Lambda<Func<int>>(Expression.Block(new[] { i }, Expression.Assign(i, Expression.Constant(1)), i)).ToFormulationText());
             var end = Expression.Label("end");
             var doLoop = Expression.Block(new[] { i }, Expression.Assign(i, Expression.Constant(0)),
                 Expression.Loop(Expression.Block(Expression.PostIncrementAssign(i),

@@ -411,7 +411,10 @@ namespace PelsaVan.Linq.Expressions
 									this.Visit(param);
 								})).ToArray())
 					.NextItem(node.NodeType, true);
-				this.Visit(node.Body);
+				if (node.Body is BlockExpression)
+					this.VisitStatement(node.Body, node.ReturnType != typeof(void));
+				else
+					this.Visit(node.Body);
 			});
 			return node;
 		}
