@@ -214,6 +214,8 @@ namespace PelsaVan.Tests
             var setter = type.DefineProperty("P", typeof(int), setter: true).GetSetMethod();
             Assert.Equal(typeof(void), setter.ReturnType);
             Assert.Equal("value", Assert.Single(setter.GetParameters()).Name);
+            var box = ModuleInfo.DefineType("MyNs", "Box", null, System.Reflection.TypeAttributes.Public, new[] { ModuleInfo.DefineGenericParameter("T") }, typeof(object), Type.EmptyTypes);
+            Assert.False(box.MakeGenericType(typeof(int)).Equals(box.MakeGenericType(typeof(string))));
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace PelsaVan.Reflection
 				this.IsGenericType == o.IsGenericType &&
 				this.Assembly == o.Assembly &&
 				(this.IsGenericType ?
-					this.GetGenericArguments().Length == o.GetGenericArguments().Length :
+					this.GetGenericArguments().SequenceEqual(o.GetGenericArguments()) :
 					true);
 		}
 		public override Boolean Equals(Object o)
