@@ -216,6 +216,7 @@ namespace PelsaVan.Tests
             Assert.Equal("value", Assert.Single(setter.GetParameters()).Name);
             var box = ModuleInfo.DefineType("MyNs", "Box", null, System.Reflection.TypeAttributes.Public, new[] { ModuleInfo.DefineGenericParameter("T") }, typeof(object), Type.EmptyTypes);
             Assert.False(box.MakeGenericType(typeof(int)).Equals(box.MakeGenericType(typeof(string))));
+            Assert.Single(new HashSet<Type> { box.MakeGenericType(typeof(int)), box.MakeGenericType(typeof(int)) });
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace PelsaVan.Reflection
 		}
 		public override Int32 GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.Name.GetHashCode();
 		}
 		public override Type DeclaringType { get { return this._declaring_type; } }
 		public override String Namespace { get { return this._declaring_type != null ? this._declaring_type.Namespace : base.Namespace; } }
