@@ -217,6 +217,7 @@ namespace PelsaVan.Tests
             var box = ModuleInfo.DefineType("MyNs", "Box", null, System.Reflection.TypeAttributes.Public, new[] { ModuleInfo.DefineGenericParameter("T") }, typeof(object), Type.EmptyTypes);
             Assert.False(box.MakeGenericType(typeof(int)).Equals(box.MakeGenericType(typeof(string))));
             Assert.Single(new HashSet<Type> { box.MakeGenericType(typeof(int)), box.MakeGenericType(typeof(int)) });
+            Assert.Same(box, box.GetGenericTypeDefinition());
         }
 
         [Fact]

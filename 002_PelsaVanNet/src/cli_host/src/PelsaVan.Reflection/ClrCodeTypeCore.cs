@@ -184,7 +184,7 @@ namespace PelsaVan.Reflection
 		}
 		public sealed override Type GetGenericTypeDefinition()
 		{
-			Checker.StateTrue(this.IsGenericType && !this.IsGenericTypeDefinition, 1);
+			Checker.StateTrue(this.IsGenericType, 1);
 			return this._generic_type_definition;
 		}
 		public override Boolean IsGenericTypeDefinition{get { return this.IsGenericType && Object.ReferenceEquals(this, this._generic_type_definition); }}
