@@ -177,7 +177,7 @@ namespace PelsaVan.Reflection
 			}
 			return this._attributes;
 		}
-		public sealed override MemberTypes MemberType { get { return base.MemberType | (this.DeclaringType != null ? MemberTypes.NestedType : MemberTypes.TypeInfo); } }
+		public sealed override MemberTypes MemberType { get { return this.DeclaringType != null ? MemberTypes.NestedType : MemberTypes.TypeInfo; } }
 		public sealed override Type[] GetInterfaces()
 		{
 			return this._interfaces.ToArray();
