@@ -204,7 +204,7 @@ namespace PelsaVan.Reflection
       NextItemCore(starts, ItemType.Begin);
       if (innerWriting.Length > 0)
       {
-        innerWriting[0]();
+        innerWriting[0]?.Invoke();
         foreach (var action in innerWriting.Skip(1))
         {
           NextItem(separator);
