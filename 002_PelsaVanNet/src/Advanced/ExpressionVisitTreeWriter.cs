@@ -89,7 +89,7 @@ namespace PelsaVan.Linq.Expressions
     protected override SwitchCase VisitSwitchCase(SwitchCase node)
     {
       _writer.WriteLine(_header);
-      _writer.WriteLine(_header + node.GetType().ToTypeString() + " / " + node.TestValues);
+      _writer.WriteLine(_header + node.GetType().ToTypeString() + " / " + string.Join(", ", node.TestValues));
       var expression = Invoke(() => base.VisitSwitchCase(node));
       return expression;
     }
