@@ -170,7 +170,7 @@ namespace PelsaVan.Reflection
         private static bool CheckLiteralize(double value, double constValue)
         {
             var delta = value - constValue;
-            var toBeLiteralize = delta * delta < 1.0E-12;
+            var toBeLiteralize = delta == 0.0;
             return toBeLiteralize;
         }
         private static string LiteralizeToCSharpCode<T>(T value, Predicate<T> check)
