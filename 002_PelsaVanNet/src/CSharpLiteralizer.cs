@@ -347,7 +347,7 @@ namespace PelsaVan.Reflection
             {
                 writer = writer ?? System.Console.Out;
                 writer.Write(" ");
-                writer.Write(line);
+                writer.Write(line + 1);
                 writer.Write(" > ");
                 writer.WriteLine(codelines[line]);
             }
