@@ -497,7 +497,7 @@ namespace PelsaVan.Linq.Expressions
                     list = list.Select(GetTypeConverter(array_type).Visit).ToArray();
                     if (FaultToConvert)
                         return node;
-                    return Expression.NewArrayInit(array_type.ToArray(node.Type.GetArrayRank()), list);
+                    return Expression.NewArrayInit(array_type, list);
                 }
                 _missing = true;
                 return node;
