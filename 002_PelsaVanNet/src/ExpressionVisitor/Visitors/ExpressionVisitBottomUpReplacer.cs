@@ -544,6 +544,8 @@ namespace PelsaVan.Linq.Expressions
 
             if (!TypeEquals(value, node.SwitchValue))
                 return Expression.Switch(value, @default, cases);
+            if (node.Type != typeof(void) && !TypeEquals(@default, node.DefaultBody))
+                return Expression.Switch(value, @default, node.Comparison, cases);
             return node.Update(value, cases, @default);
         }
 
