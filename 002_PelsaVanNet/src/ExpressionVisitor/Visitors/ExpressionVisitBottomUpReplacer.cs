@@ -569,6 +569,8 @@ namespace PelsaVan.Linq.Expressions
                 handlers = handlers.Select(c => Expression.Catch(c.Variable, convertor.Visit(c.Body))).ToArray();
                 if (FaultToConvert)
                     return node;
+                if (node.Type != typeof(void))
+                    return Expression.MakeTry(commontype, body, final, fault, handlers);
             }
             return node.Update(body, handlers, final, fault);
         }
