@@ -566,7 +566,7 @@ namespace PelsaVan.Linq.Expressions
                 body = convertor.Visit(body);
                 fault = convertor.Visit(fault);
                 final = convertor.Visit(final);
-                handlers = handlers.Select(c => Expression.Catch(c.Variable, convertor.Visit(c.Body))).ToArray();
+                handlers = handlers.Select(c => c.Update(c.Variable, c.Filter, convertor.Visit(c.Body))).ToArray();
                 if (FaultToConvert)
                     return node;
                 if (node.Type != typeof(void))
