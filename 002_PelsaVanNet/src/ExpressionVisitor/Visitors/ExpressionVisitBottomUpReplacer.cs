@@ -140,7 +140,7 @@ namespace PelsaVan.Linq.Expressions
             if (Equals(target, node.Target))
                 return node;
             var expression = node.Value;
-            if (expression.Type != target.Type)
+            if (expression != null && expression.Type != target.Type)
             {
                 expression = GetTypeConverter(target.Type).Visit(expression);
             }
