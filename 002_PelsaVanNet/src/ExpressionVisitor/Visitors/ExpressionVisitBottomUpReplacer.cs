@@ -137,9 +137,9 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitGoto(GotoExpression node)
         {
             var target = VisitLabelTarget(node.Target);
-            if (Equals(target, node.Target))
-                return node;
-            var expression = node.Value;
+            var expression = Visit(node.Value);
+            if (Equals(target, node.Target) && TypeEquals(expression, node.Value))
+                return node.Update(target, expression);
             if (expression != null && expression.Type != target.Type)
             {
                 expression = GetTypeConverter(target.Type).Visit(expression);
