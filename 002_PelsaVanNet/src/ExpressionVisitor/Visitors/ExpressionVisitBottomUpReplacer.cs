@@ -440,7 +440,7 @@ namespace PelsaVan.Linq.Expressions
                     var di = DelegateInfo.FromDelegateType(ep.Type);
                     if (di != null && args.Length == di.Parameters.Count)
                     {
-                        args = node.Arguments.Zip(di.Parameters,
+                        args = args.Zip(di.Parameters,
                             (arg, param) => GetTypeConverter(param).Visit(arg)).ToArray();
                         if (!FaultToConvert)
                             return Expression.Invoke(ep, args);
