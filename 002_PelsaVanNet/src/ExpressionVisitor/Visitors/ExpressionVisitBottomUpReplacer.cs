@@ -393,9 +393,9 @@ namespace PelsaVan.Linq.Expressions
                 node.Arguments,
                 (property, instance, args) => Expression.MakeIndex(instance, property, args),
                 (instance, args) => node.Update(instance, args),
-                (instance, args) => node.NodeType != ExpressionType.ArrayIndex
+                (instance, args) => node.Indexer != null || !args.All(arg => arg.Type == typeof(int))
                                       ? null
-                                      : (Expression)Expression.ArrayIndex(instance, args)) ?? node;
+                                      : (Expression)Expression.ArrayAccess(instance, args)) ?? node;
 
         protected override Expression VisitMember(MemberExpression node)
             => VisitMemberTemplate<MemberInfo, MemberExpression>(node.Member,
