@@ -203,7 +203,7 @@ namespace PelsaVan.Linq.Expressions
 
             if (node.Indexer == null)
             {
-                if (node.NodeType != ExpressionType.ArrayIndex || !obj.Type.IsArray)
+                if (!obj.Type.IsArray)
                     return node;
 
                 var destinationType = Destination.MakeArrayType(obj.Type.GetArrayRank());
