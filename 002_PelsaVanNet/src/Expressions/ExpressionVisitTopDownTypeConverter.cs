@@ -206,7 +206,7 @@ namespace PelsaVan.Linq.Expressions
                 if (!obj.Type.IsArray)
                     return node;
 
-                var destinationType = Destination.MakeArrayType(obj.Type.GetArrayRank());
+                var destinationType = Destination.ToArray(obj.Type.GetArrayRank());
 
                 if (destinationType.GetArrayRank() != args.Length ||
                     !args.All(arg => arg.Type == typeof(Int32)))
