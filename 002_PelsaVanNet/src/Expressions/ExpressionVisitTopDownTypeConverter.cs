@@ -483,6 +483,9 @@ namespace PelsaVan.Linq.Expressions
                     body, finally_, handlers);
             }
 
+            if (Owner.FaultToConvert)
+                return node;
+
             return Expression.TryCatch(body, handlers);
         }
 
