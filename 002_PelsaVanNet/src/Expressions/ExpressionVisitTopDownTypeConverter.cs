@@ -519,13 +519,14 @@ namespace PelsaVan.Linq.Expressions
         protected override Expression VisitSwitch(SwitchExpression node)
         {
             var cases = node.Cases.Select(VisitSwitchCase).ToArray();
+            var defaultBody = Visit(node.DefaultBody);
 
             if (Owner.FaultToConvert)
                 return node;
 
             return Expression.Switch(
                 Destination, node.SwitchValue,
-                Visit(node.DefaultBody), node.Comparison, cases);
+                defaultBody, node.Comparison, cases);
         }
 
         protected override SwitchCase VisitSwitchCase(SwitchCase node)
