@@ -140,6 +140,16 @@ namespace PelsaVan.Tests
             Assert.Equal(0.0, Expression.Lambda<Func<int, double>>(Expression2.Convert(sine.Body, sine.Parameters[0], y), y).Compile()(0));
             Assert.Equal(new DateTime(2020, 1, 1), Expression.Lambda<Func<int, DateTime>>(Expression2.Convert(date.Body, date.Parameters[0], y), y).Compile()(2020));
             Assert.Equal("z => (z + y)", Expression2.Convert(adder.Body, adder.Parameters[0], y).ToString());
+            Expression<Func<int, int[]>> twice = x => new[] { x, x };
+            var w = Expression.Parameter(typeof(long), "w");
+            Assert.Equal(new long[] { 4, 4 }, Expression.Lambda<Func<long, long[]>>(Expression2.Convert(twice.Body, twice.Parameters[0], w), w).Compile()(4));
+            var z = Expression.Parameter(typeof(int), "z");
+            var v = Expression.Parameter(typeof(int), "v");
+            var call = Expression.Invoke(Expression.Lambda(Expression.Add(z, v), z), Expression.Condition(Expression.GreaterThan(v, Expression.Constant(0)), Expression.Constant(1), Expression.Constant(2)));
+            Assert.Equal(6L, Expression.Lambda<Func<long, long>>(Expression2.Convert(call, v, w), w).Compile()(5));
+            var ints = Expression.Parameter(typeof(int[]), "ints");
+            var longs = Expression.Parameter(typeof(long[]), "longs");
+            Assert.Equal(7L, Expression.Lambda<Func<long[], long>>(Expression2.Convert(Expression.ArrayAccess(ints, Expression.Constant(0)), ints, longs), longs).Compile()(new long[] { 7 }));
         }
 
         [Fact]
@@ -158,6 +168,20 @@ namespace PelsaVan.Tests
             var relabel = Task.Run(() => Expression2.Convert(body, end, finish));
             Assert.True(relabel.Wait(TimeSpan.FromSeconds(20)));
             Assert.Same(finish, ((LoopExpression)((BlockExpression)relabel.Result).Expressions[1]).BreakLabel);
+            var early = Expression.Label(typeof(int), "early");
+            var jump = Expression.Block(Expression.Return(early, n), Expression.Label(early, Expression.Constant(0)));
+            Assert.Equal(4, Expression.Lambda<Func<int, int>>(Expression2.Convert(jump, n, m), m).Compile()(4));
+            var skip = Expression.Label("skip");
+            var over = Expression.Label("over");
+            var skipping = (BlockExpression)Expression2.Convert(Expression.Block(Expression.Goto(skip), Expression.Label(skip)), skip, over);
+            Assert.Same(over, ((GotoExpression)skipping.Expressions[0]).Target);
+            var w = Expression.Parameter(typeof(long), "w");
+            var pick = Expression.Switch(Expression.Constant(1), Expression.Negate(n), Expression.SwitchCase(n, Expression.Constant(1)));
+            Assert.Equal(4L, Expression.Lambda<Func<long, long>>(Expression2.Convert(pick, n, w), w).Compile()(4));
+            var guarded = Expression.TryCatch(n, Expression.Catch(Expression.Parameter(typeof(Exception), "e"), Expression.Negate(n)));
+            Assert.Equal(4L, Expression.Lambda<Func<long, long>>(Expression2.Convert(guarded, n, w), w).Compile()(4));
+            var filtered = Expression.TryCatch(n, Expression.Catch(typeof(Exception), Expression.Negate(n), Expression.Constant(true)));
+            Assert.NotNull(((TryExpression)Expression2.Convert(filtered, n, w)).Handlers[0].Filter);
         }
 
         [Fact]
@@ -173,6 +197,13 @@ namespace PelsaVan.Tests
             Assert.Equal(10L, Expression.Lambda(choose.ConvertTo(typeof(long)), s).Compile().DynamicInvoke(1));
             var unconvertible = Expression.Constant(new ExpressionSample());
             Assert.Same(unconvertible, unconvertible.ConvertTo(typeof(int)));
+            var loose = Expression.Switch(typeof(void), s, unconvertible, null, Expression.SwitchCase(Expression.Constant(10), Expression.Constant(1)));
+            Assert.Same(loose, loose.ConvertTo(typeof(int)));
+            var tried = Expression.MakeTry(typeof(void), Expression.Constant(1), null, null, new[] { Expression.Catch(typeof(Exception), unconvertible) });
+            Assert.Same(tried, tried.ConvertTo(typeof(int)));
+            var grid = Expression.Parameter(typeof(int[,]), "grid");
+            var corner = Expression.Lambda<Func<int[,], int>>(Expression.ArrayAccess(grid, Expression.Constant(0), Expression.Constant(0)), grid);
+            Assert.Equal(7L, ((LambdaExpression)corner.ConvertTo(typeof(Func<long[,], long>))).Compile().DynamicInvoke(new long[,] { { 7 } }));
         }
 
         [Fact]
