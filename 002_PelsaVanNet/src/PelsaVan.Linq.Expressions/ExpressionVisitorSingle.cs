@@ -548,7 +548,7 @@ namespace PelsaVan.Linq.Expressions
                     case FundamentalFunction.Log:
                         return Expression2.Divide(dex, ex);
                     case FundamentalFunction.Sqrt:
-                        return Expression2.Multiply(Expression2.AsDivide(1, 2, ex), Expression2.Divide(dex, Expression2.Pow(ex, -1, 2)));
+                        return Expression2.Multiply(Expression2.AsDivide(1, 2, ex), Expression2.Divide(dex, Expression2.Pow(ex, 1, 2)));
                     case FundamentalFunction.Square:
                         return Expression2.Multiply(Expression2.Multiply(2, dex), ex);
                     case FundamentalFunction.Abs:
