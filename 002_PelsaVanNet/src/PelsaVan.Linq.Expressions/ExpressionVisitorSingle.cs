@@ -558,7 +558,7 @@ namespace PelsaVan.Linq.Expressions
                     case FundamentalFunction.Cos:
                         return Expression2.Multiply(Expression2.Negate(Expression2.Sin(ex)), dex);
                     case FundamentalFunction.Tan:
-                        return Expression2.Divide(Expression2.Multiply(-1, dex), Expression2.Pow(Expression2.Cos(ex), 2));
+                        return Expression2.Divide(dex, Expression2.Pow(Expression2.Cos(ex), 2));
                     case FundamentalFunction.Asin:
                         return Expression2.Divide(1, Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2));
                     case FundamentalFunction.Acos:
