@@ -560,11 +560,11 @@ namespace PelsaVan.Linq.Expressions
                     case FundamentalFunction.Tan:
                         return Expression2.Divide(dex, Expression2.Pow(Expression2.Cos(ex), 2));
                     case FundamentalFunction.Asin:
-                        return Expression2.Divide(1, Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2));
+                        return Expression2.Divide(dex, Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2));
                     case FundamentalFunction.Acos:
-                        return Expression2.Divide(-1, Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2));
+                        return Expression2.Divide(Expression2.Negate(dex), Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2));
                     case FundamentalFunction.Atan:
-                        return Expression2.Divide(1, Expression2.Subtract(1, Expression2.Multiply(ex, ex)));
+                        return Expression2.Divide(dex, Expression2.Add(1, Expression2.Multiply(ex, ex)));
                     case FundamentalFunction.Sinh:
                         return Expression2.Multiply(Expression2.Negate(Expression2.I(ex)), Expression2.Ln(Expression2.Add(Expression2.Multiply(Expression2.I(ex), ex), Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2))));
                     case FundamentalFunction.Cosh:
