@@ -566,11 +566,11 @@ namespace PelsaVan.Linq.Expressions
                     case FundamentalFunction.Atan:
                         return Expression2.Divide(dex, Expression2.Add(1, Expression2.Multiply(ex, ex)));
                     case FundamentalFunction.Sinh:
-                        return Expression2.Multiply(Expression2.Negate(Expression2.I(ex)), Expression2.Ln(Expression2.Add(Expression2.Multiply(Expression2.I(ex), ex), Expression2.Pow(Expression2.Subtract(1, Expression2.Multiply(ex, ex)), 1, 2))));
+                        return Expression2.Multiply(Expression.Call(OperationInfo.Method.Cosh(ex.Type), ex), dex);
                     case FundamentalFunction.Cosh:
-                        return Expression2.Multiply(Expression2.Negate(Expression2.I(ex)), Expression2.Ln(Expression2.Add(ex, Expression2.Pow(Expression2.Subtract(Expression2.Multiply(ex, ex), 1), 1, 2))));
+                        return Expression2.Multiply(Expression.Call(OperationInfo.Method.Sinh(ex.Type), ex), dex);
                     case FundamentalFunction.Tanh:
-                        return Expression2.Multiply(Expression2.Divide(Expression2.I(ex), 2), Expression2.Divide(Expression2.Add(Expression2.I(ex), ex), Expression2.Subtract(Expression2.I(ex), ex)));
+                        return Expression2.Multiply(Expression2.Subtract(1, Expression2.Multiply(original, original)), dex);
                     default:
                         return Expression2.Differentiated(original, _x);
                 }
