@@ -545,7 +545,7 @@ namespace PelsaVan.Linq.Expressions
                         return dex;
                     case FundamentalFunction.Exp:
                         return Expression2.Multiply(dex, original);
-                    case FundamentalFunction.Log:
+                    case FundamentalFunction.Ln:
                         return Expression2.Divide(dex, ex);
                     case FundamentalFunction.Sqrt:
                         return Expression2.Multiply(Expression2.AsDivide(1, 2, ex), Expression2.Divide(dex, Expression2.Pow(ex, 1, 2)));
