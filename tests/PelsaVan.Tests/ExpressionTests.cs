@@ -230,6 +230,9 @@ namespace PelsaVan.Tests
             Assert.Equal(3, typeof(string).GetProperty("Length").ToDelegate("abc").Get());
             var sample = new ExpressionSample();
             Assert.Equal("Int32!", ModuleInfo.InvokeInstanceMethod<string>(() => sample.Greet<object>(null), new[] { typeof(int) }, "!"));
+            var items = new List<int> { 1 };
+            Assert.Null(typeof(List<int>).GetMethod("Clear").ToDynamicDelegate<Func<List<int>, object>>()(items));
+            Assert.Empty(items);
         }
 
         [Fact]
