@@ -233,6 +233,9 @@ namespace PelsaVan.Tests
             var items = new List<int> { 1 };
             Assert.Null(typeof(List<int>).GetMethod("Clear").ToDynamicDelegate<Func<List<int>, object>>()(items));
             Assert.Empty(items);
+            items.Add(2);
+            Assert.Null(typeof(List<int>).GetMethod("Clear").ToDelegate<Func<object>>(items)());
+            Assert.Empty(items);
         }
 
         [Fact]

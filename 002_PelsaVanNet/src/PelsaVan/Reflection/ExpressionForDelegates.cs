@@ -105,7 +105,7 @@ namespace PelsaVan.Reflection
 
                 if (ReturnType(method) != returnInfo.Return)
                 {
-                    call = Expression.Convert(call, returnInfo.Return);
+                    call = ReturnType(method) == typeof(void) ? Expression.Block(call, Expression.Default(returnInfo.Return)) : Expression.Convert(call, returnInfo.Return);
                 }
 
                 return Expression.Lambda<TFunc>(call, funcParamsList).Compile();
