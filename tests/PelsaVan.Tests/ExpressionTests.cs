@@ -211,6 +211,18 @@ namespace PelsaVan.Tests
         {
             Assert.Equal(120, TypeInference.Recursive<Func<int, int>>(r => n => n <= 1 ? 1 : n * r(n - 1))(5));
             Assert.Equal(6, TypeInference.Recursive<Func<int, int, int>>(r => (n, acc) => n == 0 ? acc : r(n - 1, acc * n))(3, 1));
+            var rec = Expression.Parameter(typeof(Func<int, int, int>), "r");
+            var m = Expression.Parameter(typeof(int), "m");
+            var total = Expression.Parameter(typeof(int), "total");
+            var passes = new List<int>();
+            var guarded = Expression.TryFinally(
+                Expression.Condition(Expression.Equal(m, Expression.Constant(0)), total,
+                    Expression.Invoke(rec, Expression.Decrement(m), Expression.Multiply(total, m))),
+                Expression.Call(Expression.Constant(passes), "Add", null, m));
+            var definition = Expression.Lambda<Func<Func<int, int, int>, Expression<Func<int, int, int>>>>(
+                Expression.Quote(Expression.Lambda<Func<int, int, int>>(guarded, m, total)), rec);
+            Assert.Equal(6, TypeInference.Recursive(definition)(3, 1));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, passes);
         }
     }
 

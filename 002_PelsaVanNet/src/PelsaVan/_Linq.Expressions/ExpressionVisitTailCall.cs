@@ -155,6 +155,7 @@ namespace PelsaVan.Linq.Expressions
 
         protected override Expression VisitTry(TryExpression node)
         {
+            if (node.Finally != null || node.Fault != null) return node;
             var ret = node.Update(VisitToReturn(node.Body), node.Handlers.Select(@catch => @catch.Update(@catch.Variable, @catch.Filter, VisitToReturn(@catch.Body))), VisitToReturn(node.Finally), VisitToReturn(node.Fault));
             return ret;
         }
