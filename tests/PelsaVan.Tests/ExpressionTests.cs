@@ -65,6 +65,9 @@ namespace PelsaVan.Tests
             var left = ((BinaryExpression)e.ReplaceConst().Body).Left;
             Assert.Equal(5, Assert.IsType<ConstantExpression>(left).Value);
             Assert.Equal(ExpressionType.OnesComplement, ((Expression<Func<ExpressionSample, ExpressionSample>>)(s => ~s)).EditNodeType().Body.NodeType);
+            var queue = new Queue<string>(new[] { "a", "b" });
+            Assert.Equal("A", ModuleInfo.InvokeInstanceMethod<string>(() => queue.Dequeue().Trim().ToUpper(), Type.EmptyTypes));
+            Assert.Single(queue);
         }
 
         [Fact]
