@@ -20,7 +20,7 @@ namespace PelsaVan.Linq.Expressions
         public sealed override Expression Visit(Expression node)
         {
             var member = TypeInference.Cash(node.GetMember());
-            return TypeInference.Cash(member.IfNotNull(_checker, default(T))).IfNotNull(item => Find(node, item), base.Visit(node));
+            return TypeInference.Cash(member.IfNotNull(_checker, default(T))).IfNotNull(item => Find(node, item), () => base.Visit(node));
         }
         #endregion
     }
