@@ -60,6 +60,9 @@ namespace PelsaVan.Tests
             Assert.Single(PlusOne.Body.GetParameterList());
             Assert.False(Expression.Constant(3).ContainsFreeParameter());
             Assert.True(Expression2.Equals(Expression.Add(Expression.Constant(1), Expression.Constant(2)), Expression.Add(Expression.Constant(1), Expression.Constant(2))));
+            var day = Expression.Parameter(typeof(DateTime), "day");
+            Assert.True(Expression2.Equals(Expression.Property(day, "Year"), Expression.Property(day, "Year")));
+            Assert.False(Expression2.Equals(Expression.Property(day, "Year"), Expression.Property(day, "Month")));
             int a = 5;
             Expression<Func<int>> e = () => a.Const() + 1;
             var left = ((BinaryExpression)e.ReplaceConst().Body).Left;

@@ -1128,6 +1128,12 @@ namespace PelsaVan.Linq.Expressions
 
 						return dif_method_defined;
 					})
+				.Case<MemberExpression>(x_member =>
+					{
+						var y_member = (MemberExpression)y;
+
+						return CompareMethod(x_member.Member, y_member.Member);
+					})
 				.Result;
 
 			return result;
@@ -1136,7 +1142,7 @@ namespace PelsaVan.Linq.Expressions
 			#endregion
 		}
 
-		static int CompareMethod(MethodInfo x, MethodInfo y)
+		static int CompareMethod(MemberInfo x, MemberInfo y)
 		{
 			if (x == y)
 			{
