@@ -623,8 +623,6 @@ namespace PelsaVan.Linq.Expressions
 				case ExpressionType.Parameter:
 				case ExpressionType.Default:
 				case ExpressionType.RuntimeVariables:
-				case ExpressionType.IsTrue:
-				case ExpressionType.IsFalse:
 					return 0;
 
 				case ExpressionType.Negate:
@@ -638,6 +636,8 @@ namespace PelsaVan.Linq.Expressions
 				case ExpressionType.PostIncrementAssign:
 				case ExpressionType.PostDecrementAssign:
 				case ExpressionType.OnesComplement:
+				case ExpressionType.IsTrue:
+				case ExpressionType.IsFalse:
 					return 1;
 
 				case ExpressionType.Add:
