@@ -1646,7 +1646,7 @@ namespace PelsaVan.Linq.Expressions
 				//ln     assignLength
 				string indent = ' '.Repeat(assignLength);
 				writer.Write(text.Replace("\n", "\n" + indent));
-				assignLength = text.Length - text.LastIndexOf('\n');
+				assignLength += text.Length - text.LastIndexOf('\n') - 1;
 				if (writer == Console.Out)
 				{
 					assignLength = Math.Max(assignLength, Console.CursorLeft);
