@@ -1367,7 +1367,7 @@ namespace PelsaVan.Linq.Expressions
 
 			writer.NextReturns().NextItem(expression).EndStatement();
 
-			Console.WriteLine(code_writer.GetStringBuilder().ToString());
+			System.Diagnostics.Debug.WriteLine(code_writer.GetStringBuilder().ToString());
 
 
 			var func = compiler.CompiledValue(code_writer.GetStringBuilder().ToString(), usingAllNameSpace);
