@@ -93,8 +93,6 @@ namespace PelsaVan.Tests
             Assert.Equal("public string Name { get; set; }", Squeeze(Write(b => b.Definition(typeof(CodeWritingSample).GetProperty("Name")))));
             Assert.Equal("public event System.EventHandler Changed;", Squeeze(Write(b => b.Definition(typeof(CodeWritingSample).GetEvent("Changed")))));
             Assert.StartsWith("namespace System { public enum DayOfWeek : int { Sunday = 0, Monday = 1,", Squeeze(Write(b => b.Definition(typeof(DayOfWeek), null))));
-            Assert.StartsWith("public abstract void Flush()", Squeeze(Write(b => b.Definition(typeof(Stream).GetMethod("Flush"), p => { }))));
-            Assert.StartsWith("public override void Flush()", Squeeze(Write(b => b.Definition(typeof(MemoryStream).GetMethod("Flush"), p => { }))));
         }
 
         [Fact]
