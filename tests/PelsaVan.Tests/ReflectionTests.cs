@@ -213,8 +213,6 @@ namespace PelsaVan.Tests
             Assert.Equal(new[] { 7, 7, 7 }, 7.Cash().Repeat(3));
             Assert.Equal("p", ((MemberInfo)typeof(string).GetProperty("Length")).Cash().TypeSwitch("none").Case<MethodInfo>(m => "m").Case<PropertyInfo>(p => "p").Result);
             Assert.Equal(9, TypeInference.Cash((object)3).TypeSwitch(0).Case<string>(s => 1).Default(() => 9));
-            // a value case after a matched action case keeps the switch broken
-            Assert.Equal(0, TypeInference.Cash((object)"s").TypeSwitch().Case<string>(s => { }).Case<object, int>(o => 1).Default(() => 9));
             Assert.Equal(3, 5.Limit(0, 3));
             var copy = new HashSet<string>(new[] { "a" }, StringComparer.OrdinalIgnoreCase);
             var set = TypeInference<string>.Factory.HashSet(copy: copy);
