@@ -148,7 +148,7 @@ namespace PelsaVan.ComponentModel
         private static bool TrySeparate(string s, string separator, NumberFormat format, ref string real, ref string imaginary)
         {
             //指数の符号(「1E-20」など)では区切らない。
-            var indexes = Regex.Split(s, "(?<![eE])" + Regex.Escape(separator)).Indexed().Where(index => !string.IsNullOrWhiteSpace(index.Element)).ToArray();
+            var indexes = s.SplitByRegex("(?<![eE])" + Regex.Escape(separator)).Indexed().Where(index => !string.IsNullOrWhiteSpace(index.Element)).ToArray();
             if (indexes.Length == 2)
             {
                 //先頭の要素に「i」が含まれている場合は虚数が先とみなす。
