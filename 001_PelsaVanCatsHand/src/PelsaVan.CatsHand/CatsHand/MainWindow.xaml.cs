@@ -174,7 +174,7 @@ namespace PelsaVan.CatsHand
         private readonly ValueWatcher<bool> _setting = new ValueWatcher<bool>();
 
         private bool _click_left = true;
-        private bool _doule_click;
+        private bool _double_click;
 
 
         private readonly MainWindow.ImagePoint _cp;
@@ -334,7 +334,7 @@ namespace PelsaVan.CatsHand
                     Mfc.SendMouseClick(this._click_left, false);
                 }
                 this._up_point = MainWindow.__nan;
-                if (this._doule_click)
+                if (this._double_click)
                 {
                     this._timer_to_click2.Enabled = true;
                 }
@@ -365,15 +365,15 @@ namespace PelsaVan.CatsHand
         }
         private void VersionSetting()
         {
-            var form1 = Logo.Image.VersionView(null, true);
-            form1.TopMost = true;
-            form1.ShowInTaskbar = false;
-            this._version.SetSyncVisible(form1);
+            var versionForm = Logo.Image.VersionView(null, true);
+            versionForm.TopMost = true;
+            versionForm.ShowInTaskbar = false;
+            this._version.SetSyncVisible(versionForm);
 
-            var form2 = new SettingWindow(this);
-            form2.Topmost = true;
-            form2.ShowInTaskbar = false;
-            this._setting.SetSyncVisible(form2);
+            var settingWindow = new SettingWindow(this);
+            settingWindow.Topmost = true;
+            settingWindow.ShowInTaskbar = false;
+            this._setting.SetSyncVisible(settingWindow);
             this._setting.ValueChanged += () =>
             {
                 this._version.Value &= this._setting.Value;
@@ -482,7 +482,7 @@ namespace PelsaVan.CatsHand
             if (d.Visible)
             {
                 d.ImageIndex = 2;
-                this._doule_click = true;
+                this._double_click = true;
             }
             else
             {
@@ -490,7 +490,7 @@ namespace PelsaVan.CatsHand
                 this.MovePoints(d.Type);
                 d.Visible = true;
                 d.ImageIndex = 0;
-                this._doule_click = false;
+                this._double_click = false;
                 this.Update();
             }
         }
