@@ -214,7 +214,7 @@ namespace PelsaVan.CatsHand
                 case WindowsMessage.WM_MOUSEACTIVATE:
                     {
                         handled = true;
-                        return new IntPtr((long)(uint)(int)wm);
+                        return new IntPtr((int)wm);
                     }
             }
 
@@ -236,7 +236,6 @@ namespace PelsaVan.CatsHand
             else
                 this.CanvasMain_MouseSetting();
 
-            EventHandler f = null;
             {
                 var io = Files.SerialXml<StateSetting>();
                 var file = Files.InitializerFile(this.GetType().Name);
@@ -246,10 +245,7 @@ namespace PelsaVan.CatsHand
                         try { this._state = io.Load(file, null) ?? this._state; }
                         catch (Exception e) { Console.WriteLine(e.Message); }
 
-                    if (f == null)
-                        f = (_, __) => { io.Save(file, this._state); };
-
-                    this.Closed += f;
+                    this.Closed += (_, __) => { io.Save(file, this._state); };
                 }
             }
 
@@ -269,8 +265,7 @@ namespace PelsaVan.CatsHand
         public void VisualUpdate()
         {
             this.Opacity = this._state.Opacity;
-            var DownCount = this.DownCount;
-            double fr = DownCount <= 1 ? this._state.FingerSize * 2 : this._state.FingerSize;
+            double fr = this.DownCount <= 1 ? this._state.FingerSize * 2 : this._state.FingerSize;
             _cp.R = this._state.CursorSize;
             _fp.R = fr;
             foreach (var dip in this._dp.SelectValue()) dip.R = fr;
