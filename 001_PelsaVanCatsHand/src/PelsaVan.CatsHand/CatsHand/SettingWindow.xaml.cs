@@ -13,7 +13,7 @@ namespace PelsaVan.CatsHand
         readonly MainWindow _main;
 
         /// <summary>
-        /// デフォルトコストラクタ
+        /// デフォルトコンストラクタ
         /// </summary>
         public
         SettingWindow()
@@ -42,10 +42,10 @@ namespace PelsaVan.CatsHand
             _hand_size_value.Minimum = 50;
 
             _hand_dist_value.Maximum = 200;
-            _hand_dist_value.Minimum = 010;
+            _hand_dist_value.Minimum = 10;
 
             _cursor_dist_value.Maximum = 300;
-            _cursor_dist_value.Minimum = 010;
+            _cursor_dist_value.Minimum = 10;
 
             _opacity_value.Maximum = 1.00;
             _opacity_value.Minimum = 0.20;
