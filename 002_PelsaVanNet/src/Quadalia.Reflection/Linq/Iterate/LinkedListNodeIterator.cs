@@ -1,9 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace PelsaVan.Linq
 {
-	internal partial class LinkListNodeIterator<T> : NodeIterator<T>
+	internal class LinkListNodeIterator<T> : NodeIterator<T>
 	{
 		private readonly LinkedListNode<T> _start_node;
 		private LinkedListNode<T> _current_node;
@@ -16,6 +17,13 @@ namespace PelsaVan.Linq
 		public LinkListNodeIterator(LinkedListNode<T> startNode)
 			: this(startNode, 0)
 		{
+		}
+
+		private LinkListNodeIterator(LinkedListNode<T> node, int index)
+			: base(node != null ? index : Int32.MaxValue, node != null ? node.Value : default(T))
+		{
+			_start_node = node;
+			_current_node = node;
 		}
 
 		protected override NodeIterator<T> StartsAtCurrentCore(int currentIndex)

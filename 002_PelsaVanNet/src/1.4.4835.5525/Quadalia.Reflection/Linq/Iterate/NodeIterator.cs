@@ -61,7 +61,7 @@ namespace PelsaVan.Linq
 		}
 	}
 
-	internal partial class EnumerableNodeIterator<T> : NodeIterator<T>
+	internal class EnumerableNodeIterator<T> : NodeIterator<T>
 	{
 		private readonly IEnumerable<T> _base;
 		private IEnumerator<T> _enum;
@@ -74,6 +74,13 @@ namespace PelsaVan.Linq
 		private EnumerableNodeIterator(IEnumerable<T> @base, int index)
 			: this(@base, ToNext(@base.Skip(index).GetEnumerator()), index)
 		{
+		}
+
+		private EnumerableNodeIterator(IEnumerable<T> @base, IEnumerator<T> @enum, int index)
+			: base(@enum != null ? index : Int32.MaxValue, @enum != null ? @enum.Current : default(T))
+		{
+			_base = @base;
+			_enum = @enum;
 		}
 
 		private static IEnumerator<T> ToNext(IEnumerator<T> @enum)
