@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using PelsaVan.Reflection;
 using PelsaVan.Text;
-using PelsaVan.Reflection;
 using System.Reflection;
 
 
@@ -202,7 +201,7 @@ namespace PelsaVan.Linq.Expressions
 			{
 				if (result_express != FundamentalFunction.Undefined)
 				{
-					if (ToOprationClassType(result_express) != ToOprationClassType(ex_method))
+					if (ToOperationClassType(result_express) != ToOperationClassType(ex_method))
 					{
 						return FundamentalFunction.Undefined;
 					}
@@ -327,7 +326,7 @@ namespace PelsaVan.Linq.Expressions
 
 		public static FundamentalFunction ToFundamentalFunction(this MethodInfo operationMethod)
 		{
-			Predicate<FundamentalFunction> is_match = GetFuncIsMatchedFunction(ToOprationClassType(operationMethod));
+			Predicate<FundamentalFunction> is_match = GetFuncIsMatchedFunction(ToOperationClassType(operationMethod));
 			if (is_match == null)
 			{
 				return FundamentalFunction.Undefined;
@@ -773,7 +772,7 @@ namespace PelsaVan.Linq.Expressions
 		public static TExpression EditNodeType<TExpression>(this TExpression expression)
 			where TExpression : Expression
 		{
-			var edit = new ExpressionVisitNodeEditer().Visit(expression) as TExpression;
+			var edit = new ExpressionVisitNodeEditor().Visit(expression) as TExpression;
 
 			return edit;
 		}
@@ -796,7 +795,7 @@ namespace PelsaVan.Linq.Expressions
 		#region   
 
 
-		private static OperationClassType ToOprationClassType(this FundamentalFunction operation)
+		private static OperationClassType ToOperationClassType(this FundamentalFunction operation)
 		{
 			if (OperationInfoConverter.IsBinary(operation))
 			{
@@ -822,7 +821,7 @@ namespace PelsaVan.Linq.Expressions
 			return OperationClassType.Undefined;
 		}
 
-		private static OperationClassType ToOprationClassType(this MethodInfo operationMethod)
+		private static OperationClassType ToOperationClassType(this MethodInfo operationMethod)
 		{
 
 
@@ -1124,15 +1123,13 @@ namespace PelsaVan.Linq.Expressions
 					{
 						var y_method = (MethodCallExpression)y;
 
-						int dif_method_defined = CompareMethod(x_method.Method, y_method.Method);
-
-						return dif_method_defined;
+						return CompareMember(x_method.Method, y_method.Method);
 					})
 				.Case<MemberExpression>(x_member =>
 					{
 						var y_member = (MemberExpression)y;
 
-						return CompareMethod(x_member.Member, y_member.Member);
+						return CompareMember(x_member.Member, y_member.Member);
 					})
 				.Result;
 
@@ -1142,7 +1139,7 @@ namespace PelsaVan.Linq.Expressions
 			#endregion
 		}
 
-		static int CompareMethod(MemberInfo x, MemberInfo y)
+		static int CompareMember(MemberInfo x, MemberInfo y)
 		{
 			if (x == y)
 			{
@@ -1971,7 +1968,7 @@ namespace PelsaVan.Linq.Expressions
 
 
 			MethodInfo method = ModuleInfo.GetMethod((Expression<Func<object>>)(() => PelsaVan.Numerics.NumericCalculator.Differentiate<object, object>(null, null)));
-			return Expression.Call(method.ChangeGenerics(new[] { node.Type, x.Type }), node, (Expression)x);
+			return Expression.Call(method.ChangeGenerics(new[] { node.Type, x.Type }), node, x);
 		}
 
 		internal static Expression Differentiate(this Expression node, ParameterExpression x)

@@ -116,7 +116,7 @@ namespace PelsaVan.Linq.Expressions
             return base.Visit(node);
         }
 
-        #region VEBUR 步
+        #region override
 
         private ParameterExpression VisitParameterCore(ParameterExpression node)
         {
@@ -281,15 +281,15 @@ namespace PelsaVan.Linq.Expressions
             var function = node.ToFundamentalFunction();
             if (function.IsUnary() || node.Method == null)
             {
-                var opreand = Visit(node.Operand);
+                var operand = Visit(node.Operand);
                 if (!FaultToConvert)
-                    if (!TypeEquals(opreand, node.Operand))
+                    if (!TypeEquals(operand, node.Operand))
                     {
-                        var deleg = GetTypeConverter(opreand.Type).GetDelegate(function);
+                        var deleg = GetTypeConverter(operand.Type).GetDelegate(function);
                         if (deleg != null)
-                            return Expression.MakeUnary(node.NodeType, opreand, opreand.Type, deleg.GetPublicMethod());
+                            return Expression.MakeUnary(node.NodeType, operand, operand.Type, deleg.GetPublicMethod());
                     }
-                    else return node.Update(opreand);
+                    else return node.Update(operand);
             }
             else if (node.Method != null)
             {

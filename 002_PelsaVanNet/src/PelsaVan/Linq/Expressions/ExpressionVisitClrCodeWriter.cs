@@ -189,16 +189,16 @@ namespace PelsaVan.Linq.Expressions
 		{
 			if (check != null && check.Test.Type == typeof(bool))
 			{
-				var @if_true = check.IfTrue as GotoExpression;
-				var @if_false = check.IfFalse as GotoExpression;
+				var if_true = check.IfTrue as GotoExpression;
+				var if_false = check.IfFalse as GotoExpression;
 
-				if (@if_true != null && @if_true.Target == @break)
+				if (if_true != null && if_true.Target == @break)
 				{
 					breakTest = Expression.Not(check.Test);
 					nonBreak = check.IfFalse;
 					return true;
 				}
-				else if (@if_false != null && @if_false.Target == @break)
+				else if (if_false != null && if_false.Target == @break)
 				{
 					breakTest = check.Test;
 					nonBreak = check.IfTrue;
@@ -317,10 +317,10 @@ namespace PelsaVan.Linq.Expressions
 
 				_code.NextBlock(() =>
 				{
-					foreach (var var in node.Variables)
+					foreach (var variable in node.Variables)
 						_code
-							.NextItem(var.Type)
-							.NextItem(var.Name)
+							.NextItem(variable.Type)
+							.NextItem(variable.Name)
 							.EndStatement();
 
 					foreach (var expr in node.Expressions.Indexed())
@@ -597,7 +597,7 @@ namespace PelsaVan.Linq.Expressions
 					.NextParenthesis(() =>  {_code.NextItem(catch_block.Test); Visit(catch_block.Variable);})
 					.NextBlock(() => VisitStatement(catch_block.Body, returns));
 			}
-			VisitedFault(node.Fault, returns);
+			VisitFault(node.Fault, returns);
 
 			if (node.Finally != null)
 				_code.NextItem("finally")
@@ -618,7 +618,7 @@ namespace PelsaVan.Linq.Expressions
 			return node;
 		}
 
-		protected virtual void VisitedFault(Expression fault, bool expectsReturn)
+		protected virtual void VisitFault(Expression fault, bool expectsReturn)
 		{
 			if (fault != null)
 				_code.NextComment("fault").NextItem("catch")

@@ -32,7 +32,7 @@ namespace PelsaVan.Linq.Expressions
         readonly Expression _call_target;
         readonly ReadOnlyCollection<ParameterExpression> _parameters;
         readonly LabelTarget _return_label;
-        bool _convert_invokation = false;
+        bool _convert_invocation = false;
 
         private ExpressionVisitTailCall(LambdaExpression node, Expression callTarget)
         {
@@ -77,7 +77,7 @@ namespace PelsaVan.Linq.Expressions
         {
             ExpressionVisitTailCall visitor = new ExpressionVisitTailCall(node, callTarget);
             Expression body = visitor.Visit(node.Body);
-            if (visitor._convert_invokation == false) return node;
+            if (visitor._convert_invocation == false) return node;
 
             body = Expression.Loop(body, visitor._return_label);
             var lambda = Expression.Lambda(node.Type, body, name, true, node.Parameters);
@@ -98,14 +98,14 @@ namespace PelsaVan.Linq.Expressions
         {
             if (Equals(node.Expression, _call_target) == false) return node;
 
-            var exps = (from arg in node.Arguments.Select((arg, i) =>
+            var exps = (from assign in node.Arguments.Select((arg, i) =>
                         {
                             if (ReferenceEquals(arg, _parameters[i])) return null;
                             return Expression.Assign(_parameters[i], arg);
                         })
-                        where arg != null
-                        select arg).ToArray();
-            this._convert_invokation = true;
+                        where assign != null
+                        select assign).ToArray();
+            this._convert_invocation = true;
 
             switch (exps.Length)
             {

@@ -89,8 +89,7 @@ namespace PelsaVan.Linq.Expressions
             {
                 try
                 {
-                    var unaryExpression = Expression.Convert(node, Destination);
-                    return unaryExpression;
+                    return Expression.Convert(node, Destination);
                 }
                 catch (InvalidOperationException)
                 {

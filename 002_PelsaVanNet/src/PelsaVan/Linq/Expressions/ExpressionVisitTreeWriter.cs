@@ -37,8 +37,8 @@ namespace PelsaVan.Linq.Expressions
         try
         {
           var getter = Expression.Lambda(typeof(Func<object>).ChangeGenerics(node.Type), node);
-          var visitor = getter.Compile();
-          _writer.Write(visitor.DynamicInvoke().Cash().IfNotNull(v => v.ToString(), "null"));
+          var compiled = getter.Compile();
+          _writer.Write(compiled.DynamicInvoke().Cash().IfNotNull(v => v.ToString(), "null"));
         }
         catch (InvalidOperationException)
         {

@@ -3,17 +3,15 @@ using System.Linq.Expressions;
 
 namespace PelsaVan.Linq.Expressions
 {
-    class ExpressionVisitNodeEditer : ExpressionVisitor
+    class ExpressionVisitNodeEditor : ExpressionVisitor
     {
         protected override Expression VisitUnary(UnaryExpression node)
         {
             if (node.NodeType == ExpressionType.Not && node.Method != null && node.Method.Name.Contains(ExpressionType.OnesComplement.ToString()))
             {
-                var resultNode = Expression.OnesComplement(node.Operand, node.Method);
-                return resultNode;
+                return Expression.OnesComplement(node.Operand, node.Method);
             }
-            var oldResultNode = base.VisitUnary(node);
-            return oldResultNode;
+            return base.VisitUnary(node);
         }
     }
 }
