@@ -116,10 +116,10 @@ namespace PelsaVan.Linq {
 		}
 
 		private static int MinLength(this MatchingPatternTypes type) {
-			var options = 0; var types = (int)type;
+			var length = 0; var types = (int)type;
 			for (var i = 1; i <= 256; i <<= 1) {
-				if ((types & i) == i) { return options; }
-				options++;
+				if ((types & i) == i) { return length; }
+				length++;
 			}
 			return int.MaxValue;
 		}
@@ -128,10 +128,10 @@ namespace PelsaVan.Linq {
 			if ((type & MatchingPatternTypes.Repeat8OrMore) == MatchingPatternTypes.Repeat8OrMore) {
 				return int.MaxValue;
 			}
-			var options = 7; var types = (int)type;
+			var length = 7; var types = (int)type;
 			for (var i = 128; i > 0; i >>= 1) {
-				if ((types & i) == i) { return options; }
-				options--;
+				if ((types & i) == i) { return length; }
+				length--;
 			}
 			return int.MaxValue;
 		}
@@ -190,8 +190,7 @@ namespace PelsaVan.Linq {
 				// reset patterns pointer
 				if (!patternsItr.Reset() || items_itr.Index == int.MaxValue) break;
 
-				var start = items_itr;
-				start = start.StartsAtCurrent();
+				var start = items_itr.StartsAtCurrent();
 				PatternMatchingCore(addResult, result, 0, ref start, patternsItr, single_result);
 				if (!use_copy_items && result_queue.Count > 0) { items_itr = start; }
 				foreach (var item in result_queue) {

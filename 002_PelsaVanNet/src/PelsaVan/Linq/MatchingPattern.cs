@@ -16,7 +16,7 @@ namespace PelsaVan.Linq {
 		public virtual void SetStateMatched(bool matched, int patternInnerIndex) { }
 
 		public virtual PatternMatchingResult Check(int patternInnerIndex, int patternIndex, int itemIndex, T item) {
-			return (PatternMatchingResult)(CheckCore(patternInnerIndex, patternIndex, itemIndex, item) ? 2 : 0);
+			return CheckCore(patternInnerIndex, patternIndex, itemIndex, item) ? PatternMatchingResult.Match : PatternMatchingResult.MissMatch;
 		}
 
 		protected virtual bool CheckCore(int patternInnerIndex, int patternIndex, int itemIndex, T item) {

@@ -7,17 +7,17 @@ namespace PelsaVan.Linq {
 	/// <summary> (non element) a matching pattern data. </summary>
 	/// <typeparam name="T"> Generic type parameter. </typeparam>
 	internal class MatchingPatternData<T, TKey> : MatchingPatternRange<T>, IMatchingPatternData<T> {
-		readonly IEqualityComparer<T> _comaparer;
+		readonly IEqualityComparer<T> _comparer;
 		readonly Dictionary<TKey, List<T>> _data;
 		readonly TKey _key;
 		bool _first_time = true;
 
 		public MatchingPatternData(Predicate<T> itemChecker, Dictionary<TKey, List<T>> data, TKey key,
-			IEqualityComparer<T> comaparer, int minLength, int maxLength, bool greedMode)
+			IEqualityComparer<T> comparer, int minLength, int maxLength, bool greedMode)
 			: base(itemChecker, minLength, maxLength, greedMode) {
 			Checker.ArgumentNotNull(data);
-			Checker.ArgumentNotNull(comaparer);
-			_comaparer = comaparer; _data = data; _key = key;
+			Checker.ArgumentNotNull(comparer);
+			_comparer = comparer; _data = data; _key = key;
 		}
 
 		protected override bool CheckCore(int patternInnerIndex, int patternIndex,
@@ -28,7 +28,7 @@ namespace PelsaVan.Linq {
 				_data[_key].Count <= patternInnerIndex) {
 				return false;
 			} else {
-				return _comaparer.Equals(item, _data[_key][patternInnerIndex]);
+				return _comparer.Equals(item, _data[_key][patternInnerIndex]);
 			}
 		}
 

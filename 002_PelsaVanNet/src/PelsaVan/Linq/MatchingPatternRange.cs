@@ -20,9 +20,13 @@ namespace PelsaVan.Linq {
 		}
 
 		public override PatternMatchingResult Check(int patternInnerIndex, int patternIndex, int itemIndex, T item) {
-			return (PatternMatchingResult)(!CheckCore(patternInnerIndex, patternIndex, itemIndex, item)
-				? (_min == -1 && patternInnerIndex == 0 ? 1 : 0)
-				: (_min <= patternInnerIndex ? (_max < patternInnerIndex ? 0 : (_max == patternInnerIndex ? 2 : (_greed_mode ? 7 : 6))) : 4));
+			return !CheckCore(patternInnerIndex, patternIndex, itemIndex, item)
+				? (_min == -1 && patternInnerIndex == 0 ? PatternMatchingResult.Skip : PatternMatchingResult.MissMatch)
+				: (_min <= patternInnerIndex
+					? (_max < patternInnerIndex ? PatternMatchingResult.MissMatch
+						: (_max == patternInnerIndex ? PatternMatchingResult.Match
+							: (_greed_mode ? PatternMatchingResult.ContinueOrMatch : PatternMatchingResult.MatchOrContinue)))
+					: PatternMatchingResult.Continue);
 		}
 	}
 }
