@@ -20,17 +20,17 @@ namespace PelsaVan.Reflection
             var type = value.GetType();
             if (type.IsEnum)
             {
-                var TString = toTypeString(type) + ".";
-                var enumLiteral = TString + value.ToString().Replace(" ", "").Replace(",", " | " + TString);
+                var typePrefix = toTypeString(type) + ".";
+                var enumLiteral = typePrefix + value.ToString().Replace(" ", "").Replace(",", " | " + typePrefix);
                 return enumLiteral;
             }
-            var undering = Nullable.GetUnderlyingType(type);
-            if (undering != null)
+            var underlying = Nullable.GetUnderlyingType(type);
+            if (underlying != null)
             {
-                int? _null = null;
-                var hasValueMethod = ModuleInfo.GetMethod(() => _null.GetValueOrDefault())
-                            .ChangeGenerics(undering);
-                var literal = Literalize(hasValueMethod.Invoke(value, null), toTypeString);
+                int? nullable = null;
+                var getValueOrDefaultMethod = ModuleInfo.GetMethod(() => nullable.GetValueOrDefault())
+                            .ChangeGenerics(underlying);
+                var literal = Literalize(getValueOrDefaultMethod.Invoke(value, null), toTypeString);
                 return literal;
             }
             else if (type == typeof(decimal)) return Literalize((decimal)value);
@@ -122,11 +122,10 @@ namespace PelsaVan.Reflection
         }
         private static string Literalize(float value)
         {
-            var cvalue = (float)value;
             var literal =
-                    LiteralizeToCSharpCode(cvalue, float.IsNaN)
-                ?? LiteralizeToCSharpCode(cvalue, float.IsPositiveInfinity)
-                ?? LiteralizeToCSharpCode(cvalue, float.IsNegativeInfinity);
+                    LiteralizeToCSharpCode(value, float.IsNaN)
+                ?? LiteralizeToCSharpCode(value, float.IsPositiveInfinity)
+                ?? LiteralizeToCSharpCode(value, float.IsNegativeInfinity);
             if (literal != null) return literal;
             literal = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "F";
             return literal;

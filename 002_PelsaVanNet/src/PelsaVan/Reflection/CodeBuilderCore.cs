@@ -81,7 +81,7 @@ namespace PelsaVan.Reflection
 
     protected void WriteLine()
     {
-      if ((_skip_write_line = _skip_write_line - 1) >= 0)
+      if (--_skip_write_line >= 0)
       {
         return;
       }
@@ -89,8 +89,7 @@ namespace PelsaVan.Reflection
       _writer.WriteLine();
       _line_index++;
       OnWritingNextLine();
-      int indent;
-      for (indent = 0; indent < Indent; indent++)
+      for (var indent = 0; indent < Indent; indent++)
       {
         _writer.Write(IndentText);
       }
@@ -109,7 +108,7 @@ namespace PelsaVan.Reflection
 
     protected virtual void WriteSpace()
     {
-      if ((_skip_write_space = _skip_write_space - 1) >= 0)
+      if (--_skip_write_space >= 0)
       {
         return;
       }
