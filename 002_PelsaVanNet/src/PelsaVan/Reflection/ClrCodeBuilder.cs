@@ -259,15 +259,15 @@ namespace PelsaVan.Reflection
         {
             this.NextParenthesis( "<", ">", generics.Select( gene => ( Action )( () =>
                 {
-                    var @in = this.GetGenericAttributeText( gene.GenericParameterAttributes & GenericParameterAttributes.Covariant );
-                    if ( @in != null )
+                    var covariance = this.GetGenericAttributeText( gene.GenericParameterAttributes & GenericParameterAttributes.Covariant );
+                    if ( covariance != null )
                     {
-                        this.NextItem( @in );
+                        this.NextItem( covariance );
                     }
-                    var @out = this.GetGenericAttributeText( gene.GenericParameterAttributes & GenericParameterAttributes.Contravariant );
-                    if ( @out != null )
+                    var contravariance = this.GetGenericAttributeText( gene.GenericParameterAttributes & GenericParameterAttributes.Contravariant );
+                    if ( contravariance != null )
                     {
-                        this.NextItem( @out );
+                        this.NextItem( contravariance );
                     }
                     this.NextItem( gene.Name );
                 } ) ).ToArray() );
@@ -350,12 +350,12 @@ namespace PelsaVan.Reflection
         public virtual void Definition( ExpressionType operatorType, Type defineType, Action<ParameterInfo[]> inner, MemberOptions options = MemberOptions.Static | MemberOptions.Public )
         {
             Type @return;
-            var parameters = this.GetMethodInfo( operatorType, defineType, out @return );
+            var parameters = this.GetOperatorParameters( operatorType, defineType, out @return );
             var symbol = operatorType == ExpressionType.Increment || operatorType == ExpressionType.PostIncrementAssign ? ExpressionType.PreIncrementAssign
                 : operatorType == ExpressionType.Decrement || operatorType == ExpressionType.PostDecrementAssign ? ExpressionType.PreDecrementAssign : operatorType;
             this.NextItem( options | MemberOptions.Static ).NextItem( @return ).NextItem( "operator" ).NextItem( symbol, firstItem: true ).NextParenthesis( parameters.Select( ( para ) => ( Action )( () => this.DefinitionParameter( para ) ) ).ToArray() ).NextBlock( () => inner( parameters ) ).EndDefinition();
         }
-        private ParameterInfo[] GetMethodInfo( ExpressionType operatorType, Type definitionType, out Type @return )
+        private ParameterInfo[] GetOperatorParameters( ExpressionType operatorType, Type definitionType, out Type @return )
         {
             switch ( operatorType )
             {
@@ -391,7 +391,7 @@ namespace PelsaVan.Reflection
                 case ExpressionType.PowerAssign:
                 case ExpressionType.RightShiftAssign:
                     @return = definitionType;
-                    return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) } );
+                    return new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) };
                 case ExpressionType.AndAlso:
                 case ExpressionType.Equal:
                 case ExpressionType.GreaterThan:
@@ -402,7 +402,7 @@ namespace PelsaVan.Reflection
                 case ExpressionType.OrElse:
                 case ExpressionType.TypeEqual:
                     @return = typeof( Boolean );
-                    return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) } );
+                    return new ParameterInfo[] { definitionType.ToParameter( "left" ), definitionType.ToParameter( "right" ) };
                 case ExpressionType.Negate:
                 case ExpressionType.UnaryPlus:
                 case ExpressionType.NegateChecked:
@@ -415,7 +415,7 @@ namespace PelsaVan.Reflection
                 case ExpressionType.PostDecrementAssign:
                 case ExpressionType.OnesComplement:
                     @return = definitionType;
-                    return TypeInference.Array( new ParameterInfo[] { definitionType.ToParameter( "value" ) } );
+                    return new ParameterInfo[] { definitionType.ToParameter( "value" ) };
                 default:
                     @return = null;
                     return null;

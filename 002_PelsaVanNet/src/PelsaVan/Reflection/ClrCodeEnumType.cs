@@ -17,7 +17,7 @@ namespace PelsaVan.Reflection
         /// <summary>
         /// 是否标志枚举。
         /// </summary>
-        private readonly FlagsAttribute _is_flag;
+        private readonly FlagsAttribute _flags_attribute;
 
         /// <summary>
         /// 枚举值映射。
@@ -47,7 +47,7 @@ namespace PelsaVan.Reflection
             bool isFlag, IEnumerable<KeyValuePair<T, string>> values, Type owner)
             : base(name, @namespace, attributes | TypeAttributes.Sealed, typeof(Enum), null, null, owner)
         {
-            this._is_flag = isFlag ? new FlagsAttribute() : null;
+            this._flags_attribute = isFlag ? new FlagsAttribute() : null;
             this._values = (values ?? values.ToEmpty()).Where(pair => !string.IsNullOrWhiteSpace(pair.Value)).ToDictionary();
         }
 
@@ -59,7 +59,7 @@ namespace PelsaVan.Reflection
         /// <returns>属性对象数组。</returns>
         public override object[] GetCustomAttributes(bool inherit)
         {
-            var attributes = ((IEnumerable<object>)base.GetCustomAttributes(inherit)).ConcatItem((object)this._is_flag)
+            var attributes = ((IEnumerable<object>)base.GetCustomAttributes(inherit)).ConcatItem((object)this._flags_attribute)
                 .Where().ToArray();
             return attributes;
         }

@@ -35,7 +35,7 @@ namespace PelsaVan.Reflection
 				null,
 				type.ToParameter("value"));
 			DelegateInfo @delegate = DelegateInfo.FromDelegateType(type);
-			if (!(@delegate == null))
+			if (@delegate != null)
 			{
 				this._raise = this._owner.DefineMethod(
 					"On" + this._name,

@@ -28,7 +28,7 @@ namespace PelsaVan.Reflection
         /// <summary>
         /// 参数属性。
         /// </summary>
-        private readonly ParameterAttributes _atributes;
+        private readonly ParameterAttributes _attributes;
 
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace PelsaVan.Reflection
             this._type = type;
             this._name = name;
             this._default_value = defaultValue;
-            this._atributes = hasDefault ? ParameterAttributes.HasDefault : ParameterAttributes.None;
+            this._attributes = hasDefault ? ParameterAttributes.HasDefault : ParameterAttributes.None;
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace PelsaVan.Reflection
         /// </summary>
         public override ParameterAttributes Attributes
         {
-            get { return this._atributes; }
+            get { return this._attributes; }
         }
 
         /// <summary>

@@ -15,9 +15,9 @@ namespace PelsaVan.Reflection
 			TypeAttributes attributes,
 			Type @base,
 			IEnumerable<Type> @interface,
-			IEnumerable<Type> genaricParameters,
+			IEnumerable<Type> genericParameters,
 			Type owner)
-			: base(name, @namespace, attributes, @base, @interface, genaricParameters)
+			: base(name, @namespace, attributes, @base, @interface, genericParameters)
 		{
 			this._declaring_type = owner;
 		}

@@ -15,7 +15,7 @@ namespace PelsaVan.Reflection
 		private readonly TypeAttributes _attributes;
 		private Type _base_type;
 		private readonly Type[] _interfaces;
-		private readonly Type[] _genaric_arguments;
+		private readonly Type[] _generic_arguments;
 		private readonly Type _generic_type_definition;
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -39,16 +39,16 @@ namespace PelsaVan.Reflection
 				def._interfaces,
 				null,
 				def._generic_type_definition,
-				typeArguments.ZipKey(def._genaric_arguments).ToArray())
+				typeArguments.ZipKey(def._generic_arguments).ToArray())
 		{
 			Checker.ArgumentNotNull(def, 2);
 			Checker.ArgumentNotNull(typeArguments, 2);
 			Checker.ArgumentTrue(def.IsGenericType, 2);
 			Checker.ArgumentTrue(def.IsGenericTypeDefinition, 2);
-			Checker.ArgumentTrue(def._genaric_arguments.Length == typeArguments.Length, 2);
+			Checker.ArgumentTrue(def._generic_arguments.Length == typeArguments.Length, 2);
 			Checker.ArgumentTrue(
-				def._genaric_arguments
-					.Zip(typeArguments, (para, cand) => cand.IsMatchedGemerics(para))
+				def._generic_arguments
+					.Zip(typeArguments, (para, cand) => cand.IsMatchedGenerics(para))
 					.All(),
 				2);
 			if (this.IsValueType)
@@ -58,15 +58,15 @@ namespace PelsaVan.Reflection
 					2);
 			}
 		}
-		public ClrCodeTypeCore(String name, String @namespace, TypeAttributes attributes, Type @base, IEnumerable<Type> @interface, IEnumerable<Type> genaricParameters)
-			: this(name, @namespace, attributes, @base, @interface, genaricParameters, null, null)
+		public ClrCodeTypeCore(String name, String @namespace, TypeAttributes attributes, Type @base, IEnumerable<Type> @interface, IEnumerable<Type> genericParameters)
+			: this(name, @namespace, attributes, @base, @interface, genericParameters, null, null)
 		{
 		}
-		private ClrCodeTypeCore(String name, String @namespace, TypeAttributes attributes, Type @base, IEnumerable<Type> @interface, IEnumerable<Type> genaricParameters, Type genericTypeDefinition, IEnumerable<KeyValuePair<Type, Type>> genaricParamArgPairs)
+		private ClrCodeTypeCore(String name, String @namespace, TypeAttributes attributes, Type @base, IEnumerable<Type> @interface, IEnumerable<Type> genericParameters, Type genericTypeDefinition, IEnumerable<KeyValuePair<Type, Type>> genericParamArgPairs)
 		{
-			if (genaricParamArgPairs == null)
+			if (genericParamArgPairs == null)
 			{
-				genaricParamArgPairs = (from g in (genaricParameters ?? Type.EmptyTypes).Where() where g.IsGenericParameter select g)
+				genericParamArgPairs = (from g in (genericParameters ?? Type.EmptyTypes).Where() where g.IsGenericParameter select g)
 					.Distinct()
 					.ZipValue((gp, index) => ((Type)new ClrCodeGenericParameter(gp, index, this)))
 					.ToArray();
@@ -98,10 +98,10 @@ namespace PelsaVan.Reflection
 					.Distinct(inf => inf.IsUnknown() ? (Object)inf.ToString() : (Object)inf)
 					.ToArray();
 			this._generic_type_definition = genericTypeDefinition ?? this;
-			this._genaric_arguments = genaricParamArgPairs.SelectValue().ToArray();
-			foreach (var genericParameter in this._genaric_arguments.Select(arg => arg as ClrCodeGenericParameter).Where())
+			this._generic_arguments = genericParamArgPairs.SelectValue().ToArray();
+			foreach (var genericParameter in this._generic_arguments.Select(arg => arg as ClrCodeGenericParameter).Where())
 			{
-				genericParameter.ToGenericReplacedType(genaricParamArgPairs);
+				genericParameter.ToGenericReplacedType(genericParamArgPairs);
 			}
 			{
 				// 総称型定義にて定義されている型たち(型を持っていた場合に組み込みに使う)
@@ -113,8 +113,8 @@ namespace PelsaVan.Reflection
 						from pair in iArgs.Zip(iParams, (arg, param) => arg == param ? param : null)
 						select pair)
 					.Where();
-				genaricParamArgPairs = genaricParamArgPairs.Concat(paramDefinedTypes.ZipValue(from => (Type)this)).ToArray();
-				this.ToGenericReplacedType(genaricParamArgPairs);
+				genericParamArgPairs = genericParamArgPairs.Concat(paramDefinedTypes.ZipValue(from => (Type)this)).ToArray();
+				this.ToGenericReplacedType(genericParamArgPairs);
 			}
 		}
 		private void ToGenericReplacedType(IEnumerable<KeyValuePair<Type, Type>> paramArgPairs)
@@ -188,10 +188,10 @@ namespace PelsaVan.Reflection
 			return this._generic_type_definition;
 		}
 		public override Boolean IsGenericTypeDefinition{get { return this.IsGenericType && Object.ReferenceEquals(this, this._generic_type_definition); }}
-		public override Boolean IsGenericType{get { return this._genaric_arguments.Length > 0; }}
+		public override Boolean IsGenericType{get { return this._generic_arguments.Length > 0; }}
 		public sealed override Type[] GetGenericArguments()
 		{
-			return this._genaric_arguments.ToArray();
+			return this._generic_arguments.ToArray();
 		}
 	}
 }

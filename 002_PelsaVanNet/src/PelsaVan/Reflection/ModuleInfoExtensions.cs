@@ -222,33 +222,33 @@ namespace PelsaVan.Reflection
 		{
 			var entry_assembly = Assembly.GetEntryAssembly();
 			var core_assembly = Assembly.GetAssembly(typeof(object));
-			Func<Assembly, IEnumerable<Assembly>> ReferencedLord = asm => asm.GetReferencedAssemblies().Select(Assembly.Load);
+			Func<Assembly, IEnumerable<Assembly>> load_referenced = asm => asm.GetReferencedAssemblies().Select(Assembly.Load);
 
 			IEnumerable<Assembly> asm_all = __all_assembly;
 			if (asm_all == null) {
-				var asm_level1 = entry_assembly.Cash().Repeat(1).SelectMany(ReferencedLord);
-				asm_all = asm_level1.Concat(asm_level1.SelectMany(ReferencedLord)).Distinct();
+				var asm_level1 = entry_assembly.Cash().Repeat(1).SelectMany(load_referenced);
+				asm_all = asm_level1.Concat(asm_level1.SelectMany(load_referenced)).Distinct();
 			}
 			if ((assemblySet & CompilerOptions.AssemblyLevelInfinit) != 0) {
-				asm_all = asm_all.SelectAll(ReferencedLord);
+				asm_all = asm_all.SelectAll(load_referenced);
 			}
 			asm_all = asm_all.ToArray().OrderBy(asm => asm.FullName);
 			
-			var container_asms = asm_all.Where(asm => asm.IsSameGroup(typeof(object).Namespace)).Except(core_assembly).Where(asm => asm.GetCustomAttributes(true).All(att => att.GetType().FullName.Contains("System.Windows.Markup.XmlnsDefinitionAttribute") == false));
-			var container_asm_micro = asm_all.Where(asm => asm.IsSameGroup(typeof(CSharpCodeProvider).Namespace.ReplaceByRegexWithoutTags("\\..+", ""))).Except(container_asms).Except(core_assembly);
+			var container_system = asm_all.Where(asm => asm.IsSameGroup(typeof(object).Namespace)).Except(core_assembly).Where(asm => asm.GetCustomAttributes(true).All(att => att.GetType().FullName.Contains("System.Windows.Markup.XmlnsDefinitionAttribute") == false));
+			var container_microsoft = asm_all.Where(asm => asm.IsSameGroup(typeof(CSharpCodeProvider).Namespace.ReplaceByRegexWithoutTags("\\..+", ""))).Except(container_system).Except(core_assembly);
 			var container_pelsavan = asm_all.Where(asm => asm.IsSameGroup(typeof(Assert).Namespace)).Except(entry_assembly);
 
-			var container_other = asm_all.Except(container_asms).Except(container_asm_micro).Except(container_pelsavan).Except(entry_assembly).Except(core_assembly);
+			var container_other = asm_all.Except(container_system).Except(container_microsoft).Except(container_pelsavan).Except(entry_assembly).Except(core_assembly);
 			var assemblys = Enumerable.Empty<Assembly>();
 
 			if ((assemblySet & CompilerOptions.AssemblyCoreLib) != 0) {
 				assemblys = assemblys.ConcatItem(core_assembly);
 			}
 			if ((assemblySet & CompilerOptions.AssemblySystem) != 0) {
-				assemblys = assemblys.Concat(container_asms);
+				assemblys = assemblys.Concat(container_system);
 			}
 			if ((assemblySet & CompilerOptions.AssemblyMicrosoft) != 0) {
-				assemblys = assemblys.Concat(container_asm_micro);
+				assemblys = assemblys.Concat(container_microsoft);
 			}
 			if ((assemblySet & CompilerOptions.AssemblyPelsaVan) != 0) {
 				assemblys = assemblys.Concat(container_pelsavan);
@@ -277,11 +277,11 @@ namespace PelsaVan.Reflection
 		{
 			Checker.NotNull(parameters);
 			
-			parameters.GenerateExecutable = !((options & CompilerOptions.Executable) == 0);
-			parameters.GenerateInMemory   = !((options & CompilerOptions.InMemory  ) == 0);
-			parameters.IncludeDebugInformation = !((options & CompilerOptions.IncludeDebugInformation) == 0);
-			parameters.TreatWarningsAsErrors   = !((options & CompilerOptions.TreatWarningsAsErrors  ) == 0);
-			parameters.WarningLevel = ((int)options & 7) >= 4 ? (int)options & 7 : 4;
+			parameters.GenerateExecutable = (options & CompilerOptions.Executable) != 0;
+			parameters.GenerateInMemory   = (options & CompilerOptions.InMemory  ) != 0;
+			parameters.IncludeDebugInformation = (options & CompilerOptions.IncludeDebugInformation) != 0;
+			parameters.TreatWarningsAsErrors   = (options & CompilerOptions.TreatWarningsAsErrors  ) != 0;
+			parameters.WarningLevel = ((int)options & (int)CompilerOptions.WarningLevelCheck) >= 4 ? (int)options & (int)CompilerOptions.WarningLevelCheck : 4;
 
 			var assemblySet = options & ~CompilerOptions.AssemblyLevelInfinit;
 			var assemblies = assemblySet.GetAssemblies();
@@ -327,7 +327,7 @@ namespace PelsaVan.Reflection
 						var code = sr.ReadLine();
 						while (code != null) {
 							line_count++;
-							if (!(line_count <= 8)) {
+							if (line_count > 8) {
 								result = result.ConcatItem("    " + cur_line + " >" + code + "  ...");
 								break;
 							}
@@ -360,21 +360,21 @@ namespace PelsaVan.Reflection
 			foreach (var method in type.GetMethods().Where(method => method.Name == name)) {
 				var parameters = method.GetParameters();
 				if (parameters.Length == paramTypes.Length) {
-					var methodGenefics = method.GetGenericArguments();
-					var TgenericTypes = methodGenefics.ToArray();
+					var methodGenerics = method.GetGenericArguments();
+					var genericTypes = methodGenerics.ToArray();
 					bool flag = true;
 
 					for (int i = 0; i < parameters.Length; i++) {
-						if (!(TgenericTypes.SetGenericType(methodGenefics, parameters[i].ParameterType, paramTypes[i]))) {
+						if (!(genericTypes.SetGenericType(methodGenerics, parameters[i].ParameterType, paramTypes[i]))) {
 							flag = false;
 							break;
 						}
 					}
-					if (!(TgenericTypes.SetGenericType(methodGenefics, method.ReturnType, returnType))) {
+					if (!(genericTypes.SetGenericType(methodGenerics, method.ReturnType, returnType))) {
 						flag = false;
 					}
 					if (flag) {
-						var result = method.IsGenericMethod ? method.MakeGenericMethod(TgenericTypes) : method;
+						var result = method.IsGenericMethod ? method.MakeGenericMethod(genericTypes) : method;
 						return result;
 					}
 				}
@@ -395,7 +395,7 @@ namespace PelsaVan.Reflection
 				int pos = Array.IndexOf(gTypeOrigine, origineType);
 				if (pos >= 0) {
 					if (gTypeOrigine[pos] == gTypeList[pos]) {
-						if (!(destType.IsMatchedGemerics(gTypeList[pos]))) {
+						if (!(destType.IsMatchedGenerics(gTypeList[pos]))) {
 							return false;
 						}
 						gTypeList[pos] = destType;
@@ -406,11 +406,11 @@ namespace PelsaVan.Reflection
 				return true;
 			}
 			if (origineType.IsGenericType && destType.IsGenericType && origineType.GetGenericTypeDefinition() == destType.GetGenericTypeDefinition()) {
-				var oginGenefics = origineType.GetGenericArguments();
-				var destGenefics = destType.GetGenericArguments();
+				var originGenerics = origineType.GetGenericArguments();
+				var destGenerics = destType.GetGenericArguments();
 
-				for (int i = 0; i < destGenefics.Length; i++) {
-					if (!(gTypeList.SetGenericType(gTypeOrigine, oginGenefics[i], destGenefics[i]))) {
+				for (int i = 0; i < destGenerics.Length; i++) {
+					if (!(gTypeList.SetGenericType(gTypeOrigine, originGenerics[i], destGenerics[i]))) {
 						return false;
 					}
 				}
@@ -434,13 +434,13 @@ namespace PelsaVan.Reflection
 				return innerType.Length == 0 ? sample : null;
 			}
 			sample = sample.ToGenericTypeDefinition();
-			var orgin = sample.GetGenericArguments();
-			if (orgin.Length != innerType.Length) {
+			var origin = sample.GetGenericArguments();
+			if (origin.Length != innerType.Length) {
 				return null;
 			}
 			for (int i = 0; i < innerType.Length; i++) {
-				innerType[i] = innerType[i] ?? orgin[i];
-				if (!(innerType[i].IsMatchedGemerics(orgin[i]))) {
+				innerType[i] = innerType[i] ?? origin[i];
+				if (!(innerType[i].IsMatchedGenerics(origin[i]))) {
 					return null;
 				}
 			}
@@ -458,37 +458,37 @@ namespace PelsaVan.Reflection
 		/// <summary>
 		/// 指定の型が指定のジェネリクスパラメータに適当か判定します。
 		/// </summary>
-		/// <param name="candicate">型</param>
+		/// <param name="candidate">型</param>
 		/// <param name="genericParameter">ジェネリクスパラメータ</param>
 		/// <returns>適当であればtrue</returns>
-		internal static bool IsMatchedGemerics(this Type candicate, Type genericParameter)
+		internal static bool IsMatchedGenerics(this Type candidate, Type genericParameter)
 		{
 			if (genericParameter.GenericParameterAttributes.HasFlag(GenericParameterAttributes.DefaultConstructorConstraint)) {
-				if (!candicate.HasDefaultConstructor() && !candicate.IsValueType) {
+				if (!candidate.HasDefaultConstructor() && !candidate.IsValueType) {
 					return false;
 				}
 			}
 			if (genericParameter.GenericParameterAttributes.HasFlag(GenericParameterAttributes.ReferenceTypeConstraint)) {
-				if (!candicate.IsClass && !candicate.IsInterface) {
+				if (!candidate.IsClass && !candidate.IsInterface) {
 					return false;
 				}
 			}
 			if (genericParameter.GenericParameterAttributes.HasFlag(GenericParameterAttributes.NotNullableValueTypeConstraint)) {
-				if (!candicate.IsValueType) {
+				if (!candidate.IsValueType) {
 					return false;
 				}
 			}
-			var constraints = genericParameter.GetGenericParameterConstraints().Where(constraint => Inherits(candicate, constraint) == false).ToArray();
+			var constraints = genericParameter.GetGenericParameterConstraints().Where(constraint => Inherits(candidate, constraint) == false).ToArray();
 			if (constraints.Length > 0) {
-				var inherit_case = InheritTypes(candicate).Where(t => t.IsGenericType).Distinct().ToArray();
+				var inherit_case = InheritTypes(candidate).Where(t => t.IsGenericType).Distinct().ToArray();
 				foreach (var constraint in constraints) {
 					if (constraint.IsGenericType == false) {
 						return false;
 					}
 					var g_args = constraint.GetGenericArguments();
 					var g_def = constraint.ToGenericTypeDefinition();
-					if (inherit_case.Where(candicate_inherit => candicate_inherit.ToGenericTypeDefinition() == g_def).Select(candicate_inherit => candicate_inherit.GetGenericArguments())
-						.Any(c_args => c_args.Zip(g_args, (c_arg, g_arg) => c_arg == candicate && g_arg == genericParameter || c_arg.IsMatchedGemerics(g_arg)).All()) == false) {
+					if (inherit_case.Where(candidate_inherit => candidate_inherit.ToGenericTypeDefinition() == g_def).Select(candidate_inherit => candidate_inherit.GetGenericArguments())
+						.Any(c_args => c_args.Zip(g_args, (c_arg, g_arg) => c_arg == candidate && g_arg == genericParameter || c_arg.IsMatchedGenerics(g_arg)).All()) == false) {
 						return false;
 					}
 				}
@@ -513,13 +513,13 @@ namespace PelsaVan.Reflection
 			if (!sample.IsGenericMethod) {
 				return innerType.Length == 0 ? sample : null;
 			}
-			var orgin = sample.GetGenericArguments();
-			if (orgin.Length != innerType.Length) {
+			var origin = sample.GetGenericArguments();
+			if (origin.Length != innerType.Length) {
 				return null;
 			}
 			for (int i = 0; i < innerType.Length; i++) {
-				innerType[i] = innerType[i] ?? orgin[i];
-				if (!(innerType[i].IsMatchedGemerics(orgin[i]))) {
+				innerType[i] = innerType[i] ?? origin[i];
+				if (!(innerType[i].IsMatchedGenerics(origin[i]))) {
 					return null;
 				}
 			}
@@ -892,7 +892,7 @@ namespace PelsaVan.Reflection
 					.FirstOrDefault();
 				return matched;
 			}
-			if (!generics.ContainsKey(origine) || !destinate.IsMatchedGemerics(origine)) {
+			if (!generics.ContainsKey(origine) || !destinate.IsMatchedGenerics(origine)) {
 				return null;
 			}
 			if (generics[origine] != null) {
@@ -1218,13 +1218,13 @@ namespace PelsaVan.Reflection
 
 		internal static IEnumerable<Type> GetDefinedImplicit(this Type type)
 		{
-			var result = type.GetMethods(~BindingFlags.DeclaredOnly).Where(from => from.IsSpecialName && from.Name == __implicit_name && from.ReturnType == type).Select(method => method.GetParameters()).Where(args => args.Length == 1).Select(args => args[0].ParameterType);
+			var result = type.GetMethods(~BindingFlags.DeclaredOnly).Where(method => method.IsSpecialName && method.Name == __implicit_name && method.ReturnType == type).Select(method => method.GetParameters()).Where(args => args.Length == 1).Select(args => args[0].ParameterType);
 			return result;
 		}
 
 		internal static IEnumerable<Type> GetDefinedExplicit(this Type type)
 		{
-			var result = type.GetMethods(~BindingFlags.DeclaredOnly).Where(from => from.IsSpecialName && from.Name == __explicit_name)
+			var result = type.GetMethods(~BindingFlags.DeclaredOnly).Where(method => method.IsSpecialName && method.Name == __explicit_name)
 				.Select(method => method.GetParameters().Cash().WithValue(method.ReturnType))
 				.Where(pair => pair.Key.Length == 1 && pair.Key[0].ParameterType == type).SelectValue();
 			return result;
@@ -1310,16 +1310,16 @@ namespace PelsaVan.Reflection
 		{
 			Checker.NotNull(superType);
 			
-			var types_in_asm = Assembly.GetAssembly(superType);
+			var super_assembly = Assembly.GetAssembly(superType);
 			var container_target = CompilerOptions.AssemblyEntry | CompilerOptions.AssemblyOther;
-			if (types_in_asm.IsSameGroup(typeof(object).Namespace)) {
+			if (super_assembly.IsSameGroup(typeof(object).Namespace)) {
 				container_target |= CompilerOptions.AssemblySystem;
 			}
-			if (types_in_asm.IsSameGroup(typeof(Assert).Namespace)) {
+			if (super_assembly.IsSameGroup(typeof(Assert).Namespace)) {
 				container_target |= CompilerOptions.AssemblyPelsaVan;
 			}
 
-			var asm_list = container_target.GetAssemblies().Except(types_in_asm).ConcatInFirst(types_in_asm);
+			var asm_list = container_target.GetAssemblies().Except(super_assembly).ConcatInFirst(super_assembly);
 			var sub_types = asm_list.SelectMany(asm => asm.GetExportedTypes()).Where(type => type.IsPublicAccessLevel());
 			if (predicate != null) {
 				sub_types = sub_types.Where(predicate);
@@ -1720,8 +1720,8 @@ namespace PelsaVan.Reflection
 		/// <returns>メソッドの列挙</returns>
 		public static IEnumerable<MethodInfo> GetMethods(this PropertyInfo prop)
 		{
-			var asMethod = new Func<MethodInfo>[] { prop.GetGetMethod, prop.GetSetMethod };
-			var result = asMethod.Select(func => func()).Where(m => m != null);
+			var accessors = new Func<MethodInfo>[] { prop.GetGetMethod, prop.GetSetMethod };
+			var result = accessors.Select(func => func()).Where(m => m != null);
 			return result;
 		}
 
@@ -1732,8 +1732,8 @@ namespace PelsaVan.Reflection
 		/// <returns>メソッドの列挙</returns>
 		public static IEnumerable<MethodInfo> GetMethods(this EventInfo @event)
 		{
-			var asMethod = new Func<MethodInfo>[] { @event.GetAddMethod, @event.GetRemoveMethod, @event.GetRaiseMethod };
-			var result = asMethod.Select(func => func()).Where(m => m != null);
+			var accessors = new Func<MethodInfo>[] { @event.GetAddMethod, @event.GetRemoveMethod, @event.GetRaiseMethod };
+			var result = accessors.Select(func => func()).Where(m => m != null);
 			return result;
 		}
 		#endregion
