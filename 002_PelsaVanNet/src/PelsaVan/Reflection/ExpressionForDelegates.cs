@@ -40,12 +40,12 @@ namespace PelsaVan.Reflection
             Checker.ArgumentTrue(method.IsStatic == false, 1);
             try
             {
-                DelegateInfo returnInfo = DelegateInfo.FromDelegateType(typeof(TFunc));
-                Checker.ArgumentTrue(returnInfo != null, 1);
-                Checker.ArgumentTrue(returnInfo.Parameters.Count > 0, 1);
+                DelegateInfo delegateInfo = DelegateInfo.FromDelegateType(typeof(TFunc));
+                Checker.ArgumentTrue(delegateInfo != null, 1);
+                Checker.ArgumentTrue(delegateInfo.Parameters.Count > 0, 1);
 
-                ParameterExpression first = Expression.Parameter(returnInfo.Parameters[0]);
-                ParameterExpression[] funcParamsList = returnInfo.Parameters.Skip(1).Select(Expression.Parameter).ToArray();
+                ParameterExpression first = Expression.Parameter(delegateInfo.Parameters[0]);
+                ParameterExpression[] funcParamsList = delegateInfo.Parameters.Skip(1).Select(Expression.Parameter).ToArray();
                 Expression instance = first;
                 if (method.DeclaringType != null && method.DeclaringType != first.Type)
                 {
@@ -54,9 +54,9 @@ namespace PelsaVan.Reflection
                 var methodParamsList = MethodParameterList(method, funcParamsList, assignValues);
                 Expression call = Expression.Call(instance, method, methodParamsList);
 
-                if (ReturnType(method) != returnInfo.Return)
+                if (ReturnType(method) != delegateInfo.Return)
                 {
-                    call = ReturnType(method) == typeof(void) ? Expression.Block(call, Expression.Default(returnInfo.Return)) : Expression.Convert(call, returnInfo.Return);
+                    call = ReturnType(method) == typeof(void) ? Expression.Block(call, Expression.Default(delegateInfo.Return)) : Expression.Convert(call, delegateInfo.Return);
                 }
 
                 return Expression.Lambda<TFunc>(call, funcParamsList.ConcatInFirst(first)).Compile();
@@ -87,9 +87,9 @@ namespace PelsaVan.Reflection
                     return dele;
                 }
 
-                DelegateInfo returnInfo = DelegateInfo.FromDelegateType(typeof(TFunc));
+                DelegateInfo delegateInfo = DelegateInfo.FromDelegateType(typeof(TFunc));
 
-                ParameterExpression[] funcParamsList = returnInfo.Parameters.Select(Expression.Parameter).ToArray();
+                ParameterExpression[] funcParamsList = delegateInfo.Parameters.Select(Expression.Parameter).ToArray();
                 var methodParamsList = MethodParameterList(method, funcParamsList, assignValues).ToArrayCast<Expression>();
 
                 Expression call;
@@ -103,9 +103,9 @@ namespace PelsaVan.Reflection
                     call = Expression.Call(instance, method, methodParamsList);
                 }
 
-                if (ReturnType(method) != returnInfo.Return)
+                if (ReturnType(method) != delegateInfo.Return)
                 {
-                    call = ReturnType(method) == typeof(void) ? Expression.Block(call, Expression.Default(returnInfo.Return)) : Expression.Convert(call, returnInfo.Return);
+                    call = ReturnType(method) == typeof(void) ? Expression.Block(call, Expression.Default(delegateInfo.Return)) : Expression.Convert(call, delegateInfo.Return);
                 }
 
                 return Expression.Lambda<TFunc>(call, funcParamsList).Compile();
@@ -332,7 +332,7 @@ namespace PelsaVan.Reflection
                 BinaryExpression bexp = Expression.MakeBinary(operation, x, y);
                 if (bexp == null) return null;
 
-                var dele = Expression.Lambda<Func<TX, TY, TResult>>(bexp, operation.ToString(), new[] { x, y }.ToArray()).Compile();
+                var dele = Expression.Lambda<Func<TX, TY, TResult>>(bexp, operation.ToString(), new[] { x, y }).Compile();
                 return dele;
             }
             catch (Exception)
@@ -475,8 +475,7 @@ namespace PelsaVan.Reflection
             Checker.ArgumentNotNull(name, 1);
             Checker.ArgumentTrue(typeof(TFunc).IsSubclassOf(typeof(Delegate)), 1);
 
-            var types = typeof(TFunc);
-            var tTypes = types.GetGenericArguments();
+            var tTypes = typeof(TFunc).GetGenericArguments();
             var returnType = tTypes[tTypes.Length - 1];
             tTypes[tTypes.Length - 1] = null;
 
@@ -491,17 +490,17 @@ namespace PelsaVan.Reflection
             paramTypes = paramTypes.Where().ToArray();
             returnType = returnType ?? typeof(void);
 
-            MethodInfo func = type.GetMethod(name, paramTypes);
-            bool isMatch = func != null && func.IsStatic == true && func.ReturnType == returnType &&
-                func.GetParameters().Select(p => p.ParameterType).SequenceEqual(paramTypes);
+            MethodInfo method = type.GetMethod(name, paramTypes);
+            bool isMatch = method != null && method.IsStatic == true && method.ReturnType == returnType &&
+                method.GetParameters().Select(p => p.ParameterType).SequenceEqual(paramTypes);
             if (isMatch == false)
             {
-                func = type.GetGenericMethod(name, returnType, paramTypes);
+                method = type.GetGenericMethod(name, returnType, paramTypes);
             }
             if (type.BaseType != null)
             {
-                bool isMatch2 = func != null && func.IsStatic == true && func.ContainsGenericParameters == false && func.ReturnType == returnType &&
-                    func.GetParameters().Select(p => p.ParameterType).SequenceEqual(paramTypes);
+                bool isMatch2 = method != null && method.IsStatic == true && method.ContainsGenericParameters == false && method.ReturnType == returnType &&
+                    method.GetParameters().Select(p => p.ParameterType).SequenceEqual(paramTypes);
                 if (isMatch2 == false)
                 {
                     var delegate2 = GetFuncDelegate<TFunc>(type.BaseType, name, paramTypes, returnType);
@@ -509,8 +508,8 @@ namespace PelsaVan.Reflection
                 }
             }
 
-            Checker.ArgumentTrue(func != null, 3, "there is no method.");
-            var @delegate = func.ToDelegate<TFunc>(func);
+            Checker.ArgumentTrue(method != null, 3, "there is no method.");
+            var @delegate = method.ToDelegate<TFunc>(method);
             return @delegate;
         }
 

@@ -95,9 +95,9 @@ namespace PelsaVan.Reflection
                         {
                             AddMethod(method);
                         }
-                        catch (ArgumentException test)
+                        catch (ArgumentException ex)
                         {
-                            Console.WriteLine(test.Message);
+                            Console.WriteLine(ex.Message);
                         }
                     }
                 }
@@ -179,15 +179,13 @@ namespace PelsaVan.Reflection
             Checker.ArgumentTrue(!method.IsAbstract);
 
             {
-                var _method = method;
-
                 Console.WriteLine();
-                Console.WriteLine("#BEGIN " + _method.GetMethodName());
+                Console.WriteLine("#BEGIN " + method.GetMethodName());
 
-                var paramArray = _method.GetParameters();
+                var paramArray = method.GetParameters();
 
-                var _dbg = Assert.DebugEntry;
-                Assert.DebugEntry = _method;
+                var previousDebugEntry = Assert.DebugEntry;
+                Assert.DebugEntry = method;
 
                 try
                 {
@@ -198,11 +196,11 @@ namespace PelsaVan.Reflection
                         {
                             if (paramArray.Length == 0)
                             {
-                                _method.Invoke(null, null);
+                                method.Invoke(null, null);
                             }
                             else
                             {
-                                InvokeTest(_method, 0, new object[paramArray.Length], paramArray, loopLength);
+                                InvokeTest(method, 0, new object[paramArray.Length], paramArray, loopLength);
                             }
                             return null;
                         }
@@ -231,8 +229,8 @@ namespace PelsaVan.Reflection
                 }
                 finally
                 {
-                    Assert.DebugEntry = _dbg;
-                    Console.WriteLine("#END   " + _method.GetMethodName());
+                    Assert.DebugEntry = previousDebugEntry;
+                    Console.WriteLine("#END   " + method.GetMethodName());
                 }
             }
         }
