@@ -316,8 +316,8 @@ namespace PelsaVan
         public static double Unsign(long x)
         {
             return
-                   (x >> 32 & 0x0FFFFFFFFL) * 4294967296d	// 2^32
-                   + (x & 0x0FFFFFFFFL);
+                   (x >> 32 & __0x0F_x20) * 4294967296d	// 2^32
+                   + (x & __0x0F_x20);
         }//eof method
 
         // 以逐位法求整數平方根

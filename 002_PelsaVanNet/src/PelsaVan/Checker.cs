@@ -73,7 +73,7 @@ namespace PelsaVan
         /// </summary>
         public static T ShouldNotBeNull<T>(this T obj, int skipTrace = 1, string message = null) where T : class
         {
-            StateTrue(!(obj == null), skipTrace + 1, message);
+            StateTrue(obj != null, skipTrace + 1, message);
             return obj;
         }
 

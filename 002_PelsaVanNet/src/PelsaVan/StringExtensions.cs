@@ -330,17 +330,17 @@ namespace PelsaVan {
 				return text;
 
 			var source = StringSource.FromOrigin(text).LimitOrigin(range);
-			string text_info;
+			string replaced;
 			if (sArgs.Option.EachLine()) {
 				// 行単位
 				var lines = source.SpritToLines();
-				text_info = lines.Select(line => line.ReplaceCore(sArgs, eArgs)).ToSingleStringLines();
+				replaced = lines.Select(line => line.ReplaceCore(sArgs, eArgs)).ToSingleStringLines();
 			} else {
 				// 全体
-				text_info = source.ReplaceCore(sArgs, eArgs);
+				replaced = source.ReplaceCore(sArgs, eArgs);
 			}
 
-			return text.Replace(range, text_info);
+			return text.Replace(range, replaced);
 		}
 
 		private static string ReplaceCore(this StringEditSource source, StringSearchArgs sArgs, StringEditArgs eArgs) {
@@ -392,8 +392,7 @@ namespace PelsaVan {
 		public static IndexRange Range(this StringSearchPlaces place, string text, IndexRange selection = default(IndexRange),
 				StringSearchArgs search = null) {
 			Checker.NotNull(text, 1, null);
-			IndexRange range;
-			range = IndexRange.FromLength(text.Length);
+			var range = IndexRange.FromLength(text.Length);
 			switch (place.SelectingOption()) {
 			case StringSearchPlaces.Selection:
 				if (!selection.IsEmpty) {
@@ -462,17 +461,17 @@ namespace PelsaVan {
 
 		/// <summary>strの内部を指しているかテストする</summary>
 		[Conditional("DEBUG")]
-		internal static unsafe void InnerRangeSafe(string text, char* pter, char* pointer) {
-			if (pter <= pointer && pointer < pter + text.Length)
+		internal static unsafe void InnerRangeSafe(string text, char* top, char* pointer) {
+			if (top <= pointer && pointer < top + text.Length)
 				return;
 			throw new Exception();
 		}
 
-		private static unsafe bool RangeOfFastEquals(char* text, char* checkExist, char* lastChar) {
-			for (; (*checkExist) != '\0'; checkExist++) {
-				if (text == lastChar)
+		private static unsafe bool RangeOfFastEquals(char* text, char* search, char* end) {
+			for (; (*search) != '\0'; search++) {
+				if (text == end)
 					return false;
-				if (*text != *checkExist)
+				if (*text != *search)
 					return false;
 				text++;
 			}
@@ -642,14 +641,14 @@ namespace PelsaVan {
 			var edit = StringEditArgs.FromPattern(replacement, StringEditOptions.UseStandardTags);
 			MatchEvaluator replacer = m => edit.Edit(source.SelectInnerInLimited(m), m);
 
-			string text_info;
+			string replaced;
 
 			if (replaceMaxCount > 0) {
-				text_info = regex.Replace(source.Limited, replacer, replaceMaxCount);
+				replaced = regex.Replace(source.Limited, replacer, replaceMaxCount);
 			} else {
-				text_info = regex.Replace(source.Limited, replacer);
+				replaced = regex.Replace(source.Limited, replacer);
 			}
-			return text.Replace(range, text_info);
+			return text.Replace(range, replaced);
 		}
 
 		/* Searchers *****************************************************************/
@@ -664,7 +663,7 @@ namespace PelsaVan {
 			Checker.ArgumentTrue(Searchable(valuesSeparators), 2, null);
 			int search_index;
 			return (searching, start) => {
-				Checker.ArgumentInnerRange(searching, start, 1, (string)null);
+				Checker.ArgumentInnerRange(searching, start, 1, null);
 				return RangeOfFast(searching, valuesSeparators, IndexRange.FromStartNext(start, searching.Length, true), out search_index);
 			};
 		}
@@ -943,15 +942,15 @@ namespace PelsaVan {
 		}
 
 		public static IEnumerable<string[]> ToSeparatedValues(this IEnumerable<string> lines, string valuesSeparator, string valuesCatcher) {
-			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparator, valuesCatcher), (string)null);
+			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparator, valuesCatcher), null);
 		}
 
 		public static IEnumerable<string[]> ToSeparatedValues(this IEnumerable<string> lines, IList<string> valuesSeparators, IList<string> valuesCatchers) {
-			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparators, valuesCatchers), (string)null);
+			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparators, valuesCatchers), null);
 		}
 
 		public static IEnumerable<string[]> ToSeparatedValues(this IEnumerable<string> lines, IList<string> valuesSeparators, params string[] valuesCatcherArgs) {
-			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparators, (IList<string>)valuesCatcherArgs), (string)null);
+			return lines.ToSeparatedValuesCore(ToSearchNextMethod(valuesSeparators, valuesCatcherArgs), null);
 		}
 
 		private static IEnumerable<string[]> ToSeparatedValuesCore(this IEnumerable<string> lines, SearchNext separatorSearcher) {
