@@ -208,8 +208,8 @@ namespace PelsaVan
                 if (method.Name.StartsWith("<"))
                 {
                     if (!method.Name.Substring(1).StartsWith(check.Name + ">")) continue;
-                    var methodsDefined = Arithmetic.Sequence.For(method.DeclaringType, t => t != null, t => t.DeclaringType);
-                    if (methodsDefined.Where(type =>
+                    var declaringTypes = Arithmetic.Sequence.For(method.DeclaringType, t => t != null, t => t.DeclaringType);
+                    if (declaringTypes.Where(type =>
                     {
                         if (type != null && type.IsGenericType)
                         {
@@ -479,7 +479,7 @@ namespace PelsaVan
             // Get/Set
             foreach (var name in enumNames)
             {
-                var getset = TestGetterSetter(type, methods, name, typeof(bool));
+                var getset = FindGetterSetter(type, methods, name, typeof(bool));
                 if (getset.Item1 == null) continue;
                 if (getset.Item2 == null) continue;
 
@@ -496,12 +496,12 @@ namespace PelsaVan
             // Set
             foreach (var name in methods.Select(m => m.Name).Except(enumNames))
             {
-                var setter = TestGetterSetter(type, methods, name, typeof(bool));
-                if (setter.Item1 == null) continue;
-                if (setter.Item2 == null) continue;
+                var getset = FindGetterSetter(type, methods, name, typeof(bool));
+                if (getset.Item1 == null) continue;
+                if (getset.Item2 == null) continue;
 
-                TestGetterSetter(enumValues, setter, new[] { true, false });
-                WriteLine(setter.Item1.FlagMethodName() + " +");
+                TestGetterSetter(enumValues, getset, new[] { true, false });
+                WriteLine(getset.Item1.FlagMethodName() + " +");
             }
         }
         /// <summary>
@@ -542,7 +542,7 @@ namespace PelsaVan
             var methodName = getter.Method.Name;
             var methods = getter.Method.DeclaringType.GetMethods();
             var enumValues1 = type1.GetEnumValues();
-            var getset = TestGetterSetter(type1, methods, methodName, type2);
+            var getset = FindGetterSetter(type1, methods, methodName, type2);
             NotNull(getset.Item1);
             NotNull(getset.Item2);
             TestGetterSetter(enumValues1, getset, enumValues.Length == 0 ? type2.GetEnumValues() : enumValues);
@@ -574,7 +574,7 @@ namespace PelsaVan
                 }
             }
         }
-        private static Tuple<MethodInfo, MethodInfo> TestGetterSetter(Type enumType, MethodInfo[] methods, string name, Type returnType)
+        private static Tuple<MethodInfo, MethodInfo> FindGetterSetter(Type enumType, MethodInfo[] methods, string name, Type returnType)
         {
             MethodInfo get = null;
             MethodInfo set = null;

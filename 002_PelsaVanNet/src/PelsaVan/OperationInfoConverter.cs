@@ -161,8 +161,8 @@ namespace PelsaVan
                     int cutCharCount = -gap - (value.GetWidth() - value.Length) * -gap / value.Length;
                     cutCharCount = (cutCharCount > 0 ? cutCharCount : 1);
                     cutCharCount = (cutCharCount < value.Length ? cutCharCount : value.Length);
-                    var withoutStringAlin = align.HorizontalOverWidth();
-                    if (withoutStringAlin == TextAlignment.Left)
+                    var overWidthAlign = align.HorizontalOverWidth();
+                    if (overWidthAlign == TextAlignment.Left)
                     {
                         value = value.Substring(0, value.Length - cutCharCount);
                     }
@@ -319,33 +319,33 @@ namespace PelsaVan
         #region unarys combinations operation
         public static Func<T, T> ToDelegate<T>(this FundamentalUnaryFunctions unarys)
         {
-            Func<T, T> action = default(Func<T, T>);
+            Func<T, T> composed = null;
             foreach (var addfunc in
                 Enumerable2.Where(unarys.ToSingleFunctions().OrderBy(o => (int)o).Select(ToUnaryDelegate<T>)))
             {
-                if (action == null) action = addfunc;
+                if (composed == null) composed = addfunc;
                 else
                 {
-                    var base_func = action;
-                    action = value => addfunc(base_func(value));
+                    var base_func = composed;
+                    composed = value => addfunc(base_func(value));
                 }
             }
-            return action;
+            return composed;
         }
         public static Func<T, T> ToInverseDelegate<T>(this FundamentalUnaryFunctions unarys)
         {
-            Func<T, T> action = default(Func<T, T>);
+            Func<T, T> composed = null;
             foreach (var addfunc in
                 Enumerable2.Where(unarys.ToSingleFunctions().OrderBy(o => -(int)o).Select(ToInverse).Select(ToUnaryDelegate<T>)))
             {
-                if (action == null) action = addfunc;
+                if (composed == null) composed = addfunc;
                 else
                 {
-                    var base_func = action;
-                    action = value => addfunc(base_func(value));
+                    var base_func = composed;
+                    composed = value => addfunc(base_func(value));
                 }
             }
-            return action;
+            return composed;
         }
         #endregion
         #region FundamentalUnary is or is not
@@ -573,7 +573,7 @@ namespace PelsaVan
             if (time == TimeSpan.MinValue || time == TimeSpan.MaxValue) return "";
             string str = "";
             if (time.TotalSeconds < 0) { str = "-"; time = -time; }
-            return str += new DateTime(0).Add(time).ToString(format);
+            return str + new DateTime(0).Add(time).ToString(format);
         }
         #endregion
 

@@ -188,7 +188,7 @@ namespace PelsaVan
 		{
 			foreach (MethodInfo info in Enumerable2.Where(delegates.Select(d => d.GetPublicMethod())))
 			{
-				Checker.StateTrue(info.IsStatic, 1, (string)null);
+				Checker.StateTrue(info.IsStatic, 1, null);
 			}
 		}
 
