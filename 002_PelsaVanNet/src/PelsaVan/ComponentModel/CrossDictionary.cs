@@ -176,7 +176,7 @@ namespace PelsaVan.ComponentModel
         /// <returns>キーセットが格納されている、新しい配列。</returns>
         public override TOuterKey[] GetOuterKeys()
         {
-            return this._core.Where(pair => !(pair.Value == null)).SelectKey().ToArray();
+            return this._core.Where(pair => pair.Value != null).SelectKey().ToArray();
         }
         /// <summary>
         /// 格納された内側のキーセットを取得します。
@@ -219,7 +219,7 @@ namespace PelsaVan.ComponentModel
             {
                 var output =
                     from pair in this._core
-                    where !(pair.Value == null)
+                    where pair.Value != null
                     from innerPair in pair.Value
                     let innerKey = innerPair.Key
                     select Tuple.Create(pair.Key, innerKey);
@@ -233,7 +233,7 @@ namespace PelsaVan.ComponentModel
         {
             get
             {
-                var output = this._core.SelectValue().Where(inner => !(inner == null)).Select(inner => inner.Count).Sum();
+                var output = this._core.SelectValue().Where(inner => inner != null).Select(inner => inner.Count).Sum();
                 return output;
             }
         }

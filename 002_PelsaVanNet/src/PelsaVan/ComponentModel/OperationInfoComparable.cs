@@ -51,21 +51,21 @@ namespace PelsaVan.ComponentModel
 		{
 			return OperationInfo.ValueCompare(x, y);
 		}
-		private bool TryParseWrap(string s, NumberFormat format, out T result, Parser<BigInteger> purser)
+		private bool TryParseWrap(string s, NumberFormat format, out T result, Parser<BigInteger> parser)
 		{
-			bool result1 = false, result2 = false;
+			bool isNegative = false, isParsed = false;
 			BigInteger exInt = BigInteger.Zero;
 			string intAbs = s.Replace(format.Format.NumberGroupSeparator, "").Replace(" ", "").Trim();
 			if (intAbs.StartsWith(format.Format.PositiveSign)) intAbs = intAbs.Substring(format.Format.PositiveSign.Length);
 			else if (intAbs.StartsWith(format.Format.NegativeSign))
 			{
 				intAbs = intAbs.Substring(format.Format.NegativeSign.Length);
-				result1 = true;
+				isNegative = true;
 			}
-			result2 = purser(intAbs, format, out exInt);
-			result = result2 ? this.FromExInt(exInt) : this.ConstInvalid();
-			if (result1) result = this.Negate(result);
-			return result2;
+			isParsed = parser(intAbs, format, out exInt);
+			result = isParsed ? this.FromExInt(exInt) : this.ConstInvalid();
+			if (isNegative) result = this.Negate(result);
+			return isParsed;
 		}
 		internal bool TryParseCore(string s, NumberFormat format, out T result)
 		{

@@ -24,10 +24,10 @@ namespace PelsaVan.ComponentModel
         /// <remarks>たとえば実数の<see cref="OperationInfoFloat"/>と<see cref="OperationInfoDouble"/>、及び複素数の既定の<see cref="OperationInfoComplex"/>では誤差を含んだ等式の比較を提供します。</remarks>
         public override bool IsSameValue(Complex value, int compareValue)
         {
-            var std = value.Real - compareValue;
-            std *= std;
-            std += value.Imaginary * value.Imaginary;
-            return std < OperationInfoDouble.Info.GetErrorValue(value.Real, value.Imaginary);
+            var distanceSquared = value.Real - compareValue;
+            distanceSquared *= distanceSquared;
+            distanceSquared += value.Imaginary * value.Imaginary;
+            return distanceSquared < OperationInfoDouble.Info.GetErrorValue(value.Real, value.Imaginary);
         }
         #endregion
         #region IsValid
@@ -158,21 +158,21 @@ namespace PelsaVan.ComponentModel
                     if (!indexes[1].Element.Contains(format.I))
                     {
                         //虚数確定。
-                        TrySeparate(separator, indexes, ref imaginary, ref real);
+                        Separate(separator, indexes, ref imaginary, ref real);
                         return true;
                     }
                 }
                 else
                 {
                     //実数確定。
-                    TrySeparate(separator, indexes, ref real, ref imaginary);
+                    Separate(separator, indexes, ref real, ref imaginary);
                     return true;
                 }
             }
             return false;
         }
 
-        private static void TrySeparate(string separator, Numerics.Indexed<string>[] indexes, ref string firstResult, ref string secondResult)
+        private static void Separate(string separator, Numerics.Indexed<string>[] indexes, ref string firstResult, ref string secondResult)
         {
             firstResult = TypeInference.Cash(separator).Repeat(indexes[0].Index).ToSingleString(__space) + indexes[0].Element;
             secondResult = TypeInference.Cash(separator).Repeat(indexes[1].Index - indexes[0].Index).ToSingleString(__space) + indexes[1].Element;

@@ -21,7 +21,7 @@ namespace PelsaVan.ComponentModel
 
         public override decimal ConstInvalid()
         {
-            return new decimal(-1, -1, -1, true, 0);
+            return decimal.MinValue;
         }
 
         public override bool IsSameValue(Decimal value, int compareValue)
@@ -31,7 +31,7 @@ namespace PelsaVan.ComponentModel
 
         public override bool IsValid(Decimal value)
         {
-            return (value != new decimal(-1, -1, -1, true, 0));
+            return (value != decimal.MinValue);
         }
 
         public override bool IsParseDefined

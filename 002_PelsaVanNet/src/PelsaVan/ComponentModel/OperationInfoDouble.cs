@@ -35,7 +35,7 @@ namespace PelsaVan.ComponentModel
             if (!tryRound) { return null; }
             String text = value.ToString();
             if ((length < 0) || (text.Length < length)) { return text; }
-            return (-1 == text.IndexOfAny(new[] { 'E', 'e' })) && (-1 != text.IndexOf('.')) && ((length - 2) >= text.IndexOf('.')) ? text.Substring(0, length) : (String)null;
+            return (-1 == text.IndexOfAny(new[] { 'E', 'e' })) && (-1 != text.IndexOf('.')) && ((length - 2) >= text.IndexOf('.')) ? text.Substring(0, length) : null;
         }
         internal override sealed string ToStringBase(double value, String format, System.Globalization.NumberFormatInfo formatInfo) => value.ToString(format, formatInfo);
         internal override sealed BigInteger ToExInt(double value) { long l = BitConverter.DoubleToInt64Bits(value); return (ulong)l; }

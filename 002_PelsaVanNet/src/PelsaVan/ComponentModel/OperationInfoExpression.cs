@@ -9,12 +9,12 @@ namespace PelsaVan.ComponentModel
     public class OperationInfoExpression<T> : OperationInfo<T>
 		where T : Expression
 	{
-		private static readonly CSharpFunctionCompiler<T> __copiler;
+		private static readonly CSharpFunctionCompiler<T> __compiler;
 		private static readonly Type __lambda_type;
 
 		static OperationInfoExpression()
 		{
-			__copiler = null;
+			__compiler = null;
 			__lambda_type = null;
 
 			var t = typeof(T);
@@ -25,7 +25,7 @@ namespace PelsaVan.ComponentModel
 					&& types[0].Inherits(typeof(Delegate)))
 				{
 					__lambda_type = types[0];
-					__copiler = new CSharpFunctionCompiler<T>(null,
+					__compiler = new CSharpFunctionCompiler<T>(null,
 						CompilerOptions.CompoundSimple, "MethodClass", "MethodFunction");
 				}
 			}
@@ -49,14 +49,14 @@ namespace PelsaVan.ComponentModel
 
 		public sealed override bool IsParseDefined
 		{
-			get { return __copiler != null; }
+			get { return __compiler != null; }
 		}
 
 		public sealed override bool TryParse(string s, PelsaVan.Text.NumberFormat format, out T result)
 		{
-			if (__copiler != null)
+			if (__compiler != null)
 			{
-				var funcT = __copiler.CompileFunction(s, true);
+				var funcT = __compiler.CompileFunction(s, true);
 				if (funcT != null)
 				{
 					result = funcT();
@@ -91,7 +91,7 @@ namespace PelsaVan.ComponentModel
 		public sealed override bool IsSameValue(T value, int compareValue)
 		{
 			var vConstant = value as ConstantExpression;
-			var ret = vConstant != null && (((Object)compareValue).Equals(vConstant.Value) || (vConstant.Value is double && (double)vConstant.Value == compareValue));
+			var ret = vConstant != null && (compareValue.Equals(vConstant.Value) || (vConstant.Value is double && (double)vConstant.Value == compareValue));
 			return ret;
 		}
 	}

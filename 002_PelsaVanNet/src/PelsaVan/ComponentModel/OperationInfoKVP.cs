@@ -116,40 +116,40 @@ namespace PelsaVan.ComponentModel
 		{
 			Checker.ArgumentNotNull(format, 1, null);
 
-			TKey k = GetKey(v);
-			TValue c = GetValue(v);
-			var skey = OperationInfoConverter.ToString(k, format);
-			var svr = OperationInfoConverter.ToString(c, format);
+			TKey key = GetKey(v);
+			TValue value = GetValue(v);
+			var keyText = OperationInfoConverter.ToString(key, format);
+			var valueText = OperationInfoConverter.ToString(value, format);
 
-			var keySpliter = StringExtensions.Regex("[|,]+", RegexOptions.Compiled)
-							.Matches(skey)
+			var keySplitter = StringExtensions.Regex("[|,]+", RegexOptions.Compiled)
+							.Matches(keyText)
 							.Cast<Match>()
 							.MaxBy(m => m.Length)
 							.Select(m => m.Value).FirstOrDefault();
-			var vrSpliter = StringExtensions.Regex("[|,]+", RegexOptions.Compiled)
-							.Matches(svr)
+			var valueSplitter = StringExtensions.Regex("[|,]+", RegexOptions.Compiled)
+							.Matches(valueText)
 							.Cast<Match>()
 							.MaxBy(m => m.Length)
 							.Select(m => m.Value).FirstOrDefault();
 
-			if (keySpliter == null && vrSpliter == null)
-				keySpliter = "|";
-			else if (keySpliter == null || vrSpliter == null)
+			if (keySplitter == null && valueSplitter == null)
+				keySplitter = "|";
+			else if (keySplitter == null || valueSplitter == null)
 			{
-				keySpliter = keySpliter ?? vrSpliter;
-				keySpliter = keySpliter + keySpliter[keySpliter.Length - 1];
+				keySplitter = keySplitter ?? valueSplitter;
+				keySplitter = keySplitter + keySplitter[keySplitter.Length - 1];
 			}
 			else
 			{
-				keySpliter = keySpliter.Length > vrSpliter.Length ? keySpliter : vrSpliter;
-				keySpliter = keySpliter + keySpliter[keySpliter.Length - 1];
+				keySplitter = keySplitter.Length > valueSplitter.Length ? keySplitter : valueSplitter;
+				keySplitter = keySplitter + keySplitter[keySplitter.Length - 1];
 			}
 
-			if (skey.Length == 0)
-				skey = " ";
-			if (svr.Length == 0)
-				svr = " ";
-			return skey + keySpliter + svr;
+			if (keyText.Length == 0)
+				keyText = " ";
+			if (valueText.Length == 0)
+				valueText = " ";
+			return keyText + keySplitter + valueText;
 		}
 		#endregion
 
@@ -158,7 +158,7 @@ namespace PelsaVan.ComponentModel
 			get
 			{
 				var keyCache = OperationInfo<TKey>.Info.Cash();
-				return keyCache.IfNotNull(cash => cash.InputFormat) ?? (OperationInfo<TValue>.Info.Cash().IfNotNull(cash => cash.InputFormat) ?? base.InputFormat);
+				return keyCache.IfNotNull(info => info.InputFormat) ?? (OperationInfo<TValue>.Info.Cash().IfNotNull(info => info.InputFormat) ?? base.InputFormat);
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace PelsaVan.ComponentModel
 			get
 			{
 				var keyCache = OperationInfo<TKey>.Info.Cash();
-				return keyCache.IfNotNull(cash => cash.OutputFormat) ?? (OperationInfo<TValue>.Info.Cash().IfNotNull(cash => cash.OutputFormat) ?? base.OutputFormat);
+				return keyCache.IfNotNull(info => info.OutputFormat) ?? (OperationInfo<TValue>.Info.Cash().IfNotNull(info => info.OutputFormat) ?? base.OutputFormat);
 			}
 		}
 

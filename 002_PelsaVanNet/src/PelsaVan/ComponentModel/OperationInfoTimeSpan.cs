@@ -42,7 +42,7 @@ namespace PelsaVan.ComponentModel
         /// <returns>変換文字列。</returns>
         public override string ToString(TimeSpan value, Text.NumberFormat format)
         {
-			string sign = value < TimeSpan.FromTicks(0) ? "-" : "";
+			string sign = value < TimeSpan.Zero ? "-" : "";
 			value = value.Duration();
 
 			if (0 < value.Days) sign += value.Days.ToString() + ".";

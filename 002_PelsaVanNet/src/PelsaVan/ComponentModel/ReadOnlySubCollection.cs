@@ -54,9 +54,9 @@ namespace PelsaVan.ComponentModel
             get { return Enumerable.Range(0, Count); }
         }
 
-        T IKeyValueCollection<Int32, T>.this[Int32 a]
+        T IKeyValueCollection<Int32, T>.this[Int32 index]
         {
-            get { return this[a]; }
+            get { return this[index]; }
         }
     }
 
@@ -105,9 +105,9 @@ namespace PelsaVan.ComponentModel
             get { return Enumerable.Range(0, Count); }
         }
 
-        T IKeyValueCollection<Int32, T>.this[Int32 a]
+        T IKeyValueCollection<Int32, T>.this[Int32 index]
         {
-            get { return this[a]; }
+            get { return this[index]; }
         }
     }
 }
