@@ -25,7 +25,7 @@ namespace PelsaVan.Text
 		{
 			var changed_list = origin.Ranges.Zip(list, (range, result) => (result ?? range.TextInResult).Cash().WithKey(range.InOrigin)).ToArray();
 			_changed_text = Origin.Replace(changed_list);
-			_ranges = RepalceChangedRangesCore(changed_list).ToArray().ToReadOnlyCollection();
+			_ranges = ReplaceChangedRangesCore(changed_list).ToArray().ToReadOnlyCollection();
 		}
 
 		public StringChangedRanges Combine(StringChangedRanges nextChanges)
@@ -184,7 +184,7 @@ namespace PelsaVan.Text
 				changed_list.Clear();
 				eArgs.SetEditedCallback((source, changed) => changed_list.Enqueue(new KeyValuePair<IndexRange, string>(source.InnerRangeInOrigin, changed)));
 				_changed_text = Origin.Replace(sArgs, eArgs, range);
-				_ranges = RepalceChangedRangesCore(changed_list).ToArray().ToReadOnlyCollection();
+				_ranges = ReplaceChangedRangesCore(changed_list).ToArray().ToReadOnlyCollection();
 				StaticContainer<Queue<KeyValuePair<IndexRange, string>>>.Return(changed_list);
 			}
 			finally
@@ -193,7 +193,7 @@ namespace PelsaVan.Text
 			}
 		}
 
-		private IEnumerable<ChangedRange> RepalceChangedRangesCore(IEnumerable<KeyValuePair<IndexRange, string>> changedList)
+		private IEnumerable<ChangedRange> ReplaceChangedRangesCore(IEnumerable<KeyValuePair<IndexRange, string>> changedList)
 		{
 			var offset = 0;
 			foreach (var pair in changedList.OrderBy(pair => pair.Key.Start))
@@ -333,13 +333,13 @@ namespace PelsaVan.Text
 					{
 						if (newEndIndex > 0)
 						{
-							var old = Math.Max(0, AllChanges.Text.Length - AllChanges.Origin.Length);
-							var @new = Math.Max(0, AllChanges.Origin.Length - AllChanges.Text.Length);
-							var length = newEndIndex - old;
-							if (0 <= length && length + @new <= AllChanges.Origin.Length)
+							var newLength = Math.Max(0, AllChanges.Text.Length - AllChanges.Origin.Length);
+							var oldLength = Math.Max(0, AllChanges.Origin.Length - AllChanges.Text.Length);
+							var start = newEndIndex - newLength;
+							if (0 <= start && start + oldLength <= AllChanges.Origin.Length)
 							{
-								_new_range = new IndexRange(length, old);
-								_old_range = new IndexRange(length, @new);
+								_new_range = new IndexRange(start, newLength);
+								_old_range = new IndexRange(start, oldLength);
 							}
 						}
 						else

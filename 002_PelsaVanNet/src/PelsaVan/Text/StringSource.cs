@@ -142,10 +142,10 @@ namespace PelsaVan.Text {
         public override string Text { get { return _inner; } }
         internal StringEditSource(StringSource origin, IndexRange range, bool rangeIsLimitation)
             : base(origin) {
-            var srce = origin as StringEditSource;
-            if (rangeIsLimitation == false && srce != null) {
-                _limited = srce._limited;
-                _limited_range = srce._limited_range;
+            var editSource = origin as StringEditSource;
+            if (rangeIsLimitation == false && editSource != null) {
+                _limited = editSource._limited;
+                _limited_range = editSource._limited_range;
                 _inner_range = range.In(_limited_range, false);
                 _inner = Origin.Substring(_inner_range);
             } else {
