@@ -281,11 +281,11 @@ namespace PelsaVan.Text
 			if (opt == StringCompareOptions.CompletelyEquals)
 				return "CompletelyEquals";
 
-			var strings = StringPhraseComparers.LetterIgnoreOptions
+			var ignoreNames = StringPhraseComparers.LetterIgnoreOptions
 				.Concat(StringPhraseComparers.WordCompareOptions)
 				.Concat(StringPhraseComparers.PhraseCompareOptions)
-				.Where(@opt2 =>
-						(@opt2 & opt) != 0)
+				.Where(opt2 =>
+						(opt2 & opt) != 0)
 				.Select(opt2 =>
 						opt2.ToString()
 						  .Replace("Ignore", "")
@@ -293,10 +293,10 @@ namespace PelsaVan.Text
 						  .Replace("None", "")
 						  .Replace(", ", ""));
 
-			var strings2 = StringPhraseComparers.DivideOptions
+			var divideNames = StringPhraseComparers.DivideOptions
 				.Where(
-					@opt2 =>
-					(@opt2 & opt) != 0)
+					opt2 =>
+					(opt2 & opt) != 0)
 				.Select(opt2 =>
 						opt2.ToString()
 							.Replace("Divide", "")
@@ -304,14 +304,14 @@ namespace PelsaVan.Text
 							.Replace("None", "")
 							.Replace(", ", ""));
 
-			var strings3 = Enumerable.Empty<string>();
+			var parts = Enumerable.Empty<string>();
 			if (_first_longer)
-				strings3 = strings3.ConcatItem("-");
-			if (strings.Any())
-				strings3 = strings3.ConcatItem("Ignore[").Concat(strings).ConcatItem("]");
-			if (strings2.Any())
-				strings3 = strings3.ConcatItem("Divide[").Concat(strings2).ConcatItem("]");
-			var result = strings3.ToSingleString(" ");
+				parts = parts.ConcatItem("-");
+			if (ignoreNames.Any())
+				parts = parts.ConcatItem("Ignore[").Concat(ignoreNames).ConcatItem("]");
+			if (divideNames.Any())
+				parts = parts.ConcatItem("Divide[").Concat(divideNames).ConcatItem("]");
+			var result = parts.ToSingleString(" ");
 			return result;
 		}
 	}

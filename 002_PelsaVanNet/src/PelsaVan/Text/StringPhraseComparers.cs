@@ -177,27 +177,25 @@ namespace PelsaVan.Text
             IEnumerable<StringPhraseCompareResult> results = firstResult.Cash().Repeat(1);
             var rOption = compareMask(firstResult.Options);
 
-            var rLong = results;
+            var bestResults = results;
             while (true)
             {
-                var from = results;
-
-                var newOption = from.SelectMany((opt) => nextOptions(opt.Options).Select((base_opt) => subComparison(text, search, opt.Options & ~base_opt, optionMask)))
+                var candidates = results.SelectMany((opt) => nextOptions(opt.Options).Select((base_opt) => subComparison(text, search, opt.Options & ~base_opt, optionMask)))
                            .Where((opt) => !opt.Options.CompareResultDifferent());
 
-                var next = newOption.MinBy((opt) => (int)compareMask(opt.Options)).ToArray();
+                var next = candidates.MinBy((opt) => (int)compareMask(opt.Options)).ToArray();
                 if (!next.Any()) break;
                 var option = compareMask(next.First().Options);
 
                 if (option > rOption) break;
 
-                rLong = option == rOption ? rLong.ConcatItem(next) : next;
+                bestResults = option == rOption ? bestResults.ConcatItem(next) : next;
                 rOption = option;
                 results = next;
             }
 
-            rLong = rLong.ToArray();
-            var rResult = rLong.Aggregate(StringPhraseCompareResult.Equaler);
+            bestResults = bestResults.ToArray();
+            var rResult = bestResults.Aggregate(StringPhraseCompareResult.Equaler);
 
             return rResult;
         }
@@ -211,8 +209,8 @@ namespace PelsaVan.Text
             var r = CompareCore(x, y, optionMask);
             if (optionMask.IgnoreParenthesisBlock())
             {
-                var xIgnoreParenthesis = x.ReplaceByRegexWithoutTags(@"\(.+?\)|\[.+?\]|\{.+?\}|\<.+?\>", "");
-                var yIgnoreParenthesis = y.ReplaceByRegexWithoutTags(@"\(.+?\)|\[.+?\]|\{.+?\}|\<.+?\>", "");
+                var xIgnoreParenthesis = x.ReplaceByRegexWithoutTags(Chars.RegexParenthesisBlock, "");
+                var yIgnoreParenthesis = y.ReplaceByRegexWithoutTags(Chars.RegexParenthesisBlock, "");
 
                 if (xIgnoreParenthesis.Length != x.Length || yIgnoreParenthesis.Length != y.Length)
                 {
@@ -372,9 +370,9 @@ namespace PelsaVan.Text
             )
         {
             System.Func<StringCompareOptions, StringCompareOptions, StringCompareOptions>
-                agreg_func = (x, y) => x | y;
+                aggregate_func = (x, y) => x | y;
 
-            var before_option = -1;
+            var previous_index = -1;
             var rResultOptions = (StringPhraseCompareResult)StringCompareOptions.CompletelyEquals;
 
             var headIgnore = StringCompareOptions.CompletelyEquals;
@@ -393,32 +391,32 @@ namespace PelsaVan.Text
 
                 rResultOptions |= compareMatrix[iElement.Index][iElement.Element];
 
-                if (before_option < 0 && 0 < iElement.Element)
+                if (previous_index < 0 && 0 < iElement.Element)
                 {
                     // head無視
-                    headIgnore = longerIgnore.Take(iElement.Element).Aggregate(agreg_func);
+                    headIgnore = longerIgnore.Take(iElement.Element).Aggregate(aggregate_func);
                 }
-                else if (before_option >= iElement.Element)
+                else if (previous_index >= iElement.Element)
                 {
                     // 順序間違い
                     orderIgnore = StringCompareOptions.Different;
                 }
-                else if (before_option + 1 < iElement.Element)
+                else if (previous_index + 1 < iElement.Element)
                 {
                     // interval無視
                     intervalIgnore |=
-                        longerIgnore.Skip(before_option + 1).Take(iElement.Element - before_option - 1).Aggregate(agreg_func);
+                        longerIgnore.Skip(previous_index + 1).Take(iElement.Element - previous_index - 1).Aggregate(aggregate_func);
                 }
 
-                before_option = iElement.Element;
+                previous_index = iElement.Element;
             }
 
-            if (before_option < 0) return rResultOptions | (StringPhraseCompareResult)StringCompareOptions.InvalidString;
+            if (previous_index < 0) return rResultOptions | (StringPhraseCompareResult)StringCompareOptions.InvalidString;
 
-            if (before_option + 1 < longerIgnore.Length)
+            if (previous_index + 1 < longerIgnore.Length)
             {
                 // tail無視
-                tailIgnore = longerIgnore.Skip(before_option + 1).Aggregate(agreg_func);
+                tailIgnore = longerIgnore.Skip(previous_index + 1).Aggregate(aggregate_func);
             }
 
             if (optionMask.IgnoreHeadPhrase()) rResultOptions = StringPhraseCompareResult.Equaler(rResultOptions | (StringPhraseCompareResult)StringCompareOptions.IgnoreHeadPhrase, rResultOptions | (StringPhraseCompareResult)headIgnore);
@@ -431,30 +429,30 @@ namespace PelsaVan.Text
 
         static StringCompareOptions IgnoreAllLettersEquals(string s)
         {
-            var ignored = s.AsEnumerable();
+            var remaining = s.AsEnumerable();
             StringCompareOptions opt = StringCompareOptions.CompletelyEquals;
             if (s.Any(char.IsDigit))
             {
-                ignored = ignored.Where((c) => !char.IsDigit(c));
+                remaining = remaining.Where((c) => !char.IsDigit(c));
                 opt |= StringCompareOptions.IgnoreNumber;
             }
             if (s.Any(char.IsSymbol))
             {
-                ignored = ignored.Where((c) => !char.IsSymbol(c));
+                remaining = remaining.Where((c) => !char.IsSymbol(c));
                 opt |= StringCompareOptions.IgnoreSymbol;
             }
             if (s.Any(IsSeparator))
             {
-                ignored = ignored.Where((c) => !IsSeparator(c));
+                remaining = remaining.Where((c) => !IsSeparator(c));
                 opt |= StringCompareOptions.IgnoreSeparator;
             }
             if (s.Any(IsSpace))
             {
-                ignored = ignored.Where((c) => !IsSpace(c));
+                remaining = remaining.Where((c) => !IsSpace(c));
                 opt |= StringCompareOptions.IgnoreSpace;
             }
 
-            StringCompareOptions rOpt = ignored.Any() ? StringCompareOptions.Different : opt;
+            StringCompareOptions rOpt = remaining.Any() ? StringCompareOptions.Different : opt;
             return rOpt;
         }
         #endregion
@@ -672,7 +670,7 @@ namespace PelsaVan.Text
         {
             ignoreOptions = ignoreOptions.LetterIgnoreMode();
             string longer = x, shorter = y;
-            bool IsShortSorted = true;
+            bool xIsLonger = true;
 
             var test = LetterIgnoreTest(ignoreOptions);
             if (test != null)
@@ -686,7 +684,7 @@ namespace PelsaVan.Text
                 var tmpS = shorter;
                 shorter = longer;
                 longer = tmpS;
-                IsShortSorted = false;
+                xIsLonger = false;
             }
 
             if (ignoreOptions.IgnoreCase())
@@ -697,30 +695,30 @@ namespace PelsaVan.Text
 
             if (shorter.Length == string.Empty.Length)
             {
-                return (StringPhraseCompareResult)(longer.Length == string.Empty.Length ? StringCompareOptions.CompletelyEquals | ignoreOptions : StringCompareOptions.Different) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(longer.Length == string.Empty.Length ? StringCompareOptions.CompletelyEquals | ignoreOptions : StringCompareOptions.Different) | (StringPhraseCompareResult)xIsLonger;
             }
 
             if (longer == shorter)
             {
-                return (StringPhraseCompareResult)(ignoreOptions) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(ignoreOptions) | (StringPhraseCompareResult)xIsLonger;
             }
 
             if (optionMask.IgnoreTailLetters() && longer.StartsWith(shorter))
             {
-                return (StringPhraseCompareResult)(StringCompareOptions.IgnoreTailLetters | ignoreOptions) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(StringCompareOptions.IgnoreTailLetters | ignoreOptions) | (StringPhraseCompareResult)xIsLonger;
             }
 
             if (optionMask.IgnoreHeadLetters() && longer.EndsWith(shorter))
             {
-                return (StringPhraseCompareResult)(StringCompareOptions.IgnoreHeadLetters | ignoreOptions) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(StringCompareOptions.IgnoreHeadLetters | ignoreOptions) | (StringPhraseCompareResult)xIsLonger;
             }
 
             if (optionMask.IgnoreTailLetters() && optionMask.IgnoreHeadLetters() && longer.Contains(shorter))
             {
-                return (StringPhraseCompareResult)(StringCompareOptions.CompoundWordContains | ignoreOptions) | (StringPhraseCompareResult)IsShortSorted;
+                return (StringPhraseCompareResult)(StringCompareOptions.CompoundWordContains | ignoreOptions) | (StringPhraseCompareResult)xIsLonger;
             }
 
-            return (StringPhraseCompareResult)StringCompareOptions.Different | (StringPhraseCompareResult)IsShortSorted;
+            return (StringPhraseCompareResult)StringCompareOptions.Different | (StringPhraseCompareResult)xIsLonger;
         }
 
         #region IgnoreLettersOptions
