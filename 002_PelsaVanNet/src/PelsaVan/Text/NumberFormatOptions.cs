@@ -215,7 +215,7 @@ namespace PelsaVan.Text
             string catcher = "[]")
         {
             Checker.ArgumentNotNull(separator, 1);
-            var valueString = (string)null;
+            string valueString;
             if (checkValid && data != null)
             {
                 valueString = data.ToStrings().ToSingleString(separator);

@@ -4,13 +4,13 @@ namespace PelsaVan.Text
     using System.ComponentModel;
     using System.Linq;
     using System.Text.RegularExpressions;
-    using Globalization = System.Globalization.NumberFormatInfo;
+    using NumberFormatInfo = System.Globalization.NumberFormatInfo;
     public static class NumberFormats
     {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public static new bool Equals(object objA, object objB) => Object.Equals(objA, objB);
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public static new bool ReferenceEquals(object objA, object objB) => (default == objA) && (default == objB) ? true : Object.ReferenceEquals(objA, objB);
+        public static new bool ReferenceEquals(object objA, object objB) => Object.ReferenceEquals(objA, objB);
         #region Default
         static NumberFormats()
         {
@@ -43,7 +43,7 @@ namespace PelsaVan.Text
                 format = format.Substring(1);
                 if (int.TryParse(format, out int n)) { digits = n; }
             }
-            var result = new NumberFormatEditable(Globalization.GetInstance(formatProvider), style.Alignment(align), length);
+            var result = new NumberFormatEditable(NumberFormatInfo.GetInstance(formatProvider), style.Alignment(align), length);
             result.EditableFormat.SetDigits(digits.LimitMin(0));
             result.EditableFormat.NaNSymbol = "-";
             return result;

@@ -36,8 +36,7 @@ namespace PelsaVan.Text
 				return null;
 
 			var lens = lengths.Where(len => 0 <= len).ToArray();
-			var _lens = lens.Length == 0 ? null : lens;
-			return _lens;
+			return lens.Length == 0 ? null : lens;
 		}
 
 
