@@ -117,7 +117,7 @@ namespace PelsaVan.Arithmetic
 
         private static int CalSignChecked(int[] indexArray)
         {
-            int existsTwo = 1;
+            int sign = 1;
             int length = indexArray.Length;
             for (int i = 0; i < length; i++)
             {
@@ -128,13 +128,13 @@ namespace PelsaVan.Arithmetic
                         return 0; // is not arrangement
                     }
 
-                    existsTwo = -existsTwo;
+                    sign = -sign;
                     indexArray[i] = indexArray[j];
                     indexArray[j] = j;
                 }
             }
 
-            return existsTwo;
+            return sign;
         }
 
         public override string ToString()
@@ -276,7 +276,7 @@ namespace PelsaVan.Arithmetic
         bool _reseted;
 
         // signal stuff
-        int _sigh;
+        int _sign;
         bool _selection_changed;
         int _swap_level;
         int _selection_dim;
@@ -292,7 +292,7 @@ namespace PelsaVan.Arithmetic
 
             _reseted = selection._reseted;
 
-            _sigh = selection._sigh;
+            _sign = selection._sign;
             _selection_changed = selection._selection_changed;
             _swap_level = selection._swap_level;
             _selection_dim = selection._selection_dim;
@@ -326,7 +326,7 @@ namespace PelsaVan.Arithmetic
                 _selected_i[i] = i;
                 _selected_check[i] = true;
             }
-            _sigh = 1;
+            _sign = 1;
             _selection_changed = true;
 
             Reset();
@@ -377,7 +377,7 @@ namespace PelsaVan.Arithmetic
             }
         }
 
-        public int Sign => _sigh;
+        public int Sign => _sign;
 
         public int Dim => _indexes.Length;
         public int Rank => Dim;
@@ -409,7 +409,7 @@ namespace PelsaVan.Arithmetic
                 _swap_level = -1;
 
                 TypeInference.Swap(ref _indexes[one], ref _indexes[other]);
-                _sigh = -_sigh;
+                _sign = -_sign;
             }
         }
 
@@ -419,7 +419,7 @@ namespace PelsaVan.Arithmetic
             _swap_level = -1;
 
             _indexes.Sort(comparison);
-            _sigh = SignalIndexes.CalSign(_indexes.ToArray());
+            _sign = SignalIndexes.CalSign(_indexes.ToArray());
         }
 
         public void Order<T>(T[] array)
@@ -482,7 +482,7 @@ namespace PelsaVan.Arithmetic
                     }
                 }
 
-                afterIndexInvoke(_sigh);
+                afterIndexInvoke(_sign);
 
                 if (level < 0)
                 {
@@ -593,7 +593,7 @@ namespace PelsaVan.Arithmetic
             }
 
             TypeInference.Swap(ref _indexes[_selected_i[one]], ref _indexes[_selected_i[other]]);
-            _sigh = -_sigh;
+            _sign = -_sign;
         }
 
         private void _SwapAdd()

@@ -33,42 +33,39 @@ namespace PelsaVan.Arithmetic
             Checker.ArgumentNotNull(info.Modulo);
             Checker.ArgumentNotNull(info.Sqrt);
 
-            var naturalNumbers = new SortedSet<T>(info);
+            var primes = new SortedSet<T>(info);
 
-            naturalNumbers.Add(info.ConstInt(2));
-            naturalNumbers.Add(info.ConstInt(3));
+            primes.Add(info.ConstInt(2));
+            primes.Add(info.ConstInt(3));
 
             var e = sync
-                ? NaturalNumberSyncCore(naturalNumbers, info)
-                : NaturalNumberCore(naturalNumbers, info);
+                ? NaturalNumberSyncCore(primes, info)
+                : NaturalNumberCore(primes, info);
 
             return e;
         }
         
-        private static IEnumerable<T> NaturalNumberCore<T>(SortedSet<T> naturalNumbers, OperationInfo<T> info)
+        private static IEnumerable<T> NaturalNumberCore<T>(SortedSet<T> primes, OperationInfo<T> info)
         {
             var add = OperationInfo.Func<T>.Add;
             var mod = OperationInfo.Func<T>.Modulo;
             var sqrt = OperationInfo.Func<T>.Sqrt;
 
             var one = info.ConstInt(1);
-            foreach (var n in naturalNumbers)
+            foreach (var n in primes)
             {
                 yield return n;
             }
 
-            var cand = add(naturalNumbers.Max, one);
+            var cand = add(primes.Max, one);
             Func<T, bool> TrialDivision = (nn) => !info.IsSameValue(mod(cand, nn), 0);
             while (true)
             {
                 var last_check = sqrt(cand);
                 Func<T, bool> takeCondition = (nn) => info.Compare(nn, last_check) <= 0;
-                var tkwhl = naturalNumbers.TakeWhile(takeCondition);
-                var all = tkwhl.All(TrialDivision);
-                var isSucceed = all;
-                if (isSucceed)
+                if (primes.TakeWhile(takeCondition).All(TrialDivision))
                 {
-                    naturalNumbers.Add(cand);
+                    primes.Add(cand);
                     yield return cand;
                 }
 
@@ -76,7 +73,7 @@ namespace PelsaVan.Arithmetic
             }
         }
 
-        private static IEnumerable<T> NaturalNumberSyncCore<T>(SortedSet<T> naturalNumbers, OperationInfo<T> info)
+        private static IEnumerable<T> NaturalNumberSyncCore<T>(SortedSet<T> primes, OperationInfo<T> info)
         {
             var add = OperationInfo.Func<T>.Add;
             var mod = OperationInfo.Func<T>.Modulo;
@@ -90,19 +87,17 @@ namespace PelsaVan.Arithmetic
             {
                 var all = false;
                 bool contains;
-                lock (naturalNumbers) { contains = naturalNumbers.Contains(cand); }
+                lock (primes) { contains = primes.Contains(cand); }
                 if (!contains)
                 {
-                    lock (naturalNumbers)
+                    lock (primes)
                     {
                         var last_check = sqrt(cand);
                         Func<T, bool> takeCondition = (nn) => info.Compare(nn, last_check) <= 0;
-                        var tkwhl = naturalNumbers.TakeWhile(takeCondition);
-
-                        all = tkwhl.All(TrialDivision);
+                        all = primes.TakeWhile(takeCondition).All(TrialDivision);
                         if (all)
                         {
-                            naturalNumbers.Add(cand);
+                            primes.Add(cand);
                         }
                     }
                 }
@@ -110,8 +105,7 @@ namespace PelsaVan.Arithmetic
                 {
                     all = true;
                 }
-                var isSucceed = all;
-                if (isSucceed)
+                if (all)
                 {
                     yield return cand;
                 }
@@ -133,26 +127,20 @@ namespace PelsaVan.Arithmetic
                     TypeInference.Cash<IEnumerable<int>>(Enumerable.Empty<int>()).WithKey(0))
                     .Repeat(1);
             {
-                Func<KeyValuePair<int, IEnumerable<int>>, IEnumerable<KeyValuePair<int, IEnumerable<int>>>> growth = null;
-
                 checked
                 {
                     for (int i = 0; i < take; i++)
                     {
-                        if (growth == null)
+                        first = first.SelectMany(next_indexes =>
                         {
-                            growth = next_indexes =>
+                            var ret = Enumerable.Range(next_indexes.Key, from - next_indexes.Key - (take - i))
+                                .Select(index => TypeInference.Cash<IEnumerable<int>>(Enumerable2.ConcatItem(next_indexes.Value, index)).WithKey(index + 1));
+                            if (containsInvalidIndex)
                             {
-                                var ret = Enumerable.Range(next_indexes.Key, from - next_indexes.Key - (take - i))
-                                    .Select(index => TypeInference.Cash<IEnumerable<int>>(Enumerable2.ConcatItem(next_indexes.Value, index)).WithKey(index + 1));
-                                if (containsInvalidIndex)
-                                {
-                                    ret = Enumerable2.ConcatItem(ret, TypeInference.Cash<IEnumerable<int>>(Enumerable2.ConcatItem(next_indexes.Value, -1)).WithKey(next_indexes.Key));
-                                }
-                                return ret;
-                            };
-                        }
-                        first = first.SelectMany(growth);
+                                ret = Enumerable2.ConcatItem(ret, TypeInference.Cash<IEnumerable<int>>(Enumerable2.ConcatItem(next_indexes.Value, -1)).WithKey(next_indexes.Key));
+                            }
+                            return ret;
+                        });
                     }
                 }
 
