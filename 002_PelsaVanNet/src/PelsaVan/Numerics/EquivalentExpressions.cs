@@ -447,7 +447,7 @@ namespace PelsaVan.Numerics
                         }
 
                     } else if((option & EquateOptions.CompoundSumToMultiply) != 0){
-                        var comp = TypeInference.TypeSwitch(TypeInference.Cash(this), (EquivalentExpressions)this)
+                        var comp = TypeInference.TypeSwitch(TypeInference.Cash(this), this)
                                         .Case<Sum>(sum => CompoundSum(sum.SumList, option))
                                         .Result;
                         return comp;
@@ -470,7 +470,7 @@ namespace PelsaVan.Numerics
                         }
 
                     } else if((option & EquateOptions.CompoundProductToPower) != 0){
-                        var comp = TypeInference.TypeSwitch(TypeInference.Cash(this), (EquivalentExpressions)this)
+                        var comp = TypeInference.TypeSwitch(TypeInference.Cash(this), this)
                                         .Case<Product>(prod => CompoundProduct(prod.ProductList, option))
                                         .Result;
                         return comp;
@@ -674,9 +674,9 @@ namespace PelsaVan.Numerics
         internal virtual EquivalentExpressions CompoundAddCore(Product other, EquateOptions option)
         {
             if((option & EquateOptions.CompoundSumToMultiply) != 0){
-                var thi = other.ProductList.IndexOf(this);
-                if(thi >= 0){
-                    return Product.FromList(other.ProductList.Where((v, i) => i != thi), null)
+                var thisIndex = other.ProductList.IndexOf(this);
+                if(thisIndex >= 0){
+                    return Product.FromList(other.ProductList.Where((v, i) => i != thisIndex), null)
                               .AddOrCompound(other.MakeConst(1), option)
                               .MulOrCompound(this, option);
                 }

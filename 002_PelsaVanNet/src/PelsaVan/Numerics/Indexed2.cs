@@ -9,7 +9,7 @@ namespace PelsaVan.Numerics
 	/// <typeparam name="T">要素の型</typeparam>
 	public struct Indexed2<T> : IEquatable<Indexed2<T>>
 	{
-		private readonly Indexes2 _index_inc;
+		private readonly Indexes2 _index;
 		private readonly T _element;
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -22,7 +22,7 @@ namespace PelsaVan.Numerics
 
 
 		/// <summary>(読取専用プロパティ) index</summary>
-		public Indexes2 Index { get { return this._index_inc; } }
+		public Indexes2 Index { get { return this._index; } }
 
 
 		/// <summary>(読取専用プロパティ) element</summary>
@@ -30,7 +30,7 @@ namespace PelsaVan.Numerics
 
 
 		/// <summary>インスタンスを初期化します</summary>
-		public Indexed2(Indexes2 index, T element) { this._index_inc = index; this._element = element; }
+		public Indexed2(Indexes2 index, T element) { this._index = index; this._element = element; }
 
 		/// <summary>インスタンスを初期化します</summary>
 		public Indexed2(int i, int j, T element) : this(new Indexes2(i, j), element) { }
